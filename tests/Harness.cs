@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using GameServerStub;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the game from scene 0 in process, as the player does, against one server stand-in on
+/// loopback shared by all tests. Each game gets its own data folder, so a new device account.
+/// </summary>
+public class Play : IDisposable
+{
+	static readonly GameServer server;
+	public static readonly int Port;
+
+	[DllImport("__Internal")]
+	static extern int UnityStub_Answer(string kind, string text);
+	[DllImport("__Internal")]
+	static extern IntPtr UnityStub_Pending();
+
+	static Play()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		Port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Port);
+		server = GameServer.Start(Port, PlayerLoop.ProjectRoot);
+	}
+
+	public string DataPath;
+
+	public Play() : this(null) { }
+
+	/// <summary>Starts the game; dataPath reuses an earlier player's folder (a second start).</summary>
+	public Play(string dataPath)
+	{
+		while (UnityStub_Answer("no", "") == 1) { }
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(DataPath);
+		PlayerLoop.Reset();
+		PlayerLoop.DataPath = DataPath;
+		PlayerLoop.Reset();
+		PlayerLoop.Start();
+		Wait(2);
+	}
+
+	public string Do(string command)
+	{
+		return Commands.Execute(command);
+	}
+
+	public void Wait(float seconds)
+	{
+		PlayerLoop.Run(seconds);
+	}
+
+	/// <summary>The text of the newest open native box or page, "" when none.</summary>
+	public string Pending()
+	{
+		return Marshal.PtrToStringAnsi(UnityStub_Pending());
+	}
+
+	public GameObject Find(string name)
+	{
+		return GameObject.Find(name);
+	}
+
+	public string Label(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		Assert.True(go, name + " is not shown");
+		return go.GetComponent<UILabel>().text;
+	}
+
+	public void Dispose()
+	{
+		while (UnityStub_Answer("no", "") == 1) { }
+		PlayerLoop.Reset();
+	}
+}
