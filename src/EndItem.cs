@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text;
 using ProtoBuf;
-using GSPP2.Pro;
 using System.Collections;
 using System.Collections.Generic;
 

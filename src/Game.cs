@@ -805,7 +805,7 @@ public class Game : MonoBehaviour
             if (!plMgr) throw new NullReferenceException();
             plMgr.Destroy(false);
 
-            GameSupport.GrabChangeScene((int)WEvent.WorldEvent.MUSIC_DANCE_MODULE);
+            GameSupport.GrabChangeScene((int)LEVELS.MENU);
         }
         else
         {

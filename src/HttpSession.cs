@@ -185,7 +185,7 @@ public class HttpErrorCode
 public class HttpSession : MonoBehaviour
 {
 
-    private string ipURL = "http://203.0.113.10:8080";
+    private string ipURL = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "http://203.0.113.10:8080";
 	
 	public static HttpSession mSession;
 

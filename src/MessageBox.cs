@@ -43,7 +43,7 @@ public class MessageBox : MonoBehaviour
     /// A temporary object is created so the native dialog can call Callback on it by name. The
     /// alert sets only YesArg.
     /// </summary>
-    public static void ShowAlertBox(string contents, OnDelegate yd, object arg)
+    public static void ShowAlertBox(string contents, OnDelegate yd = null, object arg = null)
     {
         GameObject go = new GameObject();
         MessageBox mb = go.AddComponent<MessageBox>();
@@ -70,7 +70,7 @@ public class MessageBox : MonoBehaviour
         }
     }
 
-    public static void ShowConfirmBox(string contents, OnDelegate yd, object arg1, object arg2)
+    public static void ShowConfirmBox(string contents, OnDelegate yd, object arg1 = null, object arg2 = null)
     {
         GameObject go = new GameObject();
         MessageBox mb = go.AddComponent<MessageBox>();

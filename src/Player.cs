@@ -652,7 +652,7 @@ public class Player : MonoBehaviour {
                         throw new System.NullReferenceException();
 
                     List<Transform> boneList = new List<Transform>();
-                    foreach (string sz in holder.content)
+                    foreach (string szBone in holder.content)
                     {
                         // Bones are found by name across this object's whole hierarchy, and the
                         // first match wins. The array must follow the bone order stored in the
@@ -660,7 +660,7 @@ public class Player : MonoBehaviour {
                         Transform[] tArray = base.GetComponentsInChildren<Transform>();
                         foreach (Transform t in tArray)
                         {
-                            if (t.name == sz)
+                            if (t.name == szBone)
                             {
                                 boneList.Add(t);
                                 break;

@@ -262,7 +262,7 @@ public class Rank : MonoBehaviour
 
     void OnReturn(GameObject goSend)
     {
-        GameSupport.GrabChangeScene(SceneContext.Menu);        
+        GameSupport.GrabChangeScene((int)LEVELS.MENU);        
     }
 
     void OnBattle(GameObject goSend)

@@ -727,7 +727,7 @@ public class UIFriend : MonoBehaviour
 	
 	private void OnReturn(GameObject goSend)
 	{
-		GameSupport.GrabChangeScene(SceneManager.SceneType.HOME);
+		GameSupport.GrabChangeScene((int)LEVELS.MENU);
 	}
 	
 	private void OnSerachPlayerResult(string text)

@@ -163,7 +163,7 @@ public class UIStart : MonoBehaviour
                 // battle scene reads the confirmed song.
                 player.MusicID = scSingle.musicid;
 
-                GameSupport.GrabChangeScene(SceneContext.Battle);
+                GameSupport.GrabChangeScene((int)LEVELS.GAME);
             }
 
             // These flags are set on every successful reply, even when no main player was found.

@@ -25,15 +25,21 @@ public class Play : IDisposable
 
 	static Play()
 	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		Port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
+		Port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Port);
 		server = GameServer.Start(Port, PlayerLoop.ProjectRoot);
 	}
 
 	public string DataPath;
+
+	public static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
 
 	public Play() : this(null) { }
 

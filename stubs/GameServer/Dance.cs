@@ -18,6 +18,7 @@ namespace GameServerStub
             public const int GivenToday = 24;   // stamina already given to this friend today
             public const int NotFriend = 25;    // the name is not on the friend list
             public const int NoBattle = 26;     // no room match to enter
+            public const int NoFile = 27;       // an upload without a "file" part
         }
 
         // One dancer of a battle.

@@ -8,6 +8,12 @@ public class UIInput : MonoBehaviour
 	public string text
 	{
 		get { return mText; }
-		set { mText = value; }
+		set
+		{
+			mText = value;
+			// As NGUI shows typed text in the input's label.
+			UILabel label = GetComponent<UILabel>() ?? GetComponentInChildren<UILabel>();
+			if (label != null) label.text = value;
+		}
 	}
 }

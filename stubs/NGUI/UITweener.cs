@@ -21,9 +21,8 @@ public abstract class UITweener : MonoBehaviour
 	/// <summary>
 	/// Game time runs from the first frame after the tween is added. Nothing moves until delay has
 	/// passed; then the tween samples (time - delay) / duration through the curve, lands exactly on
-	/// the end value and switches itself off.
+	/// the end value and switches itself off. (Protected, so a lookup on the subclass finds it.)
 	/// </summary>
-	// Protected, not private, so that a message lookup on the subclass finds it.
 	protected void Update()
 	{
 		if (mFinished) return;

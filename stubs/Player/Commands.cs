@@ -63,8 +63,24 @@ public static class Commands
 	static GameObject Active(string name)
 	{
 		if (name.Length == 0) return null;
-		// As in Unity, Find sees only active objects.
-		return GameObject.Find(name);
+		// NAME#k: the k-th active object of that name; A/B: a B inside an active A (same-named list rows).
+		int k = 1, hash = name.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
+		else k = 1;
+		if (k == 1 && name.IndexOf('/') < 0)
+			// As in Unity, Find sees only active objects.
+			return GameObject.Find(name);
+		string[] path = name.Split('/');
+		foreach (GameObject go in PlayerLoop.ActiveObjects())
+		{
+			if (go.name != path[path.Length - 1]) continue;
+			Transform t = go.transform.parent;
+			int i = path.Length - 2;
+			for (; i >= 0 && t != null; t = t.parent)
+				if (t.name == path[i]) i--;
+			if (i < 0 && --k == 0) return go;
+		}
+		return null;
 	}
 
 	static bool Disabled(GameObject go)
@@ -175,7 +191,11 @@ public static class Commands
 			UIInput input = go.GetComponent<UIInput>();
 			if (input != null) sb.Append(" input \"").Append(Escape(input.text)).Append('"');
 			UISprite sprite = go.GetComponent<UISprite>();
-			if (sprite != null) sb.Append(" sprite ").Append(sprite.spriteName);
+			if (sprite != null)
+			{
+				sb.Append(" sprite");
+				if (!string.IsNullOrEmpty(sprite.spriteName)) sb.Append(' ').Append(sprite.spriteName);
+			}
 			UICheckbox checkbox = go.GetComponent<UICheckbox>();
 			if (checkbox != null) sb.Append(checkbox.isChecked ? " checkbox on" : " checkbox off");
 			if (Disabled(go)) sb.Append(" disabled");

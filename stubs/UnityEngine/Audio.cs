@@ -136,11 +136,13 @@ namespace UnityEngine
             return s_Clip;
         }
 
+        static long Elapsed() { return (long)Math.Floor((PlayerLoop.s_Time - s_Start) * s_Clip.frequency + 1e-6); }
+
         static int Recorded()
         {
             if (s_Clip == null) return 0;
             if (!s_Recording) return s_Final;
-            long n = (long)((PlayerLoop.s_Time - s_Start) * s_Clip.frequency);
+            long n = Elapsed();
             if (s_Loop) return (int)Math.Min(n, s_Clip.samples);
             if (n >= s_Clip.samples) { s_Recording = false; s_Final = s_Clip.samples; }
             return (int)Math.Min(n, s_Clip.samples);
@@ -150,7 +152,7 @@ namespace UnityEngine
         public static int GetPosition(string deviceName)
         {
             if (s_Clip == null) return 0;
-            long n = (long)((PlayerLoop.s_Time - s_Start) * s_Clip.frequency);
+            long n = Elapsed();
             Recorded();
             if (!s_Recording) return 0;
             return (int)(s_Loop ? n % s_Clip.samples : n);

@@ -152,7 +152,7 @@ namespace UnityEngine
             Component dst = (Component)map[src];
             for (Type t = src.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized) f.SetValue(dst, CopyValue(f.GetValue(src), map));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false)) f.SetValue(dst, CopyValue(f.GetValue(src), map));
         }
 
         static object CopyValue(object v, Dictionary<object, object> map)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 
 namespace UnityEngine
@@ -95,6 +96,13 @@ namespace UnityEngine
             if (m_Error == null && m_CacheKey != null) s_Cache[m_CacheKey] = m_Bytes;
         }
 
+        static HttpContent Part(HttpContent part, string name, string fileName)
+        {
+            part.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "\"" + name + "\"" };
+            if (fileName != null) part.Headers.ContentDisposition.FileName = "\"" + fileName + "\"";
+            return part;
+        }
+
         void Http(Uri uri)
         {
             HttpRequestMessage request = new HttpRequestMessage(m_Form == null ? HttpMethod.Get : HttpMethod.Post, uri);
@@ -102,13 +110,17 @@ namespace UnityEngine
                 request.Content = new FormUrlEncodedContent(m_Form.m_Fields);
             else if (m_Form != null)
             {
-                MultipartFormDataContent multi = new MultipartFormDataContent();
-                foreach (KeyValuePair<string, string> f in m_Form.m_Fields) multi.Add(new StringContent(f.Value, Encoding.UTF8), f.Key);
+                // As Unity writes it: an unquoted boundary, quoted names.
+                string boundary = Guid.NewGuid().ToString("N");
+                MultipartFormDataContent multi = new MultipartFormDataContent(boundary);
+                multi.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data; boundary=" + boundary);
+                foreach (KeyValuePair<string, string> f in m_Form.m_Fields)
+                    multi.Add(Part(new StringContent(f.Value, Encoding.UTF8), f.Key, null));
                 foreach (Tuple<string, byte[], string, string> f in m_Form.m_Files)
                 {
                     ByteArrayContent part = new ByteArrayContent(f.Item2);
-                    part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(f.Item4);
-                    multi.Add(part, f.Item1, f.Item3);
+                    part.Headers.ContentType = new MediaTypeHeaderValue(f.Item4);
+                    multi.Add(Part(part, f.Item1, f.Item3));
                 }
                 request.Content = multi;
             }

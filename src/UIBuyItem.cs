@@ -1,0 +1,80 @@
+using UnityEngine;
+
+/// <summary>
+/// One outfit part in the checkout list (prefab UIBUYITEM). Nodes are looked up among all
+/// descendants, all optional: ICON (UISprite), NAME (UILabel, the item's description), GOLD
+/// (UILabel, the price) and PRICETYPE (UISprite, the currency the price is in).
+/// </summary>
+public class UIBuyItem : UIChildItem
+{
+	const string ICON = "ICON";
+	const string NAME = "NAME";
+	const string GOLD = "GOLD";
+	const string PRICETYPE = "PRICETYPE";
+
+	private static string[] aryName = { ICON, NAME, GOLD, PRICETYPE };
+
+	void Awake()
+	{
+		Transform[] aryTrans = GetComponentsInChildren<Transform>();
+		foreach (Transform tran in aryTrans)
+		{
+			foreach (string strName in aryName)
+			{
+				if (strName == tran.name && !dValue.ContainsKey(strName))
+				{
+					dValue.Add(strName, tran.gameObject);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The equipment slot; the cart holds one item a slot.
+	/// </summary>
+	public int Type
+	{
+		get;
+		set;
+	}
+
+	public string Icon
+	{
+		set
+		{
+			SetImage(ICON, value);
+		}
+	}
+
+	public string Name
+	{
+		set
+		{
+			SetText(NAME, value);
+		}
+	}
+
+	public int Gold
+	{
+		set
+		{
+			SetText(GOLD, value.ToString());
+		}
+	}
+
+	/// <summary>
+	/// 0 money, 1 gold: the same currency sprites the shop rows show. Other values leave the
+	/// sprite as it is.
+	/// </summary>
+	public int PriceType
+	{
+		set
+		{
+			string[] aryType = { "UI_ButtonBack06", "UI_ButtonBack05" };
+			if (value >= 0 && value < aryType.Length)
+			{
+				SetImage(PRICETYPE, aryType[value]);
+			}
+		}
+	}
+}
