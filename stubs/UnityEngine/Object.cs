@@ -66,15 +66,16 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            foreach (Object o in Find(type, true)) return o;
+            foreach (Object o in Find(type)) return o;
             return null;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
 
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type, false)).ToArray(); }
+        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type)).ToArray(); }
 
-        static IEnumerable<Object> Find(Type type, bool first)
+        // Active objects only, in creation order.
+        static IEnumerable<Object> Find(Type type)
         {
             foreach (GameObject go in GameObject.s_All.ToArray())
             {
@@ -134,7 +135,10 @@ namespace UnityEngine
             dst.layer = src.layer;
             if (parent != null) dst.transform.SetParentRaw(parent);
             Transform st = src.transform, dt = dst.transform;
-            dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localEulerAngles = st.localEulerAngles;
+            // The copy's root keeps the original's world position and rotation.
+            dt.localPosition = parent == null ? st.position : st.localPosition;
+            dt.localEulerAngles = parent == null ? st.eulerAngles : st.localEulerAngles;
+            dt.localScale = st.localScale;
             map[src] = dst; map[st] = dt;
             foreach (Component c in src.m_Components)
             {
@@ -162,7 +166,7 @@ namespace UnityEngine
             if (v is Array a)
             {
                 Array b = (Array)a.Clone();
-                if (v is Object[] || v is Component[]) for (int i = 0; i < b.Length; i++) b.SetValue(CopyValue(b.GetValue(i), map), i);
+                if (v is Object[]) for (int i = 0; i < b.Length; i++) b.SetValue(CopyValue(b.GetValue(i), map), i);
                 return b;
             }
             Type t = v.GetType();

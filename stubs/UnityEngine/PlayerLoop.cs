@@ -46,7 +46,11 @@ namespace UnityEngine
 
         public static int loadedLevel { get { return PlayerLoop.s_LoadedLevel; } }
 
-        public static string persistentDataPath { get { return PlayerLoop.DataPath; } }
+        /// <summary>PlayerLoop.DataPath; made if missing, as Unity's folder always exists.</summary>
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(PlayerLoop.DataPath); return PlayerLoop.DataPath; }
+        }
 
         /// <summary>Highest index of Assets/Scenes/&lt;index&gt;.txt plus one.</summary>
         public static int levelCount
@@ -113,7 +117,13 @@ namespace UnityEngine
 
         public static string DataPath
         {
-            get { return s_DataPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program"); }
+            get
+            {
+                if (s_DataPath != null) return s_DataPath;
+                // DoNotVerify: the folder may not exist yet (without it the answer is "", a path relative to the working folder).
+                string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
+                return Path.Combine(local.Length > 0 ? local : Path.GetTempPath(), "Program");
+            }
             set { s_DataPath = value; }
         }
 
