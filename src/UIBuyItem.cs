@@ -2,15 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// One outfit part in the checkout list (prefab UIBUYITEM). Nodes are looked up among all
-/// descendants, all optional: ICON (UISprite), NAME (UILabel, the item's description), GOLD
-/// (UILabel, the price) and PRICETYPE (UISprite, the currency the price is in).
+/// descendants, all optional: BUY_ICON (UISprite), BUY_NAME (UILabel, the item's description),
+/// BUY_GOLD (UILabel, the price) and BUY_PRICETYPE (UISprite, the currency the price is in).
 /// </summary>
 public class UIBuyItem : UIChildItem
 {
-	const string ICON = "ICON";
-	const string NAME = "NAME";
-	const string GOLD = "GOLD";
-	const string PRICETYPE = "PRICETYPE";
+	const string ICON = "BUY_ICON";
+	const string NAME = "BUY_NAME";
+	const string GOLD = "BUY_GOLD";
+	const string PRICETYPE = "BUY_PRICETYPE";
 
 	private static string[] aryName = { ICON, NAME, GOLD, PRICETYPE };
 

@@ -115,6 +115,8 @@ namespace GameServerStub
             p.sex = (byte)(req.sex == 1 ? 1 : 0);
             p.lv = 1;
             p.equip = State.DefaultEquip(p.sex);
+            // The default outfit is owned for good (bag time -1, "never expires"), so the cart and UITry see it as owned.
+            foreach (string s in p.equip.Split('|')) p.bag.Add(new BagEntry { itemid = int.Parse(s) });
             p.power = State.MaxPower;
             p.powerTime = State.Now();
             p.money = StartMoney;
