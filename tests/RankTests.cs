@@ -1,0 +1,106 @@
+using System;
+using GameServerStub;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 11: the leaderboards (scene 8), against a server of the test's own holding nine
+/// other players: Seed1..Seed9 richer in money, poorer in gold, Seed9 with the most wins.</summary>
+public class RankTests : IDisposable
+{
+	readonly GameServer server;
+
+	public RankTests()
+	{
+		int port = Play.FreePort();
+		server = GameServer.Start(port, PlayerLoop.ProjectRoot);
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+		for (int i = 1; i <= 9; i++)
+		{
+			PlayerRec o = server.state.NewPlayer(server.state.NewAccount().accountid);
+			o.name = "Seed" + i;
+			o.lv = (short)i;
+			o.money = 10000 - i * 100;
+			o.gold = i * 10;
+			o.winbattle = i;
+		}
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Play.Port);
+	}
+
+	static Transform Row(Play p, int i)
+	{
+		return p.Find("BT_LIST").transform.Find(i.ToString());
+	}
+
+	static string Text(Play p, int i, string child)
+	{
+		return Row(p, i).Find(child).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TopOpensTheMoneyBoardAndTheTabsSwitchBoards()
+	{
+		using (Play p = ShopTests.NewCharacter("FEMALE", "Ranker"))
+		{
+			p.Do("click TOP");
+			p.Wait(3);
+			Assert.Equal(Internationalization.QueryLocalText(10026), p.Label("BT_RANKTITLE"));
+			Assert.Equal("BT_MONEY is disabled", p.Do("click BT_MONEY"));
+			for (int i = 0; i < 8; i++)
+			{
+				Assert.Equal("No." + (i + 1), Text(p, i, "NO"));
+				Assert.Equal("Seed" + (i + 1), Text(p, i, "NAME"));
+				Assert.Equal(i < 3, Row(p, i).Find("TROPHY").gameObject.activeSelf);
+			}
+			Assert.Equal("9900", Text(p, 0, "TEXT"));
+			Assert.Equal("1", Text(p, 0, "TITLE"));
+			Assert.Equal("10", p.Label("BT_RANK"));
+
+			p.Do("click BT_GOLD");
+			p.Wait(1);
+			Assert.Equal(Internationalization.QueryLocalText(10027), p.Label("BT_RANKTITLE"));
+			Assert.Equal("Ranker", Text(p, 0, "NAME"));
+			Assert.Equal(server.state.ByPid(PlayerManager.MainID).gold.ToString(), Text(p, 0, "TEXT"));
+			Assert.Equal("Seed9", Text(p, 1, "NAME"));
+			Assert.Equal("1", p.Label("BT_RANK"));
+
+			p.Do("click BT_BATTLE");
+			p.Wait(1);
+			Assert.Equal(Internationalization.QueryLocalText(10028), p.Label("BT_RANKTITLE"));
+			Assert.Equal("Seed9", Text(p, 0, "NAME"));
+			Assert.Equal("9", Text(p, 0, "TEXT"));
+			Assert.Equal("10", p.Label("BT_RANK"));
+		}
+	}
+
+	[Fact]
+	public void DraggingTheRowsPagesAndReturnGoesBackToTheMenu()
+	{
+		using (Play p = ShopTests.NewCharacter("MALE", "Pager"))
+		{
+			p.Do("click TOP");
+			p.Wait(3);
+			p.Do("drag 0 100");
+			p.Wait(1);
+			Assert.Equal("No.9", Text(p, 0, "NO"));
+			Assert.Equal("Pager", Text(p, 1, "NAME"));
+			Assert.False(Row(p, 2).gameObject.activeSelf, "a short last page hides the spare rows");
+			// Past the last page nothing changes.
+			p.Do("drag 0 100");
+			p.Wait(1);
+			Assert.Equal("No.9", Text(p, 0, "NO"));
+			p.Do("drag 0 -100");
+			p.Wait(1);
+			Assert.Equal("No.1", Text(p, 0, "NO"));
+			Assert.True(Row(p, 7).gameObject.activeSelf);
+
+			p.Do("click BT_RETURN");
+			p.Wait(3);
+			Assert.True(p.Find("UIMENU"), "back at the menu");
+		}
+	}
+}
