@@ -41,7 +41,7 @@ public class ShopTests : IDisposable
 		return server.state.ByPid(PlayerManager.MainID);
 	}
 
-	static Player Main()
+	static Player Me()
 	{
 		return GameSupport.GetPlayerManager().GetMain();
 	}
@@ -104,10 +104,10 @@ public class ShopTests : IDisposable
 			p.Do("click SHOP_HEAD");
 			p.Wait(1);
 			ClickRow(p, "SHOPLIST", 1302);
-			Assert.Equal("1100|1200|1302|1400|1500", Main().CurEquip);
-			Assert.Equal("1100|1200|1300|1400|1500", Main().Equip);
+			Assert.Equal("1100|1200|1302|1400|1500", Me().CurEquip);
+			Assert.Equal("1100|1200|1300|1400|1500", Me().Equip);
 			p.Do("click SHOP_DEFAULT");
-			Assert.Equal("1100|1200|1300|1400|1500", Main().CurEquip);
+			Assert.Equal("1100|1200|1300|1400|1500", Me().CurEquip);
 		}
 	}
 
@@ -145,7 +145,7 @@ public class ShopTests : IDisposable
 			Assert.NotNull(State.Owned(Rec(), 2301));
 			Assert.NotNull(State.Owned(Rec(), 2102));
 			Assert.Equal("2102|2200|2301|2400|2500", Rec().equip);
-			Assert.Equal(Rec().equip, Main().Equip);
+			Assert.Equal(Rec().equip, Me().Equip);
 			// Owned items leave the shop.
 			p.Do("click SHOP_HEAD");
 			p.Wait(1);
@@ -216,15 +216,15 @@ public class ShopTests : IDisposable
 			ClickRow(p, "SHOPLIST", 9003);	// small horn, 100 money
 			p.Do("click YES");
 			p.Wait(1);
-			Assert.Equal(1, Main().SmallBugle);
+			Assert.Equal(1, Me().SmallBugle);
 			Assert.Equal(1, Rec().sbugle);
 			Assert.Equal(money - 100, Rec().money);
 			ClickRow(p, "SHOPLIST", 9001);	// big horn, 5 gold
 			p.Do("click YES");
 			p.Wait(1);
-			Assert.Equal(1, Main().BigBugle);
+			Assert.Equal(1, Me().BigBugle);
 			Assert.Equal(gold - 5, Rec().gold);
-			Assert.Equal(money - 100, Main().Money);
+			Assert.Equal(money - 100, Me().Money);
 		}
 	}
 
@@ -253,7 +253,7 @@ public class ShopTests : IDisposable
 		{
 			p.Do("click UID");
 			p.Wait(3);
-			Assert.Equal("2100|2200|2301|2400|2500", Main().Equip);
+			Assert.Equal("2100|2200|2301|2400|2500", Me().Equip);
 		}
 	}
 
@@ -274,7 +274,7 @@ public class ShopTests : IDisposable
 			p.Do("yes");
 			Assert.True(p.Find("UITRY"), "the try screen stays open");
 			Assert.Equal("2100|2200|2300|2400|2500", Rec().equip);
-			Assert.Equal("2100|2200|2300|2400|2500", Main().Equip);
+			Assert.Equal("2100|2200|2300|2400|2500", Me().Equip);
 		}
 	}
 }
