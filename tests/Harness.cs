@@ -90,3 +90,25 @@ public class Play : IDisposable
 		PlayerLoop.Reset();
 	}
 }
+
+/// <summary>
+/// A server stand-in of the test class's own, so that the test can read and set the server's
+/// state; the game started in the test talks to it.
+/// </summary>
+public class OwnServer : IDisposable
+{
+	public readonly GameServer server;
+
+	public OwnServer()
+	{
+		int port = Play.FreePort();
+		server = GameServer.Start(port, PlayerLoop.ProjectRoot);
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+	}
+
+	public virtual void Dispose()
+	{
+		server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Play.Port);
+	}
+}

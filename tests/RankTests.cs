@@ -5,15 +5,10 @@ using Xunit;
 
 /// <summary>Issue 11: the leaderboards (scene 8), against a server of the test's own holding nine
 /// other players: Seed1..Seed9 richer in money, poorer in gold, Seed9 with the most wins.</summary>
-public class RankTests : IDisposable
+public class RankTests : OwnServer
 {
-	readonly GameServer server;
-
 	public RankTests()
 	{
-		int port = Play.FreePort();
-		server = GameServer.Start(port, PlayerLoop.ProjectRoot);
-		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		for (int i = 1; i <= 9; i++)
 		{
 			PlayerRec o = server.state.NewPlayer(server.state.NewAccount().accountid);
@@ -23,12 +18,6 @@ public class RankTests : IDisposable
 			o.gold = i * 10;
 			o.winbattle = i;
 		}
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Play.Port);
 	}
 
 	static Transform Row(Play p, int i)

@@ -5,23 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 6: the shop, the cart, props and the outfit, against a server of the test's own.</summary>
-public class ShopTests : IDisposable
+public class ShopTests : OwnServer
 {
-	readonly GameServer server;
-
-	public ShopTests()
-	{
-		int port = Play.FreePort();
-		server = GameServer.Start(port, PlayerLoop.ProjectRoot);
-		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Play.Port);
-	}
-
 	/// <summary>A new character (sex FEMALE or MALE) in the menu, after the day's sign-in.</summary>
 	public static Play NewCharacter(string sex, string name)
 	{
