@@ -18,7 +18,17 @@ public class UIChatTipsItem : UIChildItem
 
 	void Awake()
 	{
-		Transform[] aryTrans = GetComponentsInChildren<Transform>();
+		FindNodes();
+		GameSupport.RegisterClickedEvent(gameObject, OnOpenChat);
+	}
+
+	/// <summary>
+	/// Also called by the setter: a row added under the folded (inactive) tip list gets its item
+	/// before its Awake runs.
+	/// </summary>
+	void FindNodes()
+	{
+		Transform[] aryTrans = GetComponentsInChildren<Transform>(true);
 		foreach (Transform tran in aryTrans)
 		{
 			foreach (string strName in aryName)
@@ -29,8 +39,6 @@ public class UIChatTipsItem : UIChildItem
 				}
 			}
 		}
-
-		GameSupport.RegisterClickedEvent(gameObject, OnOpenChat);
 	}
 
 	public ChatTipItem item
@@ -38,6 +46,7 @@ public class UIChatTipsItem : UIChildItem
 		set
 		{
 			tipItem = value;
+			FindNodes();
 			SetText(NAME, value.FriendName);
 			SetText(NUM, value.ChatNum.ToString());
 		}

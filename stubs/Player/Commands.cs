@@ -67,7 +67,7 @@ public static class Commands
 		int k = 1, hash = name.LastIndexOf('#');
 		if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
 		else k = 1;
-		if (k == 1 && name.IndexOf('/') < 0)
+		if (hash < 0 && name.IndexOf('/') < 0)
 			// As in Unity, Find sees only active objects.
 			return GameObject.Find(name);
 		string[] path = name.Split('/');
