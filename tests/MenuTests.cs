@@ -136,19 +136,24 @@ public class MenuTests
 				Assert.Equal("xxxxxx", Slots());
 				Assert.Equal("MAX", p.Label("POWERTIME"));
 				data = p.DataPath;
-				// Four points left, the next one due in 10 s.
+				// Four points left, the next one due in 10 s; an item in the bag.
 				Me().power = 4;
 				Me().powerTime = t.Now - State.PowerMinutes * 60 + 10;
+				Me().bag.Add(new BagEntry { itemid = 2101 });
 			}
 			using (Play p = InMenu(data))
 			{
+				Assert.Equal(2101, Assert.Single(GameSupport.GetPlayerManager().GetMain().EquipList).itemid);
 				Assert.Equal("xxxx--", Slots());
 				Assert.Matches("^00:0[0-9]$", p.Label("POWERTIME"));
+				// At the end of the countdown the character is synced again.
+				Me().money = 1234;
 				t.Now += 10;
 				p.Wait(10);
 				Assert.Equal("xxxxx-", Slots());
 				Assert.Matches("^09:5[0-9]$", p.Label("POWERTIME"));
 				Assert.Equal(5, GameSupport.GetPlayerManager().GetMain().Power);
+				Assert.Equal("1234", p.Label("MONEY"));
 			}
 		}
 	}
