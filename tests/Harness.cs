@@ -15,7 +15,8 @@ using Xunit;
 /// </summary>
 public class Play : IDisposable
 {
-	static readonly GameServer server;
+	/// <summary>The server shared by the tests that need no server of their own.</summary>
+	public static readonly GameServer Server;
 	public static readonly int Port;
 
 	[DllImport("__Internal")]
@@ -27,7 +28,7 @@ public class Play : IDisposable
 	{
 		Port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Port);
-		server = GameServer.Start(Port, PlayerLoop.ProjectRoot);
+		Server = GameServer.Start(Port, PlayerLoop.ProjectRoot);
 	}
 
 	public string DataPath;

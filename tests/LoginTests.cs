@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4: the start and the login jobs, driven by the player's commands.</summary>
-public class LoginTests
+/// <summary>Issue 4: the start and the login jobs, driven by the player's commands, each on a fresh server.</summary>
+public class LoginTests : OwnServer
 {
 	static void NewCharacter(Play p, string sex)
 	{
@@ -143,27 +143,17 @@ public class LoginTests
 	[Fact]
 	public void LostServerShowsDisconnectedAndGoesBackToLogin()
 	{
-		int port = Play.FreePort();
-		GameServerStub.GameServer own = GameServerStub.GameServer.Start(port, PlayerLoop.ProjectRoot);
-		System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
-		try
+		using (Play p = new Play())
 		{
-			using (Play p = new Play())
-			{
-				NewCharacter(p, "FEMALE");
-				Assert.True(p.Find("Menu"));
-				own.Stop();
-				// The menu's message poll is the next request.
-				p.Wait(11);
-				Assert.StartsWith("Disconnected", p.Pending());
-				p.Do("yes");
-				p.Wait(3);
-				Assert.True(p.Find("UID"), "back at the login screen");
-			}
-		}
-		finally
-		{
-			System.Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + Play.Port);
+			NewCharacter(p, "FEMALE");
+			Assert.True(p.Find("Menu"));
+			server.Stop();
+			// The menu's message poll is the next request.
+			p.Wait(11);
+			Assert.StartsWith("Disconnected", p.Pending());
+			p.Do("yes");
+			p.Wait(3);
+			Assert.True(p.Find("UID"), "back at the login screen");
 		}
 	}
 }

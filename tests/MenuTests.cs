@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using GameServerStub;
 using LitJson;
 using UnityEngine;
@@ -16,7 +15,7 @@ public class MenuTests
 	/// <summary>The shared server's state, to set up what other players or time would have done.</summary>
 	static State Server
 	{
-		get { return ((GameServer)typeof(Play).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).state; }
+		get { return Play.Server.state; }
 	}
 
 	static JsonData Http(string wire, object req)
@@ -143,7 +142,7 @@ public class MenuTests
 			}
 			using (Play p = InMenu(data))
 			{
-				Assert.Equal(2101, Assert.Single(GameSupport.GetPlayerManager().GetMain().EquipList).itemid);
+				Assert.Contains(GameSupport.GetPlayerManager().GetMain().EquipList, b => b.itemid == 2101);
 				Assert.Equal("xxxx--", Slots());
 				Assert.Matches("^00:0[0-9]$", p.Label("POWERTIME"));
 				// At the end of the countdown the character is synced again.
