@@ -151,7 +151,7 @@ public class ChatItem : MonoBehaviour
 	/// All rows share one AudioSource on the MainChat object, so starting a clip stops any clip
 	/// already playing.
 	/// </summary>
-	void PlaySound(AudioClip clip)
+	protected virtual void PlaySound(AudioClip clip)
 	{
 		AudioListener listen;
 		listen = FindObjectOfType(typeof(AudioListener)) as AudioListener;

@@ -126,7 +126,7 @@ public class UIChat : MonoBehaviour
                     if( !selfObj)
                     selfObj = Resources.Load("UICHATITEMSELF") as GameObject;
                     GameObject item = NGUITools.AddChild(chatList, selfObj);
-                    ChatItem chatItem = item.AddComponent<ChatItem>();
+                    UIChatItem chatItem = item.AddComponent<UIChatItem>();
                     // The index is zero-padded to five digits, so index 7 gives ChatItem00007.
                     // Names then sort in message order up to 99999 items.
                     item.name = string.Format("ChatItem{0:D5}", k);
@@ -137,7 +137,7 @@ public class UIChat : MonoBehaviour
                     if( !otherObj)
                     otherObj = Resources.Load("UICHATITEMOTHER") as GameObject;
                     GameObject item = NGUITools.AddChild(chatList, otherObj);
-                    ChatItem chatItem = item.AddComponent<ChatItem>();
+                    UIChatItem chatItem = item.AddComponent<UIChatItem>();
                     item.name = string.Format("ChatItem{0:D5}", k);
                     chatItem.msg = msg;
                 }
