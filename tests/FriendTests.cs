@@ -1,0 +1,339 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Two-player help: new characters, and the other player's moves sent to the server stand-in.</summary>
+static class Social
+{
+	static readonly HttpClient http = new HttpClient();
+
+	public static string NewName()
+	{
+		return "p" + System.Guid.NewGuid().ToString("N").Substring(0, 7);
+	}
+
+	/// <summary>Creates a character named name on a new device; returns its pid.</summary>
+	public static long NewCharacter(Play p, string name)
+	{
+		p.Do("click UID");
+		p.Wait(3);
+		p.Do("click MALE");
+		p.Do("type INPUT " + name);
+		p.Do("click JOIN");
+		p.Wait(3);
+		Assert.True(p.Find("Menu"), "menu did not open");
+		return GameSupport.GetPlayerManager().GetMain().ID;
+	}
+
+	/// <summary>Another player, made by a game of its own that is then closed.</summary>
+	public static long Other(string name)
+	{
+		using (Play b = new Play())
+		{
+			return NewCharacter(b, name);
+		}
+	}
+
+	public static JsonData Post(string wire, string json)
+	{
+		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", json } });
+		HttpResponseMessage r = http.PostAsync("http://127.0.0.1:" + Play.Port + "/" + wire, form).Result;
+		return JsonMapper.ToObject(r.Content.ReadAsStringAsync().Result);
+	}
+
+	public static void MakeFriends(long a, string aName, long b, string bName)
+	{
+		Assert.Equal(0, (int)Post("reqfriend", "{\"pid\":" + a + ",\"tgname\":\"" + bName + "\"}")["ret"]);
+		Assert.Equal(0, (int)Post("reqfriend", "{\"pid\":" + b + ",\"tgname\":\"" + aName + "\"}")["ret"]);
+	}
+
+	public static List<string> Names(JsonData reply)
+	{
+		List<string> names = new List<string>();
+		foreach (JsonData it in reply["list"]) names.Add((string)it[it.ContainsKey("name") ? "name" : "givename"]);
+		return names;
+	}
+
+	/// <summary>The active object at a player path (`A/B`, `NAME#k`, as the commands take), or null.</summary>
+	public static GameObject Find(string path)
+	{
+		string[] steps = path.Split('/');
+		string last = steps[steps.Length - 1];
+		int k = 1, hash = last.LastIndexOf('#');
+		if (hash > 0) { k = int.Parse(last.Substring(hash + 1)); last = last.Substring(0, hash); }
+		foreach (GameObject go in PlayerLoop.ActiveObjects())
+		{
+			if (go.name != last) continue;
+			Transform t = go.transform.parent;
+			int i = steps.Length - 2;
+			for (; i >= 0 && t != null; t = t.parent)
+				if (t.name == steps[i]) i--;
+			if (i < 0 && --k == 0) return go;
+		}
+		return null;
+	}
+
+	public static string Label(string path)
+	{
+		GameObject go = Find(path);
+		Assert.True(go, path + " is not shown");
+		return go.GetComponent<UILabel>().text;
+	}
+
+	public static string Pid(long pid)
+	{
+		return "{\"pid\":" + pid + "}";
+	}
+}
+
+/// <summary>Issue 8: friends and private chat, driven by the player's commands.</summary>
+public class FriendTests
+{
+	static long OpenFriends(Play p, string name)
+	{
+		long pid = Social.NewCharacter(p, name);
+		p.Do("click FRIEND");
+		p.Wait(3);
+		Assert.True(p.Find("UIFRIEND"), "friend screen did not open");
+		return pid;
+	}
+
+	[Fact]
+	public void FriendListShowsCountAndReturnGoesBack()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
+			Assert.Equal(b, Social.Label("FRIENDLIST/NAME"));
+			p.Do("click BT_RETURN");
+			p.Wait(3);
+			Assert.True(p.Find("Menu"), "back in the menu");
+		}
+	}
+
+	[Fact]
+	public void AcceptOneRequestAndRefuseAnother()
+	{
+		string a = Social.NewName(), b = Social.NewName(), c = Social.NewName();
+		long bPid = Social.Other(b), cPid = Social.Other(c);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.Post("reqfriend", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
+			Social.Post("reqfriend", "{\"pid\":" + cPid + ",\"tgname\":\"" + a + "\"}");
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click BT_REQUEST");
+			p.Wait(2);
+			Assert.Equal(b, Social.Label("NAME#1"));
+			Assert.Equal(c, Social.Label("NAME#2"));
+			p.Do("click FRIENDLIST/ACCEPT#1");
+			p.Wait(1);
+			p.Do("click REFUSE");
+			p.Wait(1);
+			Assert.False(p.Find("ACCEPT"), "answered rows go away");
+			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
+			Assert.Equal(new List<string> { b }, Social.Names(Social.Post("getfriend", Social.Pid(aPid))));
+			Assert.Empty(Social.Names(Social.Post("getapplicate", Social.Pid(aPid))));
+			Assert.Empty(Social.Names(Social.Post("getfriend", Social.Pid(cPid))));
+		}
+	}
+
+	[Fact]
+	public void SearchByNameAndAskToBeFriends()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			OpenFriends(p, a);
+			p.Do("type BT_INPUT " + b);
+			p.Do("click BT_SERACH");
+			p.Wait(2);
+			Assert.Equal(b, Social.Label("FRIENDLIST/NAME"));
+			p.Do("click ADD");
+			p.Wait(1);
+			Assert.Equal(Internationalization.QueryLocalText(10018), p.Pending());
+			p.Do("yes");
+			Assert.False(p.Find("ADD"), "a row asks once");
+			Assert.Equal(new List<string> { a }, Social.Names(Social.Post("getapplicate", Social.Pid(bPid))));
+
+			p.Do("type BT_INPUT nobody" + b);
+			p.Do("click BT_SERACH");
+			p.Wait(2);
+			Assert.Equal(0, p.Find("FRIENDLIST").transform.childCount);
+		}
+	}
+
+	[Fact]
+	public void ShakeAndNearbyFindOthers()
+	{
+		string a = Social.NewName(), b = Social.NewName(), far = Social.NewName();
+		long bPid = Social.Other(b), farPid = Social.Other(far);
+		using (Play p = new Play())
+		{
+			OpenFriends(p, a);
+			// GAME_LOCATION is not set: the device reports Hanoi (21.0285,105.8542).
+			Social.Post("shake_friend", "{\"pid\":" + bPid + ",\"lat\":21.03,\"lng\":105.85}");
+			Social.Post("sideplayer", "{\"pid\":" + farPid + ",\"lat\":10.8,\"lng\":106.6}");
+			p.Do("click BT_SHAKE");
+			p.Do("shake");
+			p.Wait(2);
+			Assert.Equal(b, Social.Label("FRIENDLIST/" + b + "/NAME"));
+			p.Do("click BT_NEAR");
+			p.Wait(2);
+			Assert.True(p.Find(b), "a player who shook nearby is near");
+			Assert.False(p.Find(far), "a player 1000 km away is not");
+			Assert.Equal("Hanoi", GameSupport.GetPlayerManager().GetMain().City);
+		}
+	}
+
+	[Fact]
+	public void DeleteFriendOnlyAfterConfirm()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click DELETE");
+			Assert.Equal(Internationalization.QueryLocalText(10029), p.Pending());
+			p.Do("no");
+			p.Wait(1);
+			Assert.True(p.Find("DELETE"), "no keeps the friend");
+			p.Do("click DELETE");
+			p.Do("yes");
+			p.Wait(2);
+			Assert.False(p.Find("DELETE"), "the row is gone");
+			Assert.Empty(Social.Names(Social.Post("getfriend", Social.Pid(bPid))));
+		}
+	}
+
+	[Fact]
+	public void GiveStaminaReachesFriendOncePerDay()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click Send");
+			p.Wait(1);
+			Assert.Equal(Internationalization.QueryLocalText(10030), p.Pending());
+			p.Do("yes");
+			Assert.Equal("Send is disabled", p.Do("click Send"));
+			Assert.Equal(new List<string> { a }, Social.Names(Social.Post("getpowerlist", Social.Pid(bPid))));
+			// A second gift the same day is refused and does not arrive twice.
+			Assert.NotEqual(0, (int)Social.Post("givepower", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}")["ret"]);
+			Assert.Single(Social.Names(Social.Post("getpowerlist", Social.Pid(bPid))));
+			// Only friends get gifts.
+			Social.Post("delfriend", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}");
+			Assert.NotEqual(0, (int)Social.Post("givepower", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}")["ret"]);
+		}
+	}
+
+	[Fact]
+	public void UnreadMarkFromPollClearsWhenChatOpens()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			Assert.False(Social.Find("FRIENDLIST/Exclamatory"));
+			Social.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"1|0|hi\",\"channel\":0}");
+			p.Wait(11);
+			Assert.True(Social.Find("FRIENDLIST/Exclamatory"), "the poll marks the friend");
+			p.Do("click ICON");
+			p.Wait(1);
+			Assert.False(Social.Find("FRIENDLIST/Exclamatory"));
+			Assert.Equal("hi", Social.Label("CHATLIST/TALK"));
+		}
+	}
+
+	[Fact]
+	public void PrivateTextBothWays()
+	{
+		string a = Social.NewName(), b = Social.NewName();
+		long bPid = Social.Other(b);
+		using (Play p = new Play())
+		{
+			long aPid = Social.NewCharacter(p, a);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click ICON");
+			p.Wait(1);
+			Assert.Equal(b, p.Label("CHAT_TARGET"));
+			p.Do("click SwitchButton");
+			p.Do("type ChatInput hello");
+			p.Do("click ChatSend");
+			p.Wait(1);
+			Assert.Equal("hello", Social.Label("ChatItem00000/TALK"));
+			JsonData got = Social.Post("receivechat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
+			Assert.Equal("1|0|hello", (string)got["chat"][0]["msg"]);
+			Social.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"0|0|hi back\",\"channel\":0}");
+			p.Wait(6);
+			Assert.Equal("hi back", Social.Label("ChatItem00001/TALK"));
+		}
+	}
+
+	[Fact]
+	public void PrivateVoiceIsUploadedAndPlayedByTheOther()
+	{
+		string a = Social.NewName(), b = Social.NewName(), aData;
+		long aPid, bPid;
+		using (Play p = new Play())
+		{
+			aPid = Social.NewCharacter(p, a);
+			aData = p.DataPath;
+		}
+		using (Play p = new Play())
+		{
+			bPid = Social.NewCharacter(p, b);
+			Social.MakeFriends(aPid, a, bPid, b);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click ICON");
+			p.Wait(1);
+			p.Do("press CHATSPEAKBTN");
+			p.Wait(2.5f);
+			p.Do("release CHATSPEAKBTN");
+			p.Wait(1);
+			Assert.Equal("2''", Social.Label("ChatItem00000/TALK"));
+		}
+		using (Play p = new Play(aData))
+		{
+			p.Do("click UID");
+			p.Wait(3);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			p.Do("click ICON");
+			p.Wait(1);
+			Assert.Equal("2''", Social.Label("ChatItem00000/TALK"));
+			p.Do("click SPEAKWAVE");
+			p.Wait(0.5f);
+			Assert.True(p.Find("FRAMESPEAK"), "the row shows it speaking");
+			AudioSource source = p.Find("UICHAT").GetComponent<AudioSource>();
+			Assert.True(source.isPlaying);
+			Assert.True(source.clip.length > 1.5f, "the clip is the recorded seconds");
+		}
+	}
+}
