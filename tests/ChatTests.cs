@@ -16,7 +16,7 @@ public class ChatTests
 			data = p.DataPath;
 		}
 		for (int i = 0; i < big; i++)
-			Assert.Equal(0, (int)Social.Post("buyproperty", "{\"pid\":" + pid + ",\"itemid\":9001}")["ret"]);
+			Assert.Equal(0, (int)Play.Post("buyproperty", "{\"pid\":" + pid + ",\"itemid\":9001}")["ret"]);
 		Play again = new Play(data);
 		again.Do("click UID");
 		again.Wait(3);
@@ -27,7 +27,7 @@ public class ChatTests
 	static List<string> Texts(string path)
 	{
 		List<string> texts = new List<string>();
-		for (int k = 1; Social.Find(path + "#" + k); k++) texts.Add(Social.Label(path + "#" + k));
+		for (int k = 1; Commands.Active(path + "#" + k); k++) texts.Add(Social.Label(path + "#" + k));
 		return texts;
 	}
 
@@ -72,7 +72,7 @@ public class ChatTests
 			p.Wait(1);
 			Assert.True(p.Find("MINICHAT"), "the bar comes back");
 		}
-		JsonData got = Social.Post("subchat", "{\"pid\":" + bPid + ",\"channel\":2,\"time\":0}");
+		JsonData got = Play.Post("subchat", "{\"pid\":" + bPid + ",\"channel\":2,\"time\":0}");
 		List<string> msgs = new List<string>();
 		foreach (JsonData m in got["chat"]) msgs.Add((string)m["msg"]);
 		Assert.Contains("1|0|hello " + a, msgs);
@@ -84,11 +84,11 @@ public class ChatTests
 	{
 		string a = Social.NewName(), b = Social.NewName();
 		long aPid, bPid = Social.Other(b);
-		Social.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9001}");
-		Social.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9003}");
+		Play.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9001}");
+		Play.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9003}");
 		using (Play p = WithHorns(a, 1, out aPid))
 		{
-			Assert.Equal(0, (int)Social.Post("pubchat", Msg(bPid, 2, "world " + b))["ret"]);
+			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 2, "world " + b))["ret"]);
 			p.Wait(11);
 			Assert.Equal("world " + b, Social.Label("MINICHAT/LABELTEXT"));
 
@@ -97,8 +97,8 @@ public class ChatTests
 			p.Do("click BTNLOW");
 			p.Wait(2);
 			Assert.True(p.Find("UIHALL"), "hall list did not open");
-			Social.Post("enterdance", "{\"pid\":" + bPid + ",\"roomtype\":2}");
-			Assert.Equal(0, (int)Social.Post("pubchat", Msg(bPid, 1, "hall " + b))["ret"]);
+			Play.Post("enterdance", "{\"pid\":" + bPid + ",\"roomtype\":2}");
+			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 1, "hall " + b))["ret"]);
 			p.Wait(6);
 			Assert.Equal("hall " + b, Social.Label("MINICHAT/LABELTEXT"));
 
@@ -107,9 +107,9 @@ public class ChatTests
 			p.Wait(4);
 			Assert.True(p.Find("UIROOM"), "room did not open");
 			// Room messages reach only those in the room.
-			Assert.NotEqual(0, (int)Social.Post("pubchat", Msg(bPid, 0, "early " + b))["ret"]);
-			Assert.Equal(0, (int)Social.Post("enterroom", "{\"pid\":" + bPid + ",\"roomtype\":2,\"roomid\":" + RoomOf(a) + ",\"roompass\":\"\"}")["ret"]);
-			Assert.Equal(0, (int)Social.Post("pubchat", Msg(bPid, 0, "room " + b))["ret"]);
+			Assert.NotEqual(0, (int)Play.Post("pubchat", Msg(bPid, 0, "early " + b))["ret"]);
+			Assert.Equal(0, (int)Play.Post("enterroom", "{\"pid\":" + bPid + ",\"roomtype\":2,\"roomid\":" + RoomOf(a) + ",\"roompass\":\"\"}")["ret"]);
+			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 0, "room " + b))["ret"]);
 			p.Wait(6);
 			Assert.Equal("room " + b, Social.Label("MINICHAT/LABELTEXT"));
 
@@ -125,7 +125,7 @@ public class ChatTests
 			Assert.Equal(0, GameSupport.GetPlayerManager().GetMain().BigBugle);
 		}
 		List<string> world = new List<string>();
-		foreach (JsonData m in Social.Post("subchat", "{\"pid\":" + bPid + ",\"channel\":2,\"time\":0}")["chat"]) world.Add((string)m["msg"]);
+		foreach (JsonData m in Play.Post("subchat", "{\"pid\":" + bPid + ",\"channel\":2,\"time\":0}")["chat"]) world.Add((string)m["msg"]);
 		Assert.Contains("1|0|from room " + a, world);
 	}
 
@@ -133,7 +133,7 @@ public class ChatTests
 	{
 		for (int page = 1; ; page++)
 		{
-			JsonData list = Social.Post("roomlist", "{\"roomtype\":2,\"page\":" + page + "}");
+			JsonData list = Play.Post("roomlist", "{\"roomtype\":2,\"page\":" + page + "}");
 			foreach (JsonData r in list["list"])
 				if ((string)r["name"] == name) return (int)r["id"];
 			Assert.True(page < (int)list["maxpage"], "room not listed");
@@ -162,9 +162,9 @@ public class ChatTests
 			p.Do("click BTNTALKADD");
 			p.Wait(1);
 			int k = 0;
-			while (Social.Find("SPEAKLIST/SPEAKWAVE#" + (k + 1))) k++;
+			while (Commands.Active("SPEAKLIST/SPEAKWAVE#" + (k + 1))) k++;
 			Assert.True(k > 0, "no voice row");
-			GameObject row = Social.Find("SPEAKLIST/SPEAKWAVE#" + k).transform.parent.gameObject;
+			GameObject row = Commands.Active("SPEAKLIST/SPEAKWAVE#" + k).transform.parent.gameObject;
 			Assert.Contains(b, row.transform.Find("PLAYERNAME").GetComponent<UILabel>().text);
 			p.Do("click SPEAKLIST/SPEAKWAVE#" + k);
 			p.Wait(0.5f);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Net.Http;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -7,8 +6,6 @@ using Xunit;
 /// <summary>Two-player help: new characters, and the other player's moves sent to the server stand-in.</summary>
 static class Social
 {
-	static readonly HttpClient http = new HttpClient();
-
 	public static string NewName()
 	{
 		return "p" + System.Guid.NewGuid().ToString("N").Substring(0, 7);
@@ -36,17 +33,10 @@ static class Social
 		}
 	}
 
-	public static JsonData Post(string wire, string json)
-	{
-		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", json } });
-		HttpResponseMessage r = http.PostAsync("http://127.0.0.1:" + Play.Port + "/" + wire, form).Result;
-		return JsonMapper.ToObject(r.Content.ReadAsStringAsync().Result);
-	}
-
 	public static void MakeFriends(long a, string aName, long b, string bName)
 	{
-		Assert.Equal(0, (int)Post("reqfriend", "{\"pid\":" + a + ",\"tgname\":\"" + bName + "\"}")["ret"]);
-		Assert.Equal(0, (int)Post("reqfriend", "{\"pid\":" + b + ",\"tgname\":\"" + aName + "\"}")["ret"]);
+		Assert.Equal(0, (int)Play.Post("reqfriend", "{\"pid\":" + a + ",\"tgname\":\"" + bName + "\"}")["ret"]);
+		Assert.Equal(0, (int)Play.Post("reqfriend", "{\"pid\":" + b + ",\"tgname\":\"" + aName + "\"}")["ret"]);
 	}
 
 	public static List<string> Names(JsonData reply)
@@ -56,28 +46,9 @@ static class Social
 		return names;
 	}
 
-	/// <summary>The active object at a player path (`A/B`, `NAME#k`, as the commands take), or null.</summary>
-	public static GameObject Find(string path)
-	{
-		string[] steps = path.Split('/');
-		string last = steps[steps.Length - 1];
-		int k = 1, hash = last.LastIndexOf('#');
-		if (hash > 0) { k = int.Parse(last.Substring(hash + 1)); last = last.Substring(0, hash); }
-		foreach (GameObject go in PlayerLoop.ActiveObjects())
-		{
-			if (go.name != last) continue;
-			Transform t = go.transform.parent;
-			int i = steps.Length - 2;
-			for (; i >= 0 && t != null; t = t.parent)
-				if (t.name == steps[i]) i--;
-			if (i < 0 && --k == 0) return go;
-		}
-		return null;
-	}
-
 	public static string Label(string path)
 	{
-		GameObject go = Find(path);
+		GameObject go = Commands.Active(path);
 		Assert.True(go, path + " is not shown");
 		return go.GetComponent<UILabel>().text;
 	}
@@ -127,8 +98,8 @@ public class FriendTests
 		using (Play p = new Play())
 		{
 			long aPid = Social.NewCharacter(p, a);
-			Social.Post("reqfriend", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
-			Social.Post("reqfriend", "{\"pid\":" + cPid + ",\"tgname\":\"" + a + "\"}");
+			Play.Post("reqfriend", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
+			Play.Post("reqfriend", "{\"pid\":" + cPid + ",\"tgname\":\"" + a + "\"}");
 			p.Do("click FRIEND");
 			p.Wait(3);
 			p.Do("click BT_REQUEST");
@@ -141,9 +112,9 @@ public class FriendTests
 			p.Wait(1);
 			Assert.False(p.Find("ACCEPT"), "answered rows go away");
 			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
-			Assert.Equal(new List<string> { b }, Social.Names(Social.Post("getfriend", Social.Pid(aPid))));
-			Assert.Empty(Social.Names(Social.Post("getapplicate", Social.Pid(aPid))));
-			Assert.Empty(Social.Names(Social.Post("getfriend", Social.Pid(cPid))));
+			Assert.Equal(new List<string> { b }, Social.Names(Play.Post("getfriend", Social.Pid(aPid))));
+			Assert.Empty(Social.Names(Play.Post("getapplicate", Social.Pid(aPid))));
+			Assert.Empty(Social.Names(Play.Post("getfriend", Social.Pid(cPid))));
 		}
 	}
 
@@ -164,7 +135,7 @@ public class FriendTests
 			Assert.Equal(Internationalization.QueryLocalText(10018), p.Pending());
 			p.Do("yes");
 			Assert.False(p.Find("ADD"), "a row asks once");
-			Assert.Equal(new List<string> { a }, Social.Names(Social.Post("getapplicate", Social.Pid(bPid))));
+			Assert.Equal(new List<string> { a }, Social.Names(Play.Post("getapplicate", Social.Pid(bPid))));
 
 			p.Do("type BT_INPUT nobody" + b);
 			p.Do("click BT_SERACH");
@@ -182,8 +153,8 @@ public class FriendTests
 		{
 			OpenFriends(p, a);
 			// GAME_LOCATION is not set: the device reports Hanoi (21.0285,105.8542).
-			Social.Post("shake_friend", "{\"pid\":" + bPid + ",\"lat\":21.03,\"lng\":105.85}");
-			Social.Post("sideplayer", "{\"pid\":" + farPid + ",\"lat\":10.8,\"lng\":106.6}");
+			Play.Post("shake_friend", "{\"pid\":" + bPid + ",\"lat\":21.03,\"lng\":105.85}");
+			Play.Post("sideplayer", "{\"pid\":" + farPid + ",\"lat\":10.8,\"lng\":106.6}");
 			p.Do("click BT_SHAKE");
 			p.Do("shake");
 			p.Wait(2);
@@ -216,7 +187,7 @@ public class FriendTests
 			p.Do("yes");
 			p.Wait(2);
 			Assert.False(p.Find("DELETE"), "the row is gone");
-			Assert.Empty(Social.Names(Social.Post("getfriend", Social.Pid(bPid))));
+			Assert.Empty(Social.Names(Play.Post("getfriend", Social.Pid(bPid))));
 		}
 	}
 
@@ -236,13 +207,13 @@ public class FriendTests
 			Assert.Equal(Internationalization.QueryLocalText(10030), p.Pending());
 			p.Do("yes");
 			Assert.Equal("Send is disabled", p.Do("click Send"));
-			Assert.Equal(new List<string> { a }, Social.Names(Social.Post("getpowerlist", Social.Pid(bPid))));
+			Assert.Equal(new List<string> { a }, Social.Names(Play.Post("getpowerlist", Social.Pid(bPid))));
 			// A second gift the same day is refused and does not arrive twice.
-			Assert.NotEqual(0, (int)Social.Post("givepower", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}")["ret"]);
-			Assert.Single(Social.Names(Social.Post("getpowerlist", Social.Pid(bPid))));
+			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}")["ret"]);
+			Assert.Single(Social.Names(Play.Post("getpowerlist", Social.Pid(bPid))));
 			// Only friends get gifts.
-			Social.Post("delfriend", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}");
-			Assert.NotEqual(0, (int)Social.Post("givepower", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}")["ret"]);
+			Play.Post("delfriend", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}");
+			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}")["ret"]);
 		}
 	}
 
@@ -257,13 +228,13 @@ public class FriendTests
 			Social.MakeFriends(aPid, a, bPid, b);
 			p.Do("click FRIEND");
 			p.Wait(3);
-			Assert.False(Social.Find("FRIENDLIST/Exclamatory"));
-			Social.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"1|0|hi\",\"channel\":0}");
+			Assert.False(Commands.Active("FRIENDLIST/Exclamatory"));
+			Play.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"1|0|hi\",\"channel\":0}");
 			p.Wait(11);
-			Assert.True(Social.Find("FRIENDLIST/Exclamatory"), "the poll marks the friend");
+			Assert.True(Commands.Active("FRIENDLIST/Exclamatory"), "the poll marks the friend");
 			p.Do("click ICON");
 			p.Wait(1);
-			Assert.False(Social.Find("FRIENDLIST/Exclamatory"));
+			Assert.False(Commands.Active("FRIENDLIST/Exclamatory"));
 			Assert.Equal("hi", Social.Label("CHATLIST/TALK"));
 		}
 	}
@@ -287,9 +258,9 @@ public class FriendTests
 			p.Do("click ChatSend");
 			p.Wait(1);
 			Assert.Equal("hello", Social.Label("ChatItem00000/TALK"));
-			JsonData got = Social.Post("receivechat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
+			JsonData got = Play.Post("receivechat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
 			Assert.Equal("1|0|hello", (string)got["chat"][0]["msg"]);
-			Social.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"0|0|hi back\",\"channel\":0}");
+			Play.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"0|0|hi back\",\"channel\":0}");
 			p.Wait(6);
 			Assert.Equal("hi back", Social.Label("ChatItem00001/TALK"));
 		}

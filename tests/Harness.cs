@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
+using LitJson;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -73,16 +76,28 @@ public class Play : IDisposable
 		return Marshal.PtrToStringAnsi(UnityStub_Pending());
 	}
 
-	public GameObject Find(string name)
+	/// <summary>The active object at a player path (`NAME`, `A/B`, `NAME#k`, as the commands take), or null.</summary>
+	public GameObject Find(string path)
 	{
-		return GameObject.Find(name);
+		return Commands.Active(path);
 	}
 
 	public string Label(string name)
 	{
-		GameObject go = GameObject.Find(name);
+		GameObject go = Find(name);
 		Assert.True(go, name + " is not shown");
 		return go.GetComponent<UILabel>().text;
+	}
+
+	static readonly HttpClient http = new HttpClient();
+
+	/// <summary>Another player's request, sent to the server the game talks to; req is JSON text or an object.</summary>
+	public static JsonData Post(string wire, object req)
+	{
+		string json = req as string ?? JsonMapper.ToJson(req);
+		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", json } });
+		string url = Environment.GetEnvironmentVariable("GAME_SERVER") + "/" + wire;
+		return JsonMapper.ToObject(http.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result);
 	}
 
 	public void Dispose()

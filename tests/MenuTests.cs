@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using GameServerStub;
 using LitJson;
 using UnityEngine;
@@ -10,27 +9,12 @@ using Xunit;
 /// <summary>Issue 5: the menu scene and its panels, driven by the player's commands.</summary>
 public class MenuTests
 {
-	static readonly HttpClient http = new HttpClient();
-
-	/// <summary>The shared server's state, to set up what other players or time would have done.</summary>
-	static State Server
-	{
-		get { return Play.Server.state; }
-	}
-
-	static JsonData Http(string wire, object req)
-	{
-		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", JsonMapper.ToJson(req) } });
-		string text = http.PostAsync("http://127.0.0.1:" + Play.Port + "/" + wire, form).Result.Content.ReadAsStringAsync().Result;
-		return JsonMapper.ToObject(text);
-	}
-
 	/// <summary>A new player on the server (another device), returning its pid and name.</summary>
 	static (int pid, string name) OtherPlayer()
 	{
 		string name = "o" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		int acc = (int)Http("logon", new { usemc = 1, user = "", pwd = "", mcno = name })["accountid"];
-		int pid = (int)Http("createchar", new { sex = 1, name = name, accountid = acc })["list"][0]["playerid"];
+		int acc = (int)Play.Post("logon", new { usemc = 1, user = "", pwd = "", mcno = name })["accountid"];
+		int pid = (int)Play.Post("createchar", new { sex = 1, name = name, accountid = acc })["list"][0]["playerid"];
 		return (pid, name);
 	}
 
@@ -39,9 +23,9 @@ public class MenuTests
 	{
 		(int pid, string name) o = OtherPlayer();
 		string me = GameSupport.GetPlayerManager().GetMain().Nick;
-		Assert.Equal(0, (int)Http("reqfriend", new { pid = o.pid, tgname = me })["ret"]);
-		Assert.Equal(0, (int)Http("ansfriend", new { pid = PlayerManager.MainID, tgname = o.name, ans = 1 })["ret"]);
-		Assert.Equal(0, (int)Http("givepower", new { pid = o.pid, tgname = me })["ret"]);
+		Assert.Equal(0, (int)Play.Post("reqfriend", new { pid = o.pid, tgname = me })["ret"]);
+		Assert.Equal(0, (int)Play.Post("ansfriend", new { pid = PlayerManager.MainID, tgname = o.name, ans = 1 })["ret"]);
+		Assert.Equal(0, (int)Play.Post("givepower", new { pid = o.pid, tgname = me })["ret"]);
 		return o.name;
 	}
 
@@ -66,20 +50,15 @@ public class MenuTests
 		return p;
 	}
 
+	/// <summary>The shared server's state, to set up what other players or time would have done.</summary>
+	static State Server
+	{
+		get { return Play.Server.state; }
+	}
+
 	static PlayerRec Me()
 	{
 		return Server.ByPid(PlayerManager.MainID);
-	}
-
-	/// <summary>"A/B": the active B somewhere under the active A.</summary>
-	static GameObject At(string path)
-	{
-		string[] part = path.Split('/');
-		GameObject go = GameObject.Find(part[0]);
-		if (!go || part.Length == 1) return go;
-		foreach (Transform t in go.GetComponentsInChildren<Transform>())
-			if (t.name == part[1]) return t.gameObject;
-		return null;
 	}
 
 	/// <summary>The text of the label NAME in each row of the list, in order.</summary>
@@ -96,7 +75,7 @@ public class MenuTests
 	{
 		string s = "";
 		for (int i = 0; i < 6; i++)
-			s += At("PROPERTY/" + i).GetComponent<UISprite>().spriteName == "UI_ButtonBack11" ? "x" : "-";
+			s += Commands.Active("PROPERTY/" + i).GetComponent<UISprite>().spriteName == "UI_ButtonBack11" ? "x" : "-";
 		return s;
 	}
 
@@ -168,21 +147,21 @@ public class MenuTests
 			Join(p);
 			// The first poll: the day's sign-in, day 1 checked, its reward on the labels.
 			Assert.True(p.Find("UISIGN(Clone)"), "sign-in did not open");
-			Assert.True(At("DAY1/CHECKED"));
-			Assert.False(At("DAY2/CHECKED"));
+			Assert.True(Commands.Active("DAY1/CHECKED"));
+			Assert.False(Commands.Active("DAY2/CHECKED"));
 			Assert.Equal(GameServer.StartMoney + 100, Me().money);
 			Assert.Equal(Me().money.ToString(), p.Label("MONEY"));
 			p.Do("click BTNPRIZE");
 			Assert.False(p.Find("UISIGN(Clone)"));
-			Assert.False(At("LOOKEMAIL/Exclamation"));
-			Assert.False(At("FRIEND/Exclamation"));
+			Assert.False(Commands.Active("LOOKEMAIL/Exclamation"));
+			Assert.False(Commands.Active("FRIEND/Exclamation"));
 			FriendGives();
 			(int pid, string name) o = OtherPlayer();
-			Http("reqfriend", new { pid = o.pid, tgname = Me().name });
-			Http("chat", new { pid = o.pid, tgname = Me().name, msgtype = 0, msg = "hi", channel = 0 });
+			Play.Post("reqfriend", new { pid = o.pid, tgname = Me().name });
+			Play.Post("chat", new { pid = o.pid, tgname = Me().name, msgtype = 0, msg = "hi", channel = 0 });
 			p.Wait(10);
-			Assert.True(At("LOOKEMAIL/Exclamation"), "no mail mark");
-			Assert.True(At("FRIEND/Exclamation"), "no friend request mark");
+			Assert.True(Commands.Active("LOOKEMAIL/Exclamation"), "no mail mark");
+			Assert.True(Commands.Active("FRIEND/Exclamation"), "no friend request mark");
 			// Unread chats: the bubble, unfolded by a click, names the sender and the count.
 			p.Do("click CHATBUBBLE");
 			Assert.Equal(new List<string> { o.name }, Rows("CHATHINTLIST", "NAME"));
@@ -193,8 +172,8 @@ public class MenuTests
 			// The next day is day 2 of the streak.
 			t.Now += 86400;
 			p.Wait(10);
-			Assert.True(At("DAY2/CHECKED"));
-			Assert.False(At("DAY3/CHECKED"));
+			Assert.True(Commands.Active("DAY2/CHECKED"));
+			Assert.False(Commands.Active("DAY3/CHECKED"));
 			Assert.Equal((GameServer.StartMoney + 300).ToString(), p.Label("MONEY"));
 		}
 	}
@@ -296,7 +275,7 @@ public class MenuTests
 			Assert.Equal("VIPPT is disabled", p.Do("click VIPPT"));
 			Assert.Equal(string.Format(Internationalization.QueryLocalText(10035), 30, 249), p.Label("VIPTARIFF"));
 			Assert.Equal("UIVIP_BtnBuy", p.Find("VIPBTNBG").GetComponent<UISprite>().spriteName);
-			Assert.True(At("VIPTABLE/VIPLABEL(Clone)"), "no VIP benefits listed");
+			Assert.True(Commands.Active("VIPTABLE/VIPLABEL(Clone)"), "no VIP benefits listed");
 			p.Do("click VIPBUTTON");
 			p.Wait(1);
 			Assert.Equal(1000 - 249, Me().gold);

@@ -60,7 +60,7 @@ public static class Commands
 	}
 
 	/// <summary>The active object of that name, or null.</summary>
-	static GameObject Active(string name)
+	public static GameObject Active(string name)
 	{
 		if (name.Length == 0) return null;
 		// NAME#k: the k-th active object of that name; A/B: a B inside an active A (same-named list rows).
