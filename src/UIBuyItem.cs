@@ -16,17 +16,7 @@ public class UIBuyItem : UIChildItem
 
 	void Awake()
 	{
-		Transform[] aryTrans = GetComponentsInChildren<Transform>();
-		foreach (Transform tran in aryTrans)
-		{
-			foreach (string strName in aryName)
-			{
-				if (strName == tran.name && !dValue.ContainsKey(strName))
-				{
-					dValue.Add(strName, tran.gameObject);
-				}
-			}
-		}
+		FindNodes(aryName);
 	}
 
 	/// <summary>

@@ -18,35 +18,17 @@ public class UIChatTipsItem : UIChildItem
 
 	void Awake()
 	{
-		FindNodes();
+		FindNodes(aryName);
 		GameSupport.RegisterClickedEvent(gameObject, OnOpenChat);
-	}
-
-	/// <summary>
-	/// Also called by the setter: a row added under the folded (inactive) tip list gets its item
-	/// before its Awake runs.
-	/// </summary>
-	void FindNodes()
-	{
-		Transform[] aryTrans = GetComponentsInChildren<Transform>(true);
-		foreach (Transform tran in aryTrans)
-		{
-			foreach (string strName in aryName)
-			{
-				if (strName == tran.name && !dValue.ContainsKey(strName))
-				{
-					dValue.Add(strName, tran.gameObject);
-				}
-			}
-		}
 	}
 
 	public ChatTipItem item
 	{
 		set
 		{
+			// A row added under the folded (inactive) tip list gets its item before its Awake runs.
 			tipItem = value;
-			FindNodes();
+			FindNodes(aryName);
 			SetText(NAME, value.FriendName);
 			SetText(NUM, value.ChatNum.ToString());
 		}

@@ -11,6 +11,25 @@ public class UIChildItem : MonoBehaviour
 	protected Dictionary<string, GameObject> dValue = new Dictionary<string, GameObject>();
 
 	/// <summary>
+	/// Registers in dValue the first node of each name among the row and all its descendants,
+	/// inactive ones too. A name already registered is kept.
+	/// </summary>
+	protected void FindNodes(string[] aryName)
+	{
+		Transform[] aryTrans = GetComponentsInChildren<Transform>(true);
+		foreach (Transform tran in aryTrans)
+		{
+			foreach (string strName in aryName)
+			{
+				if (strName == tran.name && !dValue.ContainsKey(strName))
+				{
+					dValue.Add(strName, tran.gameObject);
+				}
+			}
+		}
+	}
+
+	/// <summary>
 	/// Sets the UILabel text of the node registered under szName.
 	/// </summary>
 	protected void SetText(string szName, string szText)

@@ -27,17 +27,7 @@ public class UIRequestItem : UIChildItem
 
 	void Awake()
 	{
-		Transform[] aryTrans = GetComponentsInChildren<Transform>();
-		foreach (Transform tran in aryTrans)
-		{
-			foreach (string strName in aryName)
-			{
-				if (strName == tran.name && !dValue.ContainsKey(strName))
-				{
-					dValue.Add(strName, tran.gameObject);
-				}
-			}
-		}
+		FindNodes(aryName);
 
 		if (!dValue.ContainsKey(ACCEPT))
 		{

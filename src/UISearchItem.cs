@@ -17,17 +17,7 @@ public class UISearchItem : UIChildItem
 
 	void Awake()
 	{
-		Transform[] aryTrans = GetComponentsInChildren<Transform>();
-		foreach (Transform tran in aryTrans)
-		{
-			foreach (string strName in aryName)
-			{
-				if (strName == tran.name && !dValue.ContainsKey(strName))
-				{
-					dValue.Add(strName, tran.gameObject);
-				}
-			}
-		}
+		FindNodes(aryName);
 
 		if (!dValue.ContainsKey(ADD))
 		{
