@@ -39,6 +39,20 @@ static class Social
 		Assert.Equal(0, (int)Play.Post("reqfriend", "{\"pid\":" + b + ",\"tgname\":\"" + aName + "\"}")["ret"]);
 	}
 
+	/// <summary>A new player a, friend of another new player b, in the friend scene.</summary>
+	public static Play FriendScene(out string a, out long aPid, out string b, out long bPid)
+	{
+		a = NewName();
+		b = NewName();
+		bPid = Other(b);
+		Play p = new Play();
+		aPid = NewCharacter(p, a);
+		MakeFriends(aPid, a, bPid, b);
+		p.Do("click FRIEND");
+		p.Wait(3);
+		return p;
+	}
+
 	public static List<string> Names(JsonData reply)
 	{
 		List<string> names = new List<string>();
@@ -74,14 +88,10 @@ public class FriendTests
 	[Fact]
 	public void FriendListShowsCountAndReturnGoesBack()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a, b;
+		long aPid, bPid;
+		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
 		{
-			long aPid = Social.NewCharacter(p, a);
-			Social.MakeFriends(aPid, a, bPid, b);
-			p.Do("click FRIEND");
-			p.Wait(3);
 			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
 			Assert.Equal(b, Social.Label("FRIENDLIST/NAME"));
 			p.Do("click BT_RETURN");
@@ -170,14 +180,10 @@ public class FriendTests
 	[Fact]
 	public void DeleteFriendOnlyAfterConfirm()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a, b;
+		long aPid, bPid;
+		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
 		{
-			long aPid = Social.NewCharacter(p, a);
-			Social.MakeFriends(aPid, a, bPid, b);
-			p.Do("click FRIEND");
-			p.Wait(3);
 			p.Do("click DELETE");
 			Assert.Equal(Internationalization.QueryLocalText(10029), p.Pending());
 			p.Do("no");
@@ -194,14 +200,10 @@ public class FriendTests
 	[Fact]
 	public void GiveStaminaReachesFriendOncePerDay()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a, b;
+		long aPid, bPid;
+		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
 		{
-			long aPid = Social.NewCharacter(p, a);
-			Social.MakeFriends(aPid, a, bPid, b);
-			p.Do("click FRIEND");
-			p.Wait(3);
 			p.Do("click Send");
 			p.Wait(1);
 			Assert.Equal(Internationalization.QueryLocalText(10030), p.Pending());
@@ -220,14 +222,10 @@ public class FriendTests
 	[Fact]
 	public void UnreadMarkFromPollClearsWhenChatOpens()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a, b;
+		long aPid, bPid;
+		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
 		{
-			long aPid = Social.NewCharacter(p, a);
-			Social.MakeFriends(aPid, a, bPid, b);
-			p.Do("click FRIEND");
-			p.Wait(3);
 			Assert.False(Commands.Active("FRIENDLIST/Exclamatory"));
 			Play.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"1|0|hi\",\"channel\":0}");
 			p.Wait(11);
@@ -242,14 +240,10 @@ public class FriendTests
 	[Fact]
 	public void PrivateTextBothWays()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a, b;
+		long aPid, bPid;
+		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
 		{
-			long aPid = Social.NewCharacter(p, a);
-			Social.MakeFriends(aPid, a, bPid, b);
-			p.Do("click FRIEND");
-			p.Wait(3);
 			p.Do("click ICON");
 			p.Wait(1);
 			Assert.Equal(b, p.Label("CHAT_TARGET"));
