@@ -449,20 +449,18 @@ public class Game : MonoBehaviour
         {
             if (player.MusicID != 99999)
             {
-                // Results are queued until MAXREPORT (5) are held. The queue is then sent and
-                // emptied. Anything still queued at the end is sent by OnEnd.
+                // Results are queued until MAXREPORT (5) are held. The next result sends and
+                // empties the queue, then is queued itself. Anything still queued at the end is
+                // sent by OnEnd.
                 if (dReport.Count >= MAXREPORT)
                 {
                     GameSupport.GetHttpSession().Report(player.ID, dReport, OnReportResult);
                     dReport.Clear();
                 }
-                else
-                {
-                    ReportItem item = new ReportItem();
-                    item.p          = nStepID;
-                    item.ret        = 1;
-                    dReport.Add(item);
-                }
+                ReportItem item = new ReportItem();
+                item.p          = nStepID;
+                item.ret        = 1;
+                dReport.Add(item);
             }
             // A miss always resets the combo, including in the tutorial.
             nCombo              = 0;
@@ -483,13 +481,10 @@ public class Game : MonoBehaviour
                     GameSupport.GetHttpSession().Report(player.ID, dReport, OnReportResult);
                     dReport.Clear();
                 }
-                else
-                {
-                    ReportItem item = new ReportItem();
-                    item.p          = nStepID;
-                    item.ret        = nResult;
-                    dReport.Add(item);
-                }
+                ReportItem item = new ReportItem();
+                item.p          = nStepID;
+                item.ret        = nResult;
+                dReport.Add(item);
             }
             // The value passed is the count before the increment. The first hit passes 0, so the
             // label first appears on the third consecutive hit.
@@ -858,7 +853,7 @@ public class Game : MonoBehaviour
                                 }
                             }
                         }
-                        end.Invaldate(ret.list, item.Diff, item.Name, player.Nick);
+                        end.Invaldate(ret.list, item.Diff, item.Text, player.Nick);
                     }
                 }
                 // The in-game UI is hidden only after the result screen is created.
