@@ -38,7 +38,8 @@ public class DanceTests
 		p.Do("click UID");
 		p.Wait(3);
 		p.Do("click FEMALE");
-		p.Do("click RANDOM");
+		// A name of its own: the random names are few, and a taken one is refused.
+		p.Do("type INPUT D" + Guid.NewGuid().ToString("N").Substring(0, 7));
 		p.Do("click JOIN");
 		p.Wait(4);
 		Assert.True(p.Find("UIMENU"), "the menu did not open");
