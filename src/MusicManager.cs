@@ -103,8 +103,9 @@ private Dictionary<int, MusicItem> dMusic = new Dictionary<int, MusicItem>();
     {
         List<int> listID = new List<int>();
 
+        // The tutorial is left out, as the song lists leave it out.
         foreach (KeyValuePair<int, MusicItem> item in dMusic)
-            listID.Add(item.Key);
+            if (item.Key != TUTORIAL) listID.Add(item.Key);
 
         // Range(int, int) never returns the maximum, so the index is 0..Count-1. With no songs
         // loaded the index is 0 and the lookup throws.

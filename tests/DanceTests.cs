@@ -8,8 +8,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 7: pick a song, single and quick battles, the dance, the results, the tutorial.</summary>
-public class DanceTests
+public class DanceTests : IDisposable
 {
+	/// <summary>After each test: the menu's static panel choice back at its default, so the next game opens the main menu.</summary>
+	public void Dispose()
+	{
+		Menu.OptType = Menu.OptUI.OptNormal;
+	}
+
 	/// <summary>A request to the shared server stand-in, as another device would send it.</summary>
 	public static JsonData Post(string wire, string json)
 	{

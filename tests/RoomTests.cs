@@ -6,8 +6,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 10: halls and rooms, with the other players of a room driven through the server.</summary>
-public class RoomTests
+public class RoomTests : IDisposable
 {
+	/// <summary>After each test: the menu's static panel choice back at its default, so the next game opens the main menu.</summary>
+	public void Dispose()
+	{
+		Menu.OptType = Menu.OptUI.OptNormal;
+	}
+
 	// Each test uses its own hall tier, so the rooms of one test do not show in another's list.
 	const int Practice = 1, Low = 2, Mid = 3, Advanced = 4, Super = 5;
 	static readonly string[] HallButton = { "", "BTNPRACTICE", "BTNLOW", "BTNMID", "BTNADVANCED", "BTNSUPER" };
