@@ -10,24 +10,20 @@ public class ChatTests
 	static Play WithHorns(string name, int big, out long pid)
 	{
 		string data;
-		using (Play p = new Play())
+		using (Play p = Play.InMenu("MALE", name))
 		{
-			pid = Social.NewCharacter(p, name);
+			pid = PlayerManager.MainID;
 			data = p.DataPath;
 		}
 		for (int i = 0; i < big; i++)
 			Assert.Equal(0, (int)Play.Post("buyproperty", "{\"pid\":" + pid + ",\"itemid\":9001}")["ret"]);
-		Play again = new Play(data);
-		again.Do("click UID");
-		again.Wait(3);
-		Assert.True(again.Find("Menu"), "menu did not open");
-		return again;
+		return Play.Again(data);
 	}
 
-	static List<string> Texts(string path)
+	static List<string> Texts(Play p, string path)
 	{
 		List<string> texts = new List<string>();
-		for (int k = 1; Commands.Active(path + "#" + k); k++) texts.Add(Social.Label(path + "#" + k));
+		for (int k = 1; p.Find(path + "#" + k); k++) texts.Add(p.Label(path + "#" + k));
 		return texts;
 	}
 
@@ -47,8 +43,8 @@ public class ChatTests
 	[Fact]
 	public void WorldMessageSpendsHornAndNoHornIsRefused()
 	{
-		string a = Social.NewName();
-		long aPid, bPid = Social.Other(Social.NewName());
+		string a = Play.NewName();
+		long aPid, bPid = Play.OtherPlayer(Play.NewName());
 		using (Play p = WithHorns(a, 1, out aPid))
 		{
 			p.Do("click BTNTALKSEND");
@@ -58,16 +54,16 @@ public class ChatTests
 			p.Do("click BTNSENDTEXT");
 			p.Wait(1);
 			Assert.False(p.Find("UIPOPSEND(Clone)"), "the popup closes");
-			Assert.Equal("hello " + a, Social.Label("MINICHAT/LABELTEXT"));
+			Assert.Equal("hello " + a, p.Label("MINICHAT/LABELTEXT"));
 			Assert.Equal(0, GameSupport.GetPlayerManager().GetMain().BigBugle);
 			p.Do("click BTNTALKADD");
 			p.Wait(1);
-			Assert.Equal("hello " + a, Texts("SPEAKLIST/TALK")[Texts("SPEAKLIST/TALK").Count - 1]);
+			Assert.Equal("hello " + a, Texts(p, "SPEAKLIST/TALK")[Texts(p, "SPEAKLIST/TALK").Count - 1]);
 
 			Send(p, "again " + a);
 			Assert.Equal(Internationalization.QueryLocalText(5), p.Pending());
 			p.Do("yes");
-			Assert.DoesNotContain("again " + a, Texts("SPEAKLIST/TALK"));
+			Assert.DoesNotContain("again " + a, Texts(p, "SPEAKLIST/TALK"));
 			p.Do("click BTNTALKMINUS");
 			p.Wait(1);
 			Assert.True(p.Find("MINICHAT"), "the bar comes back");
@@ -82,15 +78,15 @@ public class ChatTests
 	[Fact]
 	public void PublicMessagesReachMenuHallAndRoomOnTheirChannels()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long aPid, bPid = Social.Other(b);
+		string a = Play.NewName(), b = Play.NewName();
+		long aPid, bPid = Play.OtherPlayer(b);
 		Play.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9001}");
 		Play.Post("buyproperty", "{\"pid\":" + bPid + ",\"itemid\":9003}");
 		using (Play p = WithHorns(a, 1, out aPid))
 		{
 			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 2, "world " + b))["ret"]);
 			p.Wait(11);
-			Assert.Equal("world " + b, Social.Label("MINICHAT/LABELTEXT"));
+			Assert.Equal("world " + b, p.Label("MINICHAT/LABELTEXT"));
 
 			p.Do("click HALL");
 			p.Wait(1);
@@ -100,7 +96,7 @@ public class ChatTests
 			Play.Post("enterdance", "{\"pid\":" + bPid + ",\"roomtype\":2}");
 			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 1, "hall " + b))["ret"]);
 			p.Wait(6);
-			Assert.Equal("hall " + b, Social.Label("MINICHAT/LABELTEXT"));
+			Assert.Equal("hall " + b, p.Label("MINICHAT/LABELTEXT"));
 
 			p.Do("click BTNROOMCREATE");
 			p.Do("click BTNPOPCREATE");
@@ -111,12 +107,12 @@ public class ChatTests
 			Assert.Equal(0, (int)Play.Post("enterroom", "{\"pid\":" + bPid + ",\"roomtype\":2,\"roomid\":" + RoomOf(a) + ",\"roompass\":\"\"}")["ret"]);
 			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 0, "room " + b))["ret"]);
 			p.Wait(6);
-			Assert.Equal("room " + b, Social.Label("MINICHAT/LABELTEXT"));
+			Assert.Equal("room " + b, p.Label("MINICHAT/LABELTEXT"));
 
 			// In a room the popup offers room, hall and world; world shows the big horns.
 			p.Do("click BTNTALKSEND");
 			p.Do("click POPUPSPEAKER");
-			Assert.Equal(new List<string> { "Room", "Hall", "World" }, Texts("Drop-down List/Label"));
+			Assert.Equal(new List<string> { "Room", "Hall", "World" }, Texts(p, "Drop-down List/Label"));
 			p.Do("press Drop-down List/Label#3");
 			Assert.Equal("1", p.Label("LABELSPEAKER"));
 			p.Do("type Input from room " + a);
@@ -143,7 +139,7 @@ public class ChatTests
 	[Fact]
 	public void PublicVoiceIsSentAndPlayedByAnother()
 	{
-		string a = Social.NewName(), b = Social.NewName();
+		string a = Play.NewName(), b = Play.NewName();
 		long aPid, bPid;
 		using (Play p = WithHorns(b, 1, out bPid))
 		{
@@ -154,7 +150,7 @@ public class ChatTests
 			p.Wait(2.5f);
 			p.Do("release BTNTALKSPEAK");
 			p.Wait(1);
-			Assert.Equal("2''", Social.Label("MINICHAT/LABELTEXT"));
+			Assert.Equal("2''", p.Label("MINICHAT/LABELTEXT"));
 		}
 		using (Play p = WithHorns(a, 0, out aPid))
 		{
@@ -162,9 +158,9 @@ public class ChatTests
 			p.Do("click BTNTALKADD");
 			p.Wait(1);
 			int k = 0;
-			while (Commands.Active("SPEAKLIST/SPEAKWAVE#" + (k + 1))) k++;
+			while (p.Find("SPEAKLIST/SPEAKWAVE#" + (k + 1))) k++;
 			Assert.True(k > 0, "no voice row");
-			GameObject row = Commands.Active("SPEAKLIST/SPEAKWAVE#" + k).transform.parent.gameObject;
+			GameObject row = p.Find("SPEAKLIST/SPEAKWAVE#" + k).transform.parent.gameObject;
 			Assert.Contains(b, row.transform.Find("PLAYERNAME").GetComponent<UILabel>().text);
 			p.Do("click SPEAKLIST/SPEAKWAVE#" + k);
 			p.Wait(0.5f);

@@ -3,86 +3,49 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Two-player help: new characters, and the other player's moves sent to the server stand-in.</summary>
-static class Social
+/// <summary>Issue 8: friends and private chat, driven by the player's commands.</summary>
+public class FriendTests
 {
-	public static string NewName()
-	{
-		return "p" + System.Guid.NewGuid().ToString("N").Substring(0, 7);
-	}
-
-	/// <summary>Creates a character named name on a new device; returns its pid.</summary>
-	public static long NewCharacter(Play p, string name)
-	{
-		p.Do("click UID");
-		p.Wait(3);
-		p.Do("click MALE");
-		p.Do("type INPUT " + name);
-		p.Do("click JOIN");
-		p.Wait(3);
-		Assert.True(p.Find("Menu"), "menu did not open");
-		return GameSupport.GetPlayerManager().GetMain().ID;
-	}
-
-	/// <summary>Another player, made by a game of its own that is then closed.</summary>
-	public static long Other(string name)
-	{
-		using (Play b = new Play())
-		{
-			return NewCharacter(b, name);
-		}
-	}
-
-	public static void MakeFriends(long a, string aName, long b, string bName)
+	static void MakeFriends(long a, string aName, long b, string bName)
 	{
 		Assert.Equal(0, (int)Play.Post("reqfriend", "{\"pid\":" + a + ",\"tgname\":\"" + bName + "\"}")["ret"]);
 		Assert.Equal(0, (int)Play.Post("reqfriend", "{\"pid\":" + b + ",\"tgname\":\"" + aName + "\"}")["ret"]);
 	}
 
-	/// <summary>A new player a, friend of another new player b, in the friend scene.</summary>
-	public static Play FriendScene(out string a, out long aPid, out string b, out long bPid)
+	/// <summary>A new player a, friend of another new player b (made on the server), in the friend scene.</summary>
+	static Play FriendScene(out string a, out long aPid, out string b, out long bPid)
 	{
-		a = NewName();
-		b = NewName();
-		bPid = Other(b);
-		Play p = new Play();
-		aPid = NewCharacter(p, a);
+		a = Play.NewName();
+		b = Play.NewName();
+		bPid = Play.OtherPlayer(b);
+		Play p = Play.InMenu("MALE", a);
+		aPid = PlayerManager.MainID;
 		MakeFriends(aPid, a, bPid, b);
 		p.Do("click FRIEND");
 		p.Wait(3);
 		return p;
 	}
 
-	public static List<string> Names(JsonData reply)
+	static List<string> Names(JsonData reply)
 	{
 		List<string> names = new List<string>();
 		foreach (JsonData it in reply["list"]) names.Add((string)it[it.ContainsKey("name") ? "name" : "givename"]);
 		return names;
 	}
 
-	public static string Label(string path)
-	{
-		GameObject go = Commands.Active(path);
-		Assert.True(go, path + " is not shown");
-		return go.GetComponent<UILabel>().text;
-	}
-
-	public static string Pid(long pid)
+	static string Pid(long pid)
 	{
 		return "{\"pid\":" + pid + "}";
 	}
-}
 
-/// <summary>Issue 8: friends and private chat, driven by the player's commands.</summary>
-public class FriendTests
-{
-	static long OpenFriends(Play p, string name)
+	/// <summary>A new player named name in the friend scene.</summary>
+	static Play OpenFriends(string name)
 	{
-		long pid = Social.NewCharacter(p, name);
+		Play p = Play.InMenu("MALE", name);
 		p.Do("click FRIEND");
 		p.Wait(3);
 		Assert.True(p.Find("UIFRIEND"), "friend screen did not open");
-		return pid;
+		return p;
 	}
 
 	[Fact]
@@ -90,10 +53,10 @@ public class FriendTests
 	{
 		string a, b;
 		long aPid, bPid;
-		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
+		using (Play p = FriendScene(out a, out aPid, out b, out bPid))
 		{
-			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
-			Assert.Equal(b, Social.Label("FRIENDLIST/NAME"));
+			Assert.EndsWith("\n1/50", p.Label("BT_FRIEND/TEXT"));
+			Assert.Equal(b, p.Label("FRIENDLIST/NAME"));
 			p.Do("click BT_RETURN");
 			p.Wait(3);
 			Assert.True(p.Find("Menu"), "back in the menu");
@@ -103,49 +66,48 @@ public class FriendTests
 	[Fact]
 	public void AcceptOneRequestAndRefuseAnother()
 	{
-		string a = Social.NewName(), b = Social.NewName(), c = Social.NewName();
-		long bPid = Social.Other(b), cPid = Social.Other(c);
-		using (Play p = new Play())
+		string a = Play.NewName(), b = Play.NewName(), c = Play.NewName();
+		long bPid = Play.OtherPlayer(b), cPid = Play.OtherPlayer(c);
+		using (Play p = Play.InMenu("MALE", a))
 		{
-			long aPid = Social.NewCharacter(p, a);
+			long aPid = PlayerManager.MainID;
 			Play.Post("reqfriend", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
 			Play.Post("reqfriend", "{\"pid\":" + cPid + ",\"tgname\":\"" + a + "\"}");
 			p.Do("click FRIEND");
 			p.Wait(3);
 			p.Do("click BT_REQUEST");
 			p.Wait(2);
-			Assert.Equal(b, Social.Label("NAME#1"));
-			Assert.Equal(c, Social.Label("NAME#2"));
+			Assert.Equal(b, p.Label("NAME#1"));
+			Assert.Equal(c, p.Label("NAME#2"));
 			p.Do("click FRIENDLIST/ACCEPT#1");
 			p.Wait(1);
 			p.Do("click REFUSE");
 			p.Wait(1);
 			Assert.False(p.Find("ACCEPT"), "answered rows go away");
-			Assert.EndsWith("\n1/50", Social.Label("BT_FRIEND/TEXT"));
-			Assert.Equal(new List<string> { b }, Social.Names(Play.Post("getfriend", Social.Pid(aPid))));
-			Assert.Empty(Social.Names(Play.Post("getapplicate", Social.Pid(aPid))));
-			Assert.Empty(Social.Names(Play.Post("getfriend", Social.Pid(cPid))));
+			Assert.EndsWith("\n1/50", p.Label("BT_FRIEND/TEXT"));
+			Assert.Equal(new List<string> { b }, Names(Play.Post("getfriend", Pid(aPid))));
+			Assert.Empty(Names(Play.Post("getapplicate", Pid(aPid))));
+			Assert.Empty(Names(Play.Post("getfriend", Pid(cPid))));
 		}
 	}
 
 	[Fact]
 	public void SearchByNameAndAskToBeFriends()
 	{
-		string a = Social.NewName(), b = Social.NewName();
-		long bPid = Social.Other(b);
-		using (Play p = new Play())
+		string a = Play.NewName(), b = Play.NewName();
+		long bPid = Play.OtherPlayer(b);
+		using (Play p = OpenFriends(a))
 		{
-			OpenFriends(p, a);
 			p.Do("type BT_INPUT " + b);
 			p.Do("click BT_SERACH");
 			p.Wait(2);
-			Assert.Equal(b, Social.Label("FRIENDLIST/NAME"));
+			Assert.Equal(b, p.Label("FRIENDLIST/NAME"));
 			p.Do("click ADD");
 			p.Wait(1);
 			Assert.Equal(Internationalization.QueryLocalText(10018), p.Pending());
 			p.Do("yes");
 			Assert.False(p.Find("ADD"), "a row asks once");
-			Assert.Equal(new List<string> { a }, Social.Names(Play.Post("getapplicate", Social.Pid(bPid))));
+			Assert.Equal(new List<string> { a }, Names(Play.Post("getapplicate", Pid(bPid))));
 
 			p.Do("type BT_INPUT nobody" + b);
 			p.Do("click BT_SERACH");
@@ -157,18 +119,17 @@ public class FriendTests
 	[Fact]
 	public void ShakeAndNearbyFindOthers()
 	{
-		string a = Social.NewName(), b = Social.NewName(), far = Social.NewName();
-		long bPid = Social.Other(b), farPid = Social.Other(far);
-		using (Play p = new Play())
+		string a = Play.NewName(), b = Play.NewName(), far = Play.NewName();
+		long bPid = Play.OtherPlayer(b), farPid = Play.OtherPlayer(far);
+		using (Play p = OpenFriends(a))
 		{
-			OpenFriends(p, a);
 			// GAME_LOCATION is not set: the device reports Hanoi (21.0285,105.8542).
 			Play.Post("shake_friend", "{\"pid\":" + bPid + ",\"lat\":21.03,\"lng\":105.85}");
 			Play.Post("sideplayer", "{\"pid\":" + farPid + ",\"lat\":10.8,\"lng\":106.6}");
 			p.Do("click BT_SHAKE");
 			p.Do("shake");
 			p.Wait(2);
-			Assert.Equal(b, Social.Label("FRIENDLIST/" + b + "/NAME"));
+			Assert.Equal(b, p.Label("FRIENDLIST/" + b + "/NAME"));
 			p.Do("click BT_NEAR");
 			p.Wait(2);
 			Assert.True(p.Find(b), "a player who shook nearby is near");
@@ -182,7 +143,7 @@ public class FriendTests
 	{
 		string a, b;
 		long aPid, bPid;
-		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
+		using (Play p = FriendScene(out a, out aPid, out b, out bPid))
 		{
 			p.Do("click DELETE");
 			Assert.Equal(Internationalization.QueryLocalText(10029), p.Pending());
@@ -193,7 +154,7 @@ public class FriendTests
 			p.Do("yes");
 			p.Wait(2);
 			Assert.False(p.Find("DELETE"), "the row is gone");
-			Assert.Empty(Social.Names(Play.Post("getfriend", Social.Pid(bPid))));
+			Assert.Empty(Names(Play.Post("getfriend", Pid(bPid))));
 		}
 	}
 
@@ -202,17 +163,17 @@ public class FriendTests
 	{
 		string a, b;
 		long aPid, bPid;
-		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
+		using (Play p = FriendScene(out a, out aPid, out b, out bPid))
 		{
 			p.Do("click Send");
 			p.Wait(1);
 			Assert.Equal(Internationalization.QueryLocalText(10030), p.Pending());
 			p.Do("yes");
 			Assert.Equal("Send is disabled", p.Do("click Send"));
-			Assert.Equal(new List<string> { a }, Social.Names(Play.Post("getpowerlist", Social.Pid(bPid))));
+			Assert.Equal(new List<string> { a }, Names(Play.Post("getpowerlist", Pid(bPid))));
 			// A second gift the same day is refused and does not arrive twice.
 			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}")["ret"]);
-			Assert.Single(Social.Names(Play.Post("getpowerlist", Social.Pid(bPid))));
+			Assert.Single(Names(Play.Post("getpowerlist", Pid(bPid))));
 			// Only friends get gifts.
 			Play.Post("delfriend", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}");
 			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}")["ret"]);
@@ -224,16 +185,16 @@ public class FriendTests
 	{
 		string a, b;
 		long aPid, bPid;
-		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
+		using (Play p = FriendScene(out a, out aPid, out b, out bPid))
 		{
-			Assert.False(Commands.Active("FRIENDLIST/Exclamatory"));
+			Assert.False(p.Find("FRIENDLIST/Exclamatory"));
 			Play.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"1|0|hi\",\"channel\":0}");
 			p.Wait(11);
-			Assert.True(Commands.Active("FRIENDLIST/Exclamatory"), "the poll marks the friend");
+			Assert.True(p.Find("FRIENDLIST/Exclamatory"), "the poll marks the friend");
 			p.Do("click ICON");
 			p.Wait(1);
-			Assert.False(Commands.Active("FRIENDLIST/Exclamatory"));
-			Assert.Equal("hi", Social.Label("CHATLIST/TALK"));
+			Assert.False(p.Find("FRIENDLIST/Exclamatory"));
+			Assert.Equal("hi", p.Label("CHATLIST/TALK"));
 		}
 	}
 
@@ -242,7 +203,7 @@ public class FriendTests
 	{
 		string a, b;
 		long aPid, bPid;
-		using (Play p = Social.FriendScene(out a, out aPid, out b, out bPid))
+		using (Play p = FriendScene(out a, out aPid, out b, out bPid))
 		{
 			p.Do("click ICON");
 			p.Wait(1);
@@ -251,29 +212,29 @@ public class FriendTests
 			p.Do("type ChatInput hello");
 			p.Do("click ChatSend");
 			p.Wait(1);
-			Assert.Equal("hello", Social.Label("ChatItem00000/TALK"));
+			Assert.Equal("hello", p.Label("ChatItem00000/TALK"));
 			JsonData got = Play.Post("receivechat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
 			Assert.Equal("1|0|hello", (string)got["chat"][0]["msg"]);
 			Play.Post("chat", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\",\"msgtype\":0,\"msg\":\"0|0|hi back\",\"channel\":0}");
 			p.Wait(6);
-			Assert.Equal("hi back", Social.Label("ChatItem00001/TALK"));
+			Assert.Equal("hi back", p.Label("ChatItem00001/TALK"));
 		}
 	}
 
 	[Fact]
 	public void PrivateVoiceIsUploadedAndPlayedByTheOther()
 	{
-		string a = Social.NewName(), b = Social.NewName(), aData;
+		string a = Play.NewName(), b = Play.NewName(), aData;
 		long aPid, bPid;
-		using (Play p = new Play())
+		using (Play p = Play.InMenu("MALE", a))
 		{
-			aPid = Social.NewCharacter(p, a);
+			aPid = PlayerManager.MainID;
 			aData = p.DataPath;
 		}
-		using (Play p = new Play())
+		using (Play p = Play.InMenu("MALE", b))
 		{
-			bPid = Social.NewCharacter(p, b);
-			Social.MakeFriends(aPid, a, bPid, b);
+			bPid = PlayerManager.MainID;
+			MakeFriends(aPid, a, bPid, b);
 			p.Do("click FRIEND");
 			p.Wait(3);
 			p.Do("click ICON");
@@ -282,17 +243,15 @@ public class FriendTests
 			p.Wait(2.5f);
 			p.Do("release CHATSPEAKBTN");
 			p.Wait(1);
-			Assert.Equal("2''", Social.Label("ChatItem00000/TALK"));
+			Assert.Equal("2''", p.Label("ChatItem00000/TALK"));
 		}
-		using (Play p = new Play(aData))
+		using (Play p = Play.Again(aData))
 		{
-			p.Do("click UID");
-			p.Wait(3);
 			p.Do("click FRIEND");
 			p.Wait(3);
 			p.Do("click ICON");
 			p.Wait(1);
-			Assert.Equal("2''", Social.Label("ChatItem00000/TALK"));
+			Assert.Equal("2''", p.Label("ChatItem00000/TALK"));
 			p.Do("click SPEAKWAVE");
 			p.Wait(0.5f);
 			Assert.True(p.Find("FRAMESPEAK"), "the row shows it speaking");

@@ -56,8 +56,40 @@ public class Play : IDisposable
 		PlayerLoop.Reset();
 		PlayerLoop.DataPath = DataPath;
 		PlayerLoop.Reset();
+		// A new app start: the menu's static panel choice is at its default, so the menu opens its main panel.
+		Menu.OptType = Menu.OptUI.OptNormal;
 		PlayerLoop.Start();
 		Wait(2);
+	}
+
+	/// <summary>A player name no other test has taken: the random names are few, and a taken one is refused.</summary>
+	public static string NewName(string prefix = "p")
+	{
+		return prefix + Guid.NewGuid().ToString("N").Substring(0, 7);
+	}
+
+	/// <summary>A new player's character (sex FEMALE or MALE, a name of its own when null) in the menu.</summary>
+	public static Play InMenu(string sex = "FEMALE", string name = null)
+	{
+		Play p = new Play();
+		p.Do("click UID");
+		p.Wait(3);
+		p.Do("click " + sex);
+		p.Do("type INPUT " + (name ?? NewName()));
+		p.Do("click JOIN");
+		p.Wait(4);
+		Assert.True(p.Find("Menu"), "menu did not open");
+		return p;
+	}
+
+	/// <summary>A second start of an earlier player (its data folder), logged in again to the menu.</summary>
+	public static Play Again(string dataPath)
+	{
+		Play p = new Play(dataPath);
+		p.Do("click UID");
+		p.Wait(3);
+		Assert.True(p.Find("Menu"), "menu did not open");
+		return p;
 	}
 
 	public string Do(string command)
@@ -68,6 +100,13 @@ public class Play : IDisposable
 	public void Wait(float seconds)
 	{
 		PlayerLoop.Run(seconds);
+	}
+
+	/// <summary>Lets the game run, frame by frame, until the object at path shows (at most max seconds).</summary>
+	public void WaitFor(string path, float max = 20)
+	{
+		for (float t = 0; t < max && !Find(path); t += 1 / 60f) Wait(1 / 60f);
+		Assert.True(Find(path), path + " did not show");
 	}
 
 	/// <summary>The text of the newest open native box or page, "" when none.</summary>
@@ -82,11 +121,21 @@ public class Play : IDisposable
 		return Commands.Active(path);
 	}
 
-	public string Label(string name)
+	/// <summary>The text of the label at a player path; fails when it is not shown.</summary>
+	public string Label(string path)
 	{
-		GameObject go = Find(name);
-		Assert.True(go, name + " is not shown");
+		GameObject go = Find(path);
+		Assert.True(go, path + " is not shown");
 		return go.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>How many active objects are named name.</summary>
+	public int Count(string name)
+	{
+		int n = 0;
+		foreach (GameObject go in PlayerLoop.ActiveObjects())
+			if (go.name == name) n++;
+		return n;
 	}
 
 	static readonly HttpClient http = new HttpClient();
@@ -98,6 +147,13 @@ public class Play : IDisposable
 		FormUrlEncodedContent form = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", json } });
 		string url = Environment.GetEnvironmentVariable("GAME_SERVER") + "/" + wire;
 		return JsonMapper.ToObject(http.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result);
+	}
+
+	/// <summary>Another player, made on the server by a new device's logon and its character; returns its pid.</summary>
+	public static long OtherPlayer(string name)
+	{
+		int account = (int)Post("logon", new { usemc = 1, user = "", pwd = "", mcno = Guid.NewGuid().ToString("N") })["accountid"];
+		return (int)Post("createchar", new { accountid = account, sex = 1, name = name })["list"][0]["playerid"];
 	}
 
 	public void Dispose()

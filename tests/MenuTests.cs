@@ -9,42 +9,22 @@ using Xunit;
 /// <summary>Issue 5: the menu scene and its panels, driven by the player's commands.</summary>
 public class MenuTests
 {
-	/// <summary>A new player on the server (another device), returning its pid and name.</summary>
-	static (int pid, string name) OtherPlayer()
-	{
-		string name = "o" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		int acc = (int)Play.Post("logon", new { usemc = 1, user = "", pwd = "", mcno = name })["accountid"];
-		int pid = (int)Play.Post("createchar", new { sex = 1, name = name, accountid = acc })["list"][0]["playerid"];
-		return (pid, name);
-	}
-
 	/// <summary>A new player who becomes the main player's friend and gives them stamina.</summary>
 	static string FriendGives()
 	{
-		(int pid, string name) o = OtherPlayer();
+		string name = Play.NewName("o");
+		long pid = Play.OtherPlayer(name);
 		string me = GameSupport.GetPlayerManager().GetMain().Nick;
-		Assert.Equal(0, (int)Play.Post("reqfriend", new { pid = o.pid, tgname = me })["ret"]);
-		Assert.Equal(0, (int)Play.Post("ansfriend", new { pid = PlayerManager.MainID, tgname = o.name, ans = 1 })["ret"]);
-		Assert.Equal(0, (int)Play.Post("givepower", new { pid = o.pid, tgname = me })["ret"]);
-		return o.name;
+		Assert.Equal(0, (int)Play.Post("reqfriend", new { pid = pid, tgname = me })["ret"]);
+		Assert.Equal(0, (int)Play.Post("ansfriend", new { pid = PlayerManager.MainID, tgname = name, ans = 1 })["ret"]);
+		Assert.Equal(0, (int)Play.Post("givepower", new { pid = pid, tgname = me })["ret"]);
+		return name;
 	}
 
-	/// <summary>Creates the character, with a name no other test has taken.</summary>
-	static void Join(Play p)
+	/// <summary>A player in the menu, the sign-in popup closed: a new character, or a second start from data.</summary>
+	static Play SignedIn(string data = null)
 	{
-		p.Do("type INPUT m" + Guid.NewGuid().ToString("N").Substring(0, 8));
-		p.Do("click JOIN");
-		p.Wait(3);
-	}
-
-	/// <summary>A new player with a character, in the menu, the sign-in popup closed.</summary>
-	static Play InMenu(string data = null)
-	{
-		Play p = new Play(data);
-		p.Do("click UID");
-		p.Wait(3);
-		if (p.Find("JOIN")) Join(p);
-		Assert.True(p.Find("Menu"), "menu did not open");
+		Play p = data == null ? Play.InMenu() : Play.Again(data);
 		p.Wait(1);
 		if (p.Find("BTNPRIZE")) p.Do("click BTNPRIZE");
 		return p;
@@ -103,7 +83,7 @@ public class MenuTests
 		using (FrozenClock t = new FrozenClock())
 		{
 			string data;
-			using (Play p = InMenu())
+			using (Play p = SignedIn())
 			{
 				Player main = GameSupport.GetPlayerManager().GetMain();
 				Assert.Equal("Lv1 " + main.Nick, p.Label("PLAYERNAME"));
@@ -119,7 +99,7 @@ public class MenuTests
 				Me().powerTime = t.Now - State.PowerMinutes * 60 + 10;
 				Me().bag.Add(new BagEntry { itemid = 2101 });
 			}
-			using (Play p = InMenu(data))
+			using (Play p = SignedIn(data))
 			{
 				Assert.Contains(GameSupport.GetPlayerManager().GetMain().EquipList, b => b.itemid == 2101);
 				Assert.Equal("xxxx--", Slots());
@@ -140,31 +120,29 @@ public class MenuTests
 	public void PollMarksMailAndRequestsAndSignsInOnceADay()
 	{
 		using (FrozenClock t = new FrozenClock())
-		using (Play p = new Play())
+		using (Play p = Play.InMenu())
 		{
-			p.Do("click UID");
-			p.Wait(3);
-			Join(p);
 			// The first poll: the day's sign-in, day 1 checked, its reward on the labels.
 			Assert.True(p.Find("UISIGN(Clone)"), "sign-in did not open");
-			Assert.True(Commands.Active("DAY1/CHECKED"));
-			Assert.False(Commands.Active("DAY2/CHECKED"));
+			Assert.True(p.Find("DAY1/CHECKED"));
+			Assert.False(p.Find("DAY2/CHECKED"));
 			Assert.Equal(GameServer.StartMoney + 100, Me().money);
 			Assert.Equal(Me().money.ToString(), p.Label("MONEY"));
 			p.Do("click BTNPRIZE");
 			Assert.False(p.Find("UISIGN(Clone)"));
-			Assert.False(Commands.Active("LOOKEMAIL/Exclamation"));
-			Assert.False(Commands.Active("FRIEND/Exclamation"));
+			Assert.False(p.Find("LOOKEMAIL/Exclamation"));
+			Assert.False(p.Find("FRIEND/Exclamation"));
 			FriendGives();
-			(int pid, string name) o = OtherPlayer();
-			Play.Post("reqfriend", new { pid = o.pid, tgname = Me().name });
-			Play.Post("chat", new { pid = o.pid, tgname = Me().name, msgtype = 0, msg = "hi", channel = 0 });
+			string other = Play.NewName("o");
+			long pid = Play.OtherPlayer(other);
+			Play.Post("reqfriend", new { pid = pid, tgname = Me().name });
+			Play.Post("chat", new { pid = pid, tgname = Me().name, msgtype = 0, msg = "hi", channel = 0 });
 			p.Wait(10);
-			Assert.True(Commands.Active("LOOKEMAIL/Exclamation"), "no mail mark");
-			Assert.True(Commands.Active("FRIEND/Exclamation"), "no friend request mark");
+			Assert.True(p.Find("LOOKEMAIL/Exclamation"), "no mail mark");
+			Assert.True(p.Find("FRIEND/Exclamation"), "no friend request mark");
 			// Unread chats: the bubble, unfolded by a click, names the sender and the count.
 			p.Do("click CHATBUBBLE");
-			Assert.Equal(new List<string> { o.name }, Rows("CHATHINTLIST", "NAME"));
+			Assert.Equal(new List<string> { other }, Rows("CHATHINTLIST", "NAME"));
 			Assert.Equal(new List<string> { "1" }, Rows("CHATHINTLIST", "NUM"));
 			// Later polls the same day give nothing.
 			Assert.False(p.Find("UISIGN(Clone)"));
@@ -172,8 +150,8 @@ public class MenuTests
 			// The next day is day 2 of the streak.
 			t.Now += 86400;
 			p.Wait(10);
-			Assert.True(Commands.Active("DAY2/CHECKED"));
-			Assert.False(Commands.Active("DAY3/CHECKED"));
+			Assert.True(p.Find("DAY2/CHECKED"));
+			Assert.False(p.Find("DAY3/CHECKED"));
 			Assert.Equal((GameServer.StartMoney + 300).ToString(), p.Label("MONEY"));
 		}
 	}
@@ -181,7 +159,7 @@ public class MenuTests
 	[Fact]
 	public void MailAcceptOneGiftThenAll()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			string a = FriendGives(), b = FriendGives();
 			p.Do("click LOOKEMAIL");
@@ -206,7 +184,7 @@ public class MenuTests
 	[Fact]
 	public void BuyStaminaAndGoldAfterConfirm()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			int gold = Me().gold, money = Me().money;
 			p.Do("click BUYPWOER");
@@ -238,7 +216,7 @@ public class MenuTests
 	[Fact]
 	public void TooLittleMoneyOrGoldIsRefusedAndNothingChanges()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			Me().gold = 4;
 			int money = Me().money;
@@ -267,7 +245,7 @@ public class MenuTests
 	public void VipBuyThenUpgrade()
 	{
 		using (new FrozenClock())
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			Me().gold = 1000;
 			p.Do("click VIP");
@@ -275,7 +253,7 @@ public class MenuTests
 			Assert.Equal("VIPPT is disabled", p.Do("click VIPPT"));
 			Assert.Equal(string.Format(Internationalization.QueryLocalText(10035), 30, 249), p.Label("VIPTARIFF"));
 			Assert.Equal("UIVIP_BtnBuy", p.Find("VIPBTNBG").GetComponent<UISprite>().spriteName);
-			Assert.True(Commands.Active("VIPTABLE/VIPLABEL(Clone)"), "no VIP benefits listed");
+			Assert.True(p.Find("VIPTABLE/VIPLABEL(Clone)"), "no VIP benefits listed");
 			p.Do("click VIPBUTTON");
 			p.Wait(1);
 			Assert.Equal(1000 - 249, Me().gold);
@@ -300,7 +278,7 @@ public class MenuTests
 	[Fact]
 	public void VipWithTooLittleGoldIsRefused()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			int gold = Me().gold;
 			p.Do("click VIP");
@@ -318,7 +296,7 @@ public class MenuTests
 	[Fact]
 	public void ProfileEditsSignatureAndAvatar()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			p.Do("click SELFINFO");
 			p.Wait(1);
@@ -348,7 +326,7 @@ public class MenuTests
 	public void SettingsPersistAndSoundMutesMenu()
 	{
 		string data;
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			p.Do("click SETTING");
 			Assert.True(p.Find("TOOL_SOUNDOPEN").GetComponent<UICheckbox>().isChecked);
@@ -361,7 +339,7 @@ public class MenuTests
 			Assert.False(p.Find("UITOOL"));
 			data = p.DataPath;
 		}
-		using (Play p = InMenu(data))
+		using (Play p = SignedIn(data))
 		{
 			Assert.True(p.Find("Menu").GetComponent<AudioSource>().mute);
 			p.Do("click SETTING");
@@ -377,7 +355,7 @@ public class MenuTests
 	[Fact]
 	public void DiamondShopPageNeverPays()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			int gold = Me().gold, money = Me().money;
 			p.Do("click BUYDIAMOND");
@@ -393,7 +371,7 @@ public class MenuTests
 	[Fact]
 	public void HelpAsksBeforeTheTutorial()
 	{
-		using (Play p = InMenu())
+		using (Play p = SignedIn())
 		{
 			p.Do("click HELP");
 			Assert.Equal(Internationalization.QueryLocalText(1001), p.Pending());

@@ -20,20 +20,10 @@ public class RankTests : OwnServer
 		}
 	}
 
-	static Transform Row(Play p, int i)
-	{
-		return p.Find("BT_LIST").transform.Find(i.ToString());
-	}
-
-	static string Text(Play p, int i, string child)
-	{
-		return Row(p, i).Find(child).GetComponent<UILabel>().text;
-	}
-
 	[Fact]
 	public void TopOpensTheMoneyBoardAndTheTabsSwitchBoards()
 	{
-		using (Play p = ShopTests.NewCharacter("FEMALE", "Ranker"))
+		using (Play p = Play.InMenu("FEMALE", "Ranker"))
 		{
 			p.Do("click TOP");
 			p.Wait(3);
@@ -41,27 +31,27 @@ public class RankTests : OwnServer
 			Assert.Equal("BT_MONEY is disabled", p.Do("click BT_MONEY"));
 			for (int i = 0; i < 8; i++)
 			{
-				Assert.Equal("No." + (i + 1), Text(p, i, "NO"));
-				Assert.Equal("Seed" + (i + 1), Text(p, i, "NAME"));
-				Assert.Equal(i < 3, Row(p, i).Find("TROPHY").gameObject.activeSelf);
+				Assert.Equal("No." + (i + 1), p.Label("BT_LIST/" + i + "/NO"));
+				Assert.Equal("Seed" + (i + 1), p.Label("BT_LIST/" + i + "/NAME"));
+				Assert.Equal(i < 3, (bool)p.Find("BT_LIST/" + i + "/TROPHY"));
 			}
-			Assert.Equal("9900", Text(p, 0, "TEXT"));
-			Assert.Equal("1", Text(p, 0, "TITLE"));
+			Assert.Equal("9900", p.Label("BT_LIST/0/TEXT"));
+			Assert.Equal("1", p.Label("BT_LIST/0/TITLE"));
 			Assert.Equal("10", p.Label("BT_RANK"));
 
 			p.Do("click BT_GOLD");
 			p.Wait(1);
 			Assert.Equal(Internationalization.QueryLocalText(10027), p.Label("BT_RANKTITLE"));
-			Assert.Equal("Ranker", Text(p, 0, "NAME"));
-			Assert.Equal(server.state.ByPid(PlayerManager.MainID).gold.ToString(), Text(p, 0, "TEXT"));
-			Assert.Equal("Seed9", Text(p, 1, "NAME"));
+			Assert.Equal("Ranker", p.Label("BT_LIST/0/NAME"));
+			Assert.Equal(server.state.ByPid(PlayerManager.MainID).gold.ToString(), p.Label("BT_LIST/0/TEXT"));
+			Assert.Equal("Seed9", p.Label("BT_LIST/1/NAME"));
 			Assert.Equal("1", p.Label("BT_RANK"));
 
 			p.Do("click BT_BATTLE");
 			p.Wait(1);
 			Assert.Equal(Internationalization.QueryLocalText(10028), p.Label("BT_RANKTITLE"));
-			Assert.Equal("Seed9", Text(p, 0, "NAME"));
-			Assert.Equal("9", Text(p, 0, "TEXT"));
+			Assert.Equal("Seed9", p.Label("BT_LIST/0/NAME"));
+			Assert.Equal("9", p.Label("BT_LIST/0/TEXT"));
 			Assert.Equal("10", p.Label("BT_RANK"));
 		}
 	}
@@ -69,23 +59,23 @@ public class RankTests : OwnServer
 	[Fact]
 	public void DraggingTheRowsPagesAndReturnGoesBackToTheMenu()
 	{
-		using (Play p = ShopTests.NewCharacter("MALE", "Pager"))
+		using (Play p = Play.InMenu("MALE", "Pager"))
 		{
 			p.Do("click TOP");
 			p.Wait(3);
 			p.Do("drag 0 100");
 			p.Wait(1);
-			Assert.Equal("No.9", Text(p, 0, "NO"));
-			Assert.Equal("Pager", Text(p, 1, "NAME"));
-			Assert.False(Row(p, 2).gameObject.activeSelf, "a short last page hides the spare rows");
+			Assert.Equal("No.9", p.Label("BT_LIST/0/NO"));
+			Assert.Equal("Pager", p.Label("BT_LIST/1/NAME"));
+			Assert.False(p.Find("BT_LIST/2"), "a short last page hides the spare rows");
 			// Past the last page nothing changes.
 			p.Do("drag 0 100");
 			p.Wait(1);
-			Assert.Equal("No.9", Text(p, 0, "NO"));
+			Assert.Equal("No.9", p.Label("BT_LIST/0/NO"));
 			p.Do("drag 0 -100");
 			p.Wait(1);
-			Assert.Equal("No.1", Text(p, 0, "NO"));
-			Assert.True(Row(p, 7).gameObject.activeSelf);
+			Assert.Equal("No.1", p.Label("BT_LIST/0/NO"));
+			Assert.True(p.Find("BT_LIST/7"));
 
 			p.Do("click BT_RETURN");
 			p.Wait(3);

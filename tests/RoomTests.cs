@@ -6,19 +6,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 10: halls and rooms, with the other players of a room driven through the server.</summary>
-public class RoomTests : IDisposable
+public class RoomTests
 {
-	/// <summary>After each test: the menu's static panel choice back at its default, so the next game opens the main menu.</summary>
-	public void Dispose()
-	{
-		Menu.OptType = Menu.OptUI.OptNormal;
-	}
-
 	// Each test uses its own hall tier, so the rooms of one test do not show in another's list.
 	const int Practice = 1, Low = 2, Mid = 3, Advanced = 4, Super = 5;
 	static readonly string[] HallButton = { "", "BTNPRACTICE", "BTNLOW", "BTNMID", "BTNADVANCED", "BTNSUPER" };
-
-	static JsonData Post(string wire, string json) { return DanceTests.Post(wire, json); }
 
 	/// <summary>The password as the client sends it: Base64 of its UTF-8 MD5.</summary>
 	static string Hash(string pwd)
@@ -29,17 +21,17 @@ public class RoomTests : IDisposable
 	/// <summary>Another player (made on the server) opens a room of the tier: its pid and the room id.</summary>
 	static long[] OtherRoom(int tier, string name, string pwd)
 	{
-		long pid = DanceTests.OtherPlayer(name + Guid.NewGuid().ToString("N").Substring(0, 4))[1];
-		JsonData r = Post("createroom", "{\"pid\":" + pid + ",\"roomtype\":" + tier + ",\"roomname\":\"" + name + "\",\"pass\":\"" + (pwd == "" ? "" : Hash(pwd)) + "\"}");
+		long pid = Play.OtherPlayer(Play.NewName(name));
+		JsonData r = Play.Post("createroom", "{\"pid\":" + pid + ",\"roomtype\":" + tier + ",\"roomname\":\"" + name + "\",\"pass\":\"" + (pwd == "" ? "" : Hash(pwd)) + "\"}");
 		return new long[] { pid, (int)r["roomid"] };
 	}
 
-	static JsonData RoomInfo(long pid) { return Post("roominfo", "{\"pid\":" + pid + "}"); }
+	static JsonData RoomInfo(long pid) { return Play.Post("roominfo", "{\"pid\":" + pid + "}"); }
 
 	/// <summary>A new player at the room list of the tier.</summary>
 	static Play AtHall(int tier)
 	{
-		Play p = DanceTests.AtMenu();
+		Play p = Play.InMenu();
 		p.Do("click HALL");
 		p.Do("click " + HallButton[tier]);
 		p.Wait(1.5f);
@@ -47,11 +39,30 @@ public class RoomTests : IDisposable
 		return p;
 	}
 
+	/// <summary>The player opens a room of the tier (named name when given) and a new player, made on the
+	/// server and named guest, enters it: the guest's pid.</summary>
+	static long HostWithGuest(Play p, int tier, string guest, string name = null)
+	{
+		p.Do("click BTNROOMCREATE");
+		if (name != null) p.Do("type ROOMPOPNAME " + name);
+		p.Do("click BTNPOPCREATE");
+		p.Wait(3);
+		long pid = Play.OtherPlayer(guest);
+		Enter(pid, tier, PlayerManager.MainID);
+		p.Wait(2);
+		return pid;
+	}
+
+	/// <summary>A guest enters the open room of host.</summary>
+	static void Enter(long guest, int tier, long host)
+	{
+		Play.Post("enterroom", "{\"pid\":" + guest + ",\"roomtype\":" + tier + ",\"roomid\":" + (int)RoomInfo(host)["roomid"] + ",\"roompass\":\"\"}");
+	}
+
 	/// <summary>The name plate of a seat (1..4), or null.</summary>
 	static GameObject Plate(int seat)
 	{
-		Transform t = GameObject.Find("STAND").transform.Find(seat + "/PLAYERNAME/UIROOMPLAYER");
-		return t ? t.gameObject : null;
+		return Commands.Active("STAND/" + seat + "/PLAYERNAME/UIROOMPLAYER");
 	}
 
 	static string PlateName(int seat)
@@ -69,12 +80,12 @@ public class RoomTests : IDisposable
 		using (Play p = AtHall(Super))
 		{
 			Assert.Equal("1/2", p.Label("ROOMPAGE"));
-			Assert.Equal("Super1", DanceTests.Text("ROOMLIST", "ROOMNAME"));
-			Assert.Equal("1/4", DanceTests.Text("ROOMLIST", "PLAYERNUM"));
+			Assert.Equal("Super1", p.Label("ROOMLIST/ROOMNAME"));
+			Assert.Equal("1/4", p.Label("ROOMLIST/PLAYERNUM"));
 			p.Do("drag UIROOMITEM(Clone) 60");
 			p.Wait(0.5f);
 			Assert.Equal("2/2", p.Label("ROOMPAGE"));
-			Assert.Equal("Super5", DanceTests.Text("ROOMLIST", "ROOMNAME"));
+			Assert.Equal("Super5", p.Label("ROOMLIST/ROOMNAME"));
 			p.Do("drag UIROOMITEM(Clone) -60");
 			p.Wait(0.5f);
 			Assert.Equal("1/2", p.Label("ROOMPAGE"));
@@ -111,14 +122,14 @@ public class RoomTests : IDisposable
 			p.Do("click BTNPOPCREATE");
 			p.Wait(3);
 			Assert.Equal("Closed", p.Label("ROOMNAME"));
-			JsonData list = Post("roomlist", "{\"roomtype\":" + Practice + ",\"page\":1}")["list"];
+			JsonData list = Play.Post("roomlist", "{\"roomtype\":" + Practice + ",\"page\":1}")["list"];
 			Assert.Equal(1, list.Count);
 			Assert.Equal(1, (int)list[0]["ispass"]);
 			// Only the password the creator typed opens it.
-			long guest = DanceTests.OtherPlayer("Guest" + Guid.NewGuid().ToString("N").Substring(0, 4))[1];
+			long guest = Play.OtherPlayer(Play.NewName("Guest"));
 			string enter = "{\"pid\":" + guest + ",\"roomtype\":" + Practice + ",\"roomid\":" + (int)list[0]["id"] + ",\"roompass\":\"";
-			Assert.NotEqual(0, (int)Post("enterroom", enter + Hash("other") + "\"}")["ret"]);
-			Assert.Equal(0, (int)Post("enterroom", enter + Hash("secret") + "\"}")["ret"]);
+			Assert.NotEqual(0, (int)Play.Post("enterroom", enter + Hash("other") + "\"}")["ret"]);
+			Assert.Equal(0, (int)Play.Post("enterroom", enter + Hash("secret") + "\"}")["ret"]);
 		}
 	}
 
@@ -128,7 +139,7 @@ public class RoomTests : IDisposable
 		long[] host = OtherRoom(Low, "Locked", "secret");
 		using (Play p = AtHall(Low))
 		{
-			Assert.True(DanceTests.Under("UIROOMITEM(Clone)", "LOCK"), "the lock shows");
+			Assert.True(p.Find("UIROOMITEM(Clone)/LOCK"), "the lock shows");
 			p.Do("click UIROOMITEM(Clone)");
 			p.Do("type ROOMPOPPSD wrong");
 			p.Do("click BTNPOPENSURE");
@@ -175,15 +186,8 @@ public class RoomTests : IDisposable
 	{
 		using (Play p = AtHall(Advanced))
 		{
-			p.Do("click BTNROOMCREATE");
-			p.Do("click BTNPOPCREATE");
-			p.Wait(3);
-			long me = PlayerManager.MainID;
-			string guestName = "Guest" + Guid.NewGuid().ToString("N").Substring(0, 4);
-			long guest = DanceTests.OtherPlayer(guestName)[1];
-			int room = (int)RoomInfo(me)["roomid"];
-			Post("enterroom", "{\"pid\":" + guest + ",\"roomtype\":" + Advanced + ",\"roomid\":" + room + ",\"roompass\":\"\"}");
-			p.Wait(2);
+			string guestName = Play.NewName("Guest");
+			long guest = HostWithGuest(p, Advanced, guestName);
 			Assert.Equal(guestName, PlateName(2));
 			Assert.False(Shown(Plate(2), "READYSPRITE"));
 
@@ -195,7 +199,7 @@ public class RoomTests : IDisposable
 			Assert.Equal("City Nights", p.Label("SONGNAME"));
 			Assert.Equal(201, (int)RoomInfo(guest)["musicid"]);
 
-			Post("roomoper", "{\"pid\":" + guest + ",\"opertype\":1,\"seat\":2}");
+			Play.Post("roomoper", "{\"pid\":" + guest + ",\"opertype\":1,\"seat\":2}");
 			p.Wait(1.5f);
 			Assert.True(Shown(Plate(2), "READYSPRITE"), "the guest's ready mark shows");
 
@@ -213,15 +217,9 @@ public class RoomTests : IDisposable
 	{
 		using (Play p = AtHall(Advanced))
 		{
-			p.Do("click BTNROOMCREATE");
-			p.Do("click BTNPOPCREATE");
-			p.Wait(3);
 			long me = PlayerManager.MainID;
-			long guest = DanceTests.OtherPlayer("Guest" + Guid.NewGuid().ToString("N").Substring(0, 4))[1];
-			string enter = "{\"pid\":" + guest + ",\"roomtype\":" + Advanced + ",\"roomid\":" + (int)RoomInfo(me)["roomid"] + ",\"roompass\":\"\"}";
+			long guest = HostWithGuest(p, Advanced, Play.NewName("Guest"));
 			string model = "Player" + guest + "/1(Clone)";
-			Post("enterroom", enter);
-			p.Wait(2);
 
 			p.Do("click " + model);
 			Assert.True(p.Find("UIROOMINFOR"), "the player's menu opens");
@@ -230,7 +228,7 @@ public class RoomTests : IDisposable
 			Assert.NotEqual(0, (int)RoomInfo(guest)["ret"]);
 			Assert.Null(Plate(2));
 
-			Post("enterroom", enter);
+			Enter(guest, Advanced, me);
 			p.Wait(2);
 			p.Do("click " + model);
 			p.Do("click BTNRISE");
@@ -255,43 +253,27 @@ public class RoomTests : IDisposable
 	{
 		using (Play p = AtHall(Practice))
 		{
-			p.Do("click BTNROOMCREATE");
-			p.Do("type ROOMPOPNAME Match");
-			p.Do("click BTNPOPCREATE");
-			p.Wait(3);
-			long me = PlayerManager.MainID;
-			long guest = DanceTests.OtherPlayer("Guest" + Guid.NewGuid().ToString("N").Substring(0, 4))[1];
-			int room = (int)RoomInfo(me)["roomid"];
-			Post("enterroom", "{\"pid\":" + guest + ",\"roomtype\":" + Practice + ",\"roomid\":" + room + ",\"roompass\":\"\"}");
-			p.Wait(2);
+			long guest = HostWithGuest(p, Practice, Play.NewName("Guest"), "Match");
 			// A guest not ready: the start is refused.
 			p.Do("click BTNSTART");
 			p.Wait(2);
 			Assert.True(p.Find("UIROOM"), "the match started with a guest not ready");
-			Post("roomoper", "{\"pid\":" + guest + ",\"opertype\":1,\"seat\":2}");
+			Play.Post("roomoper", "{\"pid\":" + guest + ",\"opertype\":1,\"seat\":2}");
 			p.Do("click BTNSTART");
 			p.Wait(3);
 			Assert.True(p.Find("Game"), "the host did not go to the dance");
 			Assert.Equal(2, GameSupport.GetPlayerManager().PlayerList.Count);
-			JsonData fight = Post("openroomfight", "{\"pid\":" + guest + "}");
+			JsonData fight = Play.Post("openroomfight", "{\"pid\":" + guest + "}");
 			Assert.Equal(0, (int)fight["ret"]);
 			Assert.Equal(2, fight["list"].Count);
 
-			for (float t = 0; t < 60 && !p.Find("UIEnd(Clone)"); t += 0.5f) p.Wait(0.5f);
+			p.WaitFor("UIEnd(Clone)", 60);
 			p.Wait(2.5f);
-			Assert.Equal(2, Count("RANKNUM"));
+			Assert.Equal(2, p.Count("RANKNUM"));
 			p.Do("click BTNRETURN");
 			p.Wait(3);
 			Assert.True(p.Find("UIROOM"), "back in the room");
 			Assert.Equal("Match", p.Label("ROOMNAME"));
 		}
-	}
-
-	static int Count(string name)
-	{
-		int n = 0;
-		foreach (GameObject go in PlayerLoop.ActiveObjects())
-			if (go.name == name) n++;
-		return n;
 	}
 }

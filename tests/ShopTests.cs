@@ -7,20 +7,6 @@ using Xunit;
 /// <summary>Issue 6: the shop, the cart, props and the outfit, against a server of the test's own.</summary>
 public class ShopTests : OwnServer
 {
-	/// <summary>A new character (sex FEMALE or MALE) in the menu, after the day's sign-in.</summary>
-	public static Play NewCharacter(string sex, string name)
-	{
-		Play p = new Play();
-		p.Do("click UID");
-		p.Wait(3);
-		p.Do("click " + sex);
-		p.Do("type INPUT " + name);
-		p.Do("click JOIN");
-		p.Wait(4);
-		Assert.True(p.Find("Menu"), "menu did not open");
-		return p;
-	}
-
 	PlayerRec Rec()
 	{
 		return server.state.ByPid(PlayerManager.MainID);
@@ -58,7 +44,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void TabsListOwnSexAndUnisexItemsNeitherOwnedNorDefault()
 	{
-		using (Play p = NewCharacter("FEMALE", "Shopper"))
+		using (Play p = Play.InMenu("FEMALE", "Shopper"))
 		{
 			p.Do("click SHOP");
 			p.Wait(1);
@@ -82,7 +68,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void TryingOnChangesTheOutfitAndDefaultPutsTheSavedOneBack()
 	{
-		using (Play p = NewCharacter("MALE", "Tryer"))
+		using (Play p = Play.InMenu("MALE", "Tryer"))
 		{
 			p.Do("click SHOP");
 			p.Wait(1);
@@ -99,7 +85,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void BuyingTheTriedOnOutfitPaysOwnsAndSavesIt()
 	{
-		using (Play p = NewCharacter("FEMALE", "Buyer"))
+		using (Play p = Play.InMenu("FEMALE", "Buyer"))
 		{
 			int money = Rec().money, gold = Rec().gold;
 			p.Do("click SHOP");
@@ -117,7 +103,7 @@ public class ShopTests : OwnServer
 			p.Do("click SHOP_BUY");
 			Assert.Equal(IconsOf(2102, 2301), Icons(p, "BUY_LIST"));
 			p.Wait(0.5f);	// the menu keeps writing its GOLD label meanwhile
-			Assert.Equal("20", p.Find("BUY_LIST").transform.GetChild(0).Find("BUY_GOLD").GetComponent<UILabel>().text);
+			Assert.Equal("20", p.Label("BUY_LIST/BUY_GOLD"));
 			Assert.Equal("200", p.Label("BUY_MONEYCONSUME"));
 			Assert.Equal((money - 200).ToString(), p.Label("BUY_MONEYREMAIN"));
 			Assert.Equal("20", p.Label("BUY_GOLDCONSUME"));
@@ -141,7 +127,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void VipDiscountIsChargedAndAShortBalanceIsRefused()
 	{
-		using (Play p = NewCharacter("MALE", "Vipper"))
+		using (Play p = Play.InMenu("MALE", "Vipper"))
 		{
 			p.Do("click VIP");
 			p.Wait(1);
@@ -186,7 +172,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void APropIsBoughtAfterItsPromptAndAddsAHorn()
 	{
-		using (Play p = NewCharacter("FEMALE", "Hornet"))
+		using (Play p = Play.InMenu("FEMALE", "Hornet"))
 		{
 			int money = Rec().money, gold = Rec().gold;
 			p.Do("click SHOP");
@@ -217,7 +203,7 @@ public class ShopTests : OwnServer
 	public void TheTryScreenSavesAnOwnedOutfitThatStaysAfterANewStart()
 	{
 		string data;
-		using (Play p = NewCharacter("FEMALE", "Dresser"))
+		using (Play p = Play.InMenu("FEMALE", "Dresser"))
 		{
 			Rec().bag.Add(new BagEntry { itemid = 2301, until = State.Now() + 3 * 86400 + 600 });
 			p.Do("click TRY");
@@ -225,8 +211,8 @@ public class ShopTests : OwnServer
 			p.Do("click TRY_HEAD");
 			p.Wait(1);
 			Assert.Equal(IconsOf(2300, 2301), Icons(p, "TRYLIST"));
-			Assert.Equal(Internationalization.QueryLocalText(10061), p.Find("TRYLIST").transform.GetChild(0).Find("SHOP_TIME").GetComponent<UILabel>().text);
-			Assert.Equal(string.Format(Internationalization.QueryLocalText(10062), 3), p.Find("TRYLIST").transform.GetChild(1).Find("SHOP_TIME").GetComponent<UILabel>().text);
+			Assert.Equal(Internationalization.QueryLocalText(10061), p.Label("TRYLIST/SHOP_TIME"));
+			Assert.Equal(string.Format(Internationalization.QueryLocalText(10062), 3), p.Label("TRYLIST/SHOP_TIME#2"));
 			ClickRow(p, "TRYLIST", 2301);
 			p.Do("click TRY_SAVE");
 			p.Wait(2);
@@ -234,10 +220,8 @@ public class ShopTests : OwnServer
 			Assert.Equal("2100|2200|2301|2400|2500", Rec().equip);
 			data = p.DataPath;
 		}
-		using (Play p = new Play(data))
+		using (Play p = Play.Again(data))
 		{
-			p.Do("click UID");
-			p.Wait(3);
 			Assert.Equal("2100|2200|2301|2400|2500", Me().Equip);
 		}
 	}
@@ -245,7 +229,7 @@ public class ShopTests : OwnServer
 	[Fact]
 	public void SavingAnUnboughtTriedOnItemIsRefused()
 	{
-		using (Play p = NewCharacter("FEMALE", "Sneaky"))
+		using (Play p = Play.InMenu("FEMALE", "Sneaky"))
 		{
 			p.Do("click SHOP");
 			p.Wait(1);
