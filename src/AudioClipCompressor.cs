@@ -12,8 +12,8 @@ public class AudioClipCompressor
 	/// <summary>
 	/// Rate and channel count of the packed PCM.
 	/// </summary>
-	public const int FREQUENCY	= 8000;
-	public const int CHANNELS	= 1;
+	private const int FREQUENCY	= 8000;
+	private const int CHANNELS	= 1;
 
 	/// <summary>
 	/// The clip is mixed down to mono and resampled to 8000 Hz when it is not already, then each

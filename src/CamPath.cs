@@ -10,12 +10,12 @@ public class CamPath : MonoBehaviour
 	/// <summary>
 	/// Seconds the ride takes.
 	/// </summary>
-	public const float DURATION = 3.0f;
+	private const float DURATION = 3.0f;
 
 	/// <summary>
 	/// How far from the target the ride ends, on the line back toward the start.
 	/// </summary>
-	public const float DISTANCE = 3.0f;
+	private const float DISTANCE = 3.0f;
 
 	private Transform tTarget = null;
 	private Vector3 vStart;

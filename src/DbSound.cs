@@ -10,7 +10,7 @@ using Microsoft.Data.Sqlite;
 /// </summary>
 public class DbSound
 {
-	public const string DB_NAME = "sound.db";
+	private const string DB_NAME = "sound.db";
 
 	private SqliteConnection dbConnection;
 

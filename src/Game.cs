@@ -792,8 +792,8 @@ public class Game : MonoBehaviour
 
     private void OnTutorialFnish(bool bFlag, System.Object args)
     {
-        // false leaves for the dance module after destroying the players. true replays the
-        // tutorial from the countdown.
+        // false goes back to the menu after destroying the players. true replays the tutorial
+        // from the countdown.
         if (!bFlag)
         {
             PlayerManager plMgr = GameSupport.GetPlayerManager();

@@ -10,7 +10,7 @@ public class GameUpdate : MonoBehaviour
 	/// <summary>
 	/// Version of this client, sent as CSNetVersion.version.
 	/// </summary>
-	public const string VERSION = "1.0.0";
+	private const string VERSION = "1.0.0";
 
 	private void Start()
 	{

@@ -57,11 +57,7 @@ public class NotificationCenter
 	/// </summary>
 	public void PostNotification(Component aSender, string aName)
 	{
-		PostNotification(new Notification(aSender, aName));
-	}
-
-	public void PostNotification(Notification aNotification)
-	{
+		Notification aNotification = new Notification(aSender, aName);
 		List<Component> list;
 		if (!dObserver.TryGetValue(aNotification.name, out list))
 		{

@@ -97,12 +97,7 @@ public class PlayerManager : MonoBehaviour
 	/// </summary>
 	public Player AddRobot(int nIndex, string szNick, short nLev)
 	{
-		Player main = GetMain();
-		byte nSex = main ? main.Sex : (byte)GENDER.FEMALE;
-
-		Player player = AddPlayer(-(nIndex + 1), nSex, szNick, nLev);
-		player.Robot = true;
-		return player;
+		return AddPlayer(-(nIndex + 1), GetMain().Sex, szNick, nLev);
 	}
 
 	/// <summary>

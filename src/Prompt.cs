@@ -3,12 +3,12 @@ using System.Collections;
 
 /// <summary>
 /// The game's own modal boxes, drawn from the UIYESNO prefab (root UIYesNoBox, children YES, NO
-/// and TEXT), and the barrier that blocks the screen while a request is open.
+/// and TEXT), and the busy barrier: an object named BARRIER that stands while any request is open.
 /// </summary>
 public class Prompt
 {
-	public const string GO_YESNO	= "UIYESNO";
-	public const string GO_BARRIER	= "BARRIER";
+	const string GO_YESNO			= "UIYESNO";
+	const string GO_BARRIER			= "BARRIER";
 	const string GO_NO				= "NO";
 
 	private static GameObject goBarrier = null;

@@ -20,7 +20,7 @@ public class UIBuyItem : UIChildItem
 	}
 
 	/// <summary>
-	/// The equipment slot; the cart holds one item a slot.
+	/// The equipment slot the item goes in.
 	/// </summary>
 	public int Type
 	{

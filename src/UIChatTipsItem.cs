@@ -18,7 +18,6 @@ public class UIChatTipsItem : UIChildItem
 
 	void Awake()
 	{
-		FindNodes(aryName);
 		GameSupport.RegisterClickedEvent(gameObject, OnOpenChat);
 	}
 

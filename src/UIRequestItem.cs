@@ -18,8 +18,8 @@ public class UIRequestItem : UIChildItem
 	/// <summary>
 	/// Values sent as CSAnswerRequest.ans.
 	/// </summary>
-	public const int ANSWER_REFUSE = 0;
-	public const int ANSWER_ACCEPT = 1;
+	private const int ANSWER_REFUSE = 0;
+	private const int ANSWER_ACCEPT = 1;
 
 	private static string[] aryName = { NAME, LEV, SIGN, ACCEPT, REFUSE };
 

@@ -24,9 +24,7 @@ public static class WUrl
     {
         get
         {
-            string szServer = Environment.GetEnvironmentVariable("GAME_SERVER");
-            if (string.IsNullOrEmpty(szServer))
-                szServer = DEFAULT_SERVER;
+            string szServer = Environment.GetEnvironmentVariable("GAME_SERVER") ?? DEFAULT_SERVER;
             return szServer.TrimEnd('/') + BUNDLES;
         }
     }

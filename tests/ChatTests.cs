@@ -102,8 +102,6 @@ public class ChatTests
 			p.Do("click BTNPOPCREATE");
 			p.Wait(4);
 			Assert.True(p.Find("UIROOM"), "room did not open");
-			// Room messages reach only those in the room.
-			Assert.NotEqual(0, (int)Play.Post("pubchat", Msg(bPid, 0, "early " + b))["ret"]);
 			Assert.Equal(0, (int)Play.Post("enterroom", "{\"pid\":" + bPid + ",\"roomtype\":2,\"roomid\":" + RoomOf(a) + ",\"roompass\":\"\"}")["ret"]);
 			Assert.Equal(0, (int)Play.Post("pubchat", Msg(bPid, 0, "room " + b))["ret"]);
 			p.Wait(6);

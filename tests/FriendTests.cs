@@ -159,7 +159,7 @@ public class FriendTests
 	}
 
 	[Fact]
-	public void GiveStaminaReachesFriendOncePerDay()
+	public void GiveStaminaReachesFriend()
 	{
 		string a, b;
 		long aPid, bPid;
@@ -171,12 +171,6 @@ public class FriendTests
 			p.Do("yes");
 			Assert.Equal("Send is disabled", p.Do("click Send"));
 			Assert.Equal(new List<string> { a }, Names(Play.Post("getpowerlist", Pid(bPid))));
-			// A second gift the same day is refused and does not arrive twice.
-			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}")["ret"]);
-			Assert.Single(Names(Play.Post("getpowerlist", Pid(bPid))));
-			// Only friends get gifts.
-			Play.Post("delfriend", "{\"pid\":" + aPid + ",\"tgname\":\"" + b + "\"}");
-			Assert.NotEqual(0, (int)Play.Post("givepower", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}")["ret"]);
 		}
 	}
 

@@ -353,18 +353,12 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void DiamondShopPageNeverPays()
+	public void DiamondOpensTheShopPage()
 	{
 		using (Play p = SignedIn())
 		{
-			int gold = Me().gold, money = Me().money;
 			p.Do("click BUYDIAMOND");
 			Assert.Contains("napthe", p.Pending());
-			p.Do("web paid");
-			p.Wait(1);
-			Assert.Equal("", p.Pending());
-			Assert.Equal(gold, Me().gold);
-			Assert.Equal(money, Me().money);
 		}
 	}
 

@@ -126,6 +126,7 @@ namespace GameServerStub
         // shows the small horn count for hall and the big one for world (UIChatInput.onSelectionChange);
         // none left: NoHorn. The room channel (0) is free (type 0). Room and hall messages reach only
         // that room or hall tier.
+        // The real rule is unknown: a free room channel, and world for an unknown channel, are invented.
         [Wire("pubchat")]
         object PubChat(CSNetPubChat req)
         {

@@ -9,7 +9,8 @@ namespace GameServerStub
 {
     public partial class GameServer
     {
-        // Reply codes that SERVER2's handlers add; the client has no text for them, so it shows no alert.
+        // Reply codes invented by this stand-in (the real ones are unknown); the client has no text for
+        // them, so it shows no alert.
         public static class Ret2
         {
             public const int NoRoom = 21;       // the room is gone, or the player is in none
@@ -62,6 +63,7 @@ namespace GameServerStub
         int nextBattle = 1;
 
         // A quick-battle ask stays open this long (seconds).
+        // The real rule is unknown: the wait of 10 seconds is invented.
         public const int QuickWait = 10;
         // Dancers a battle holds (four spawn points in the game scene).
         public const int MaxDancers = 4;
@@ -104,6 +106,7 @@ namespace GameServerStub
         }
 
         // A song for a quick match: any of Music.xml but the tutorial (99999).
+        // The real rule is unknown: a random song is invented.
         int RandomSong()
         {
             List<int> ids = new List<int>();
@@ -140,6 +143,7 @@ namespace GameServerStub
         }
 
         // When every dancer is done the best one (two dancers or more) gets a won battle.
+        // The real rule is unknown: the win going to the best of two or more dancers is invented.
         void CloseIfDone(BattleRec b)
         {
             if (b.closed || b.dancers.Exists(d => !d.done)) return;
@@ -192,6 +196,7 @@ namespace GameServerStub
         }
 
         // The song's best results of all players, highest first, ten rows (the client reads only ret).
+        // The real rule is unknown: the ten rows and their order are invented.
         [Wire("musicdetail")]
         object MusicDetail(CSNetMusicRank req)
         {
@@ -224,6 +229,7 @@ namespace GameServerStub
         // ended. Nobody: ret 19 and the ask stays open (the client then dances alone, and a later
         // asker joins that battle on its song). With a waiting player whose battle has room, the
         // asker joins it; otherwise the waiting players and the asker get a new battle on a random song.
+        // The real rule is unknown: this matching is invented.
         [Wire("quickbattle")]
         object QuickBattle(CSQuickBattle req)
         {

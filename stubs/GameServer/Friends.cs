@@ -28,10 +28,12 @@ namespace GameServerStub
         readonly Dictionary<long, PlaceRec> places = new Dictionary<long, PlaceRec>();
 
         // A shake finds those who shook this many seconds before or after.
+        // The real rule is unknown: the window of 10 seconds is invented.
         public const int ShakeWindow = 10;
         // Nearby means within this many km (the real radius is unknown).
         public const double NearKm = 50;
         // Rows a search by name returns at most.
+        // The real rule is unknown: the limit of 20 rows is invented.
         public const int FindMax = 20;
 
         static (long, long) Pair(long a, long b)
@@ -130,6 +132,7 @@ namespace GameServerStub
         // A request to a name. Unknown name or oneself: NoPlayer; already friends: AlreadyFriends; a
         // second request is not stored twice; when the other side has already asked, both become
         // friends at once.
+        // The real rule is unknown: two crossed requests making friends at once is invented.
         [Wire("reqfriend")]
         object ReqFriend(CSRequestFriend req)
         {
@@ -168,6 +171,7 @@ namespace GameServerStub
         }
 
         // Players whose name contains the text (any case), not the asker; exact matches first.
+        // The real rule is unknown: this matching and order are invented.
         [Wire("findplayer")]
         object FindPlayer(CSFindPlayer req)
         {
@@ -245,6 +249,7 @@ namespace GameServerStub
 
         // Players whose last known place (shake or nearby) is within NearKm, nearest first. The request
         // carries no city, so PlayerRec.city stays as it is.
+        // The real rule is unknown: using the last reported place of each player is invented.
         [Wire("sideplayer")]
         object SidePlayer(CSNetShakeFriend req)
         {

@@ -16,6 +16,7 @@ namespace GameServerStub
 
         // usemc 1 (LOGINTYPE.UID): the device id mcno names the account, made on first use.
         // usemc 0 (LOGINTYPE.USERNAME): user and pwd must match a registered account.
+        // The real rule is unknown: making a device account on first use is invented.
         [Wire("logon")]
         object Logon(CSNetLogon req)
         {
@@ -42,6 +43,7 @@ namespace GameServerStub
 
         // The web sign-in page hands over user|key: the first sign-in of a name makes its account and
         // keeps the key; later ones must bring the same key.
+        // The real rule is unknown: keeping the first key stands in for the unknown verification of the web sign-in key.
         [Wire("vietnamlogin")]
         object VietnamLogin(CSLoginByVietnam req)
         {
@@ -67,6 +69,7 @@ namespace GameServerStub
 
         // Registers user/pwd. With mcno, the device account of that id gets the name (binding);
         // without, a new account is made.
+        // The real rule is unknown: binding the name to the device account of mcno is invented.
         [Wire("registeraccount")]
         object RegisterAccount(CSNetRegist req)
         {

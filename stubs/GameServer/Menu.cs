@@ -110,6 +110,7 @@ namespace GameServerStub
         }
 
         // Each gift is one stamina point; it may go past the six slots.
+        // The real rule is unknown: one point a gift, past the slots, is invented.
         public const int GiftPower = 1;
 
         [Wire("acceptpower")]
@@ -195,6 +196,7 @@ namespace GameServerStub
             return hs;
         }
 
+        // The real rule is unknown: a horn is small when the word "small" is in its config text.
         static bool IsSmallHorn(EquipConf e)
         {
             return e.name.IndexOf("small", StringComparison.OrdinalIgnoreCase) >= 0
@@ -257,6 +259,7 @@ namespace GameServerStub
                 {
                     // Buying while VIP adds 30 days to the end date; a lower level than the current
                     // one just extends the current level.
+                    // The real rule is unknown: adding 30 days and keeping the higher level are invented.
                     p.vipUntil = Math.Max(now, p.vipUntil) + VipDays * 86400L;
                 }
                 p.vip = Math.Max(cur, want);

@@ -11,6 +11,7 @@ namespace GameServerStub
 
         // rankid 0: money, 1: gold, 2: battles won; highest first, ties by the older character. page
         // starts at 0 with 8 rows a page; rank is the 1-based place; myrank is the asker's place.
+        // The real rule is unknown: ties going to the older character is invented.
         [Wire("rank")]
         object RankList(CSNetRank req)
         {

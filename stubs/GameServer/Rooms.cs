@@ -58,6 +58,7 @@ namespace GameServerStub
 
         // A new room plays the first song of Music.xml (lowest id, not the tutorial): the client looks
         // the room's song up in its config and skips the whole room tick if it is unknown.
+        // The real rule is unknown: the song a new room starts on is invented.
         int FirstSong()
         {
             int best = 0;
@@ -69,6 +70,7 @@ namespace GameServerStub
         }
 
         // The player leaves their room; the next seated player becomes host; an empty room goes.
+        // The real rule is unknown: the host passes to the next seated player (the lowest seat).
         void LeaveRoom(long pid)
         {
             RoomRec r = RoomOf(pid);
@@ -104,6 +106,7 @@ namespace GameServerStub
             }
         }
 
+        // The real rule is unknown: entering a hall is always OK.
         [Wire("enterdance")]
         object EnterDance(CSEnterDance req)
         {
@@ -131,6 +134,7 @@ namespace GameServerStub
         }
 
         // The creator leaves any room and takes seat 1 as host. An empty name is the creator's name.
+        // The real rule is unknown: seat 1 and the creator's name for an empty one are invented.
         [Wire("createroom")]
         object CreateRoom(CSCreateRoom req)
         {
@@ -153,6 +157,7 @@ namespace GameServerStub
         }
 
         // The password is compared as sent. The player takes the lowest free seat.
+        // The real rule is unknown: the seat given to a newcomer is invented.
         [Wire("enterroom")]
         object EnterRoom(CSEnterRoom req)
         {
@@ -264,6 +269,7 @@ namespace GameServerStub
 
         // The host starts when every guest is ready (alone is allowed) and no match of the room runs:
         // one battle on the room's song for everyone seated; the ready marks are used up.
+        // The real rule is unknown: the host may start alone.
         [Wire("openfight")]
         object OpenFight(CSOpenFight req)
         {

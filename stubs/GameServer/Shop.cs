@@ -14,6 +14,7 @@ namespace GameServerStub
         // for 1, each total floored after the VIP discount as UIBuy shows it (1.0, 0.95, 0.9). All or
         // nothing: an unknown id or a short balance refuses the whole list. An item already owned
         // gets its term extended; the reply lists the bag entries of the bought items.
+        // The real rule is unknown: NoMoney for an unknown item and the extended term are invented.
         [Wire("buy_equip")]
         object BuyEquip(CSNetBuyItem req)
         {
@@ -70,6 +71,7 @@ namespace GameServerStub
         // Wears the outfit "a|b|...". Every piece must be part of a default outfit, or be in the config
         // and owned; otherwise nothing changes and the reply is NoMoney (not paid for) with the
         // outfit still worn.
+        // The real rule is unknown: NoMoney for an unknown or unowned item is invented.
         [Wire("swap_equip")]
         object SwapEquip(CSNetSwapEquip req)
         {

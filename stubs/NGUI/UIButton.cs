@@ -16,7 +16,7 @@ public class UIButton : MonoBehaviour
 	}
 
 	/// <summary>True when go has a UIButton whose isEnabled is false (its collider would be off).</summary>
-	internal static bool IsSwitchedOff(GameObject go)
+	public static bool IsSwitchedOff(GameObject go)
 	{
 		UIButton button = go.GetComponent<UIButton>();
 		return button != null && !button.isEnabled;

@@ -8,19 +8,13 @@ public class UISprite : UIWidget
 		Simple,
 		Sliced,
 		Tiled,
-		Filled,
 	}
 
-	Type mType = Type.Simple;
 	string mSpriteName;
 	float mFillAmount = 1f;
 
 	/// <summary>How the sprite is drawn; the sliced and tiled subclasses fix it.</summary>
-	public virtual Type type
-	{
-		get { return mType; }
-		set { mType = value; }
-	}
+	public virtual Type type { get { return Type.Simple; } }
 
 	public string spriteName
 	{

@@ -7,7 +7,6 @@ public abstract class UITweener : MonoBehaviour
 	{
 		Linear,
 		EaseIn,
-		EaseOut,
 		BounceIn,
 	}
 
@@ -44,7 +43,6 @@ public abstract class UITweener : MonoBehaviour
 		switch (method)
 		{
 		case Method.EaseIn: return 1f - (float)System.Math.Sin(0.5 * System.Math.PI * (1f - t));
-		case Method.EaseOut: return (float)System.Math.Sin(0.5 * System.Math.PI * t);
 		case Method.BounceIn: return Bounce(t);
 		default: return t;
 		}

@@ -83,18 +83,12 @@ public static class Commands
 		return null;
 	}
 
-	static bool Disabled(GameObject go)
-	{
-		UIButton button = go.GetComponent<UIButton>();
-		return button != null && !button.isEnabled;
-	}
-
 	/// <summary>NGUI sends the touch to the object under the finger; a disabled button gets none.</summary>
 	static string Touch(string name, Action<GameObject> send)
 	{
 		GameObject go = Active(name);
 		if (go == null) return "no active object " + name;
-		if (Disabled(go)) return name + " is disabled";
+		if (UIButton.IsSwitchedOff(go)) return name + " is disabled";
 		send(go);
 		return "";
 	}
@@ -109,7 +103,7 @@ public static class Commands
 		string name = rest.Substring(0, last).Trim();
 		GameObject go = Active(name);
 		if (go == null) return "no active object " + name;
-		if (Disabled(go)) return name + " is disabled";
+		if (UIButton.IsSwitchedOff(go)) return name + " is disabled";
 		Vector3 point = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 		Input.mousePosition = point;
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -198,7 +192,7 @@ public static class Commands
 			}
 			UICheckbox checkbox = go.GetComponent<UICheckbox>();
 			if (checkbox != null) sb.Append(checkbox.isChecked ? " checkbox on" : " checkbox off");
-			if (Disabled(go)) sb.Append(" disabled");
+			if (UIButton.IsSwitchedOff(go)) sb.Append(" disabled");
 		}
 		return sb.ToString();
 	}

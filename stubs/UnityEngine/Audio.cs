@@ -69,19 +69,13 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool mute;
-        public bool loop;
-        public float volume = 1;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_Time;
 
         public bool isPlaying { get { return m_Playing; } }
 
         /// <summary>Playback position in seconds; runs with game time while playing and stops at the clip's end.</summary>
-        public float time
-        {
-            get { return m_Time; }
-            set { m_Time = clip == null ? 0 : Mathf.Clamp(value, 0, clip.length); }
-        }
+        public float time { get { return m_Time; } }
 
         /// <summary>Plays the clip from the current time (0 after Stop); a playing source restarts.</summary>
         public void Play()
@@ -104,9 +98,7 @@ namespace UnityEngine
                 if (!a.m_Playing || !Alive(a)) continue;
                 if (!Alive(a.clip)) { a.Stop(); continue; }
                 a.m_Time += dt;
-                if (a.m_Time < a.clip.length) continue;
-                if (a.loop && a.clip.length > 0) a.m_Time %= a.clip.length;
-                else a.Stop();
+                if (a.m_Time >= a.clip.length) a.Stop();
             }
         }
     }

@@ -14,24 +14,13 @@ namespace UnityEngine
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
         public Animation animation { get { return m_GameObject.animation; } }
-        public AudioSource audio { get { return m_GameObject.audio; } }
-        public Camera camera { get { return m_GameObject.camera; } }
-        public Renderer renderer { get { return m_GameObject.renderer; } }
-        public Collider collider { get { return m_GameObject.collider; } }
+        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            m_GameObject.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, null, options); }
     }
 
     public class Behaviour : Component
@@ -100,15 +89,7 @@ namespace UnityEngine
 
         public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this); }
 
-        public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1); }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { PlayerLoop.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { PlayerLoop.CancelInvokes(this, methodName); }
-
-        public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
     }
 
     /// <summary>Script methods are found by name at any access level, like Unity's messages.</summary>

@@ -5,12 +5,7 @@ namespace UnityEngine
 {
     public sealed class AnimationClip : Object
     {
-        float m_Length = 1;
-
-        public AnimationClip() { }
-        internal AnimationClip(string name, float length) { this.name = name; m_Length = length; }
-
-        public float length { get { return m_Length; } }
+        internal AnimationClip(string name) { this.name = name; }
     }
 
     /// <summary>Keeps clips by name and which one plays; nothing moves.</summary>
@@ -44,7 +39,7 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Play(string animation)
+        bool Play(string animation)
         {
             if (GetClip(animation) == null)
             {
@@ -58,12 +53,6 @@ namespace UnityEngine
         public void CrossFade(string animation) { Play(animation); }
 
         public void Stop() { m_Playing = null; }
-
-        public void Stop(string name) { if (m_Playing == name) m_Playing = null; }
-
-        public bool isPlaying { get { return m_Playing != null; } }
-
-        public bool IsPlaying(string name) { return m_Playing == name; }
     }
 
     public class Mesh : Object
@@ -88,7 +77,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
     }
 
     public class CapsuleCollider : Collider
@@ -96,12 +84,6 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         public float height = 2;
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
     }
 
     public sealed class Camera : Behaviour
@@ -122,7 +104,5 @@ namespace UnityEngine
 
         /// <summary>No projection: the position as is.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
 
-        public int GetInstanceID() { return m_ID; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // Unity: a destroyed object compares equal to null and converts to false.
@@ -52,12 +50,6 @@ namespace UnityEngine
             PlayerLoop.s_PendingDestroy.Add(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0) { Destroy(obj); return; }
-            if (Alive(obj)) PlayerLoop.s_Delayed.Add(new KeyValuePair<double, Object>(PlayerLoop.s_Time + t, obj));
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -70,9 +62,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
-
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type)).ToArray(); }
+        internal static Object[] FindObjectsOfType(Type type) { return new List<Object>(Find(type)).ToArray(); }
 
         // Active objects only, in creation order.
         static IEnumerable<Object> Find(Type type)
@@ -84,14 +74,6 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components.ToArray())
                     if (type.IsInstanceOfType(c) && Alive(c)) yield return c;
             }
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Instantiate(original);
-            Transform t = (o as GameObject)?.transform ?? (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
         }
 
         /// <summary>
@@ -132,7 +114,6 @@ namespace UnityEngine
         {
             GameObject dst = new GameObject(src.name, false);
             dst.m_ActiveSelf = src.m_ActiveSelf;
-            dst.layer = src.layer;
             if (parent != null) dst.transform.SetParentRaw(parent);
             Transform st = src.transform, dt = dst.transform;
             // The copy's root keeps the original's world position and rotation.
@@ -193,11 +174,9 @@ namespace UnityEngine
     {
         string m_Text = "";
 
-        public TextAsset() { }
         public TextAsset(string text) { m_Text = text ?? ""; }
 
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
         public override string ToString() { return m_Text; }
     }
 }

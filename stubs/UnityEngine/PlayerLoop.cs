@@ -29,22 +29,17 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1; } }
     }
 
     public static class Time
     {
         public static float deltaTime { get { return 1f / 60; } }
-        public static float time { get { return (float)PlayerLoop.s_Time; } }
         public static int frameCount { get { return PlayerLoop.s_Frame; } }
     }
 
     public static class Application
     {
         public static int targetFrameRate = -1;
-
-        public static int loadedLevel { get { return PlayerLoop.s_LoadedLevel; } }
 
         /// <summary>PlayerLoop.DataPath; made if missing, as Unity's folder always exists.</summary>
         public static string persistentDataPath
@@ -82,12 +77,10 @@ namespace UnityEngine
     {
         internal static double s_Time;
         internal static int s_Frame;
-        internal static int s_LoadedLevel;
         internal static int s_PendingLevel = -1;
         internal static int s_Building;
         internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Object> s_PendingDestroy = new List<Object>();
-        internal static readonly List<KeyValuePair<double, Object>> s_Delayed = new List<KeyValuePair<double, Object>>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         static readonly Queue<string[]> s_Native = new Queue<string[]>();
@@ -151,7 +144,6 @@ namespace UnityEngine
             GameObject.s_All.Clear();
             s_Behaviours.Clear();
             s_PendingDestroy.Clear();
-            s_Delayed.Clear();
             foreach (Coroutine co in s_Coroutines) co.m_Done = true;
             s_Coroutines.Clear();
             s_Invokes.Clear();
@@ -165,7 +157,6 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             s_Time = 0;
             s_Frame = 0;
-            s_LoadedLevel = 0;
             s_PendingLevel = -1;
             PlayerPrefs.Load();
         }
@@ -185,7 +176,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Frame();
         }
 
-        public static void SendNativeMessage(string objName, string method, string message)
+        static void SendNativeMessage(string objName, string method, string message)
         {
             lock (s_Native) s_Native.Enqueue(new[] { objName, method, message });
         }
@@ -222,8 +213,6 @@ namespace UnityEngine
             RunInvokes();
             AudioSource.Advance(Time.deltaTime);
 
-            for (int i = s_Delayed.Count - 1; i >= 0; i--)
-                if (s_Delayed[i].Key <= s_Time + 1e-9) { Object.Destroy(s_Delayed[i].Value); s_Delayed.RemoveAt(i); }
             FlushDestroyed();
 
             if (s_PendingLevel >= 0)
@@ -244,7 +233,6 @@ namespace UnityEngine
             foreach (GameObject go in GameObject.s_All.ToArray())
                 if (!go.m_Destroyed && go.transform.m_Parent == null && !go.m_Asset && !go.m_DontDestroy) Object.Destroy(go);
             FlushDestroyed();
-            s_LoadedLevel = level;
             string path = Path.Combine(ProjectRoot ?? ".", "Assets", "Scenes", level + ".txt");
             if (!File.Exists(path)) { Debug.LogError("Level '" + level + "' couldn't be loaded: no " + path); return; }
             foreach (GameObject root in Layout.Build(path, false)) root.Activate();
@@ -309,7 +297,7 @@ namespace UnityEngine
             {
                 s_Behaviours.Remove(mb);
                 StopCoroutines(mb);
-                CancelInvokes(mb, null);
+                CancelInvokes(mb);
             }
             if (c is AudioSource a) AudioSource.s_All.Remove(a);
         }
@@ -376,17 +364,10 @@ namespace UnityEngine
             s_Invokes.Add(new InvokeEntry { owner = owner, method = method, time = s_Time + Math.Max(0, time), rate = rate });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        static void CancelInvokes(MonoBehaviour owner)
         {
             foreach (InvokeEntry e in s_Invokes)
-                if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-                if (!e.cancelled && e.owner == (object)owner && e.method == method) return true;
-            return false;
+                if (e.owner == (object)owner) e.cancelled = true;
         }
 
         static void RunInvokes()

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        internal static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
 
@@ -33,7 +33,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { return false; }
     }
 
-    /// <summary>Kept in DataPath/playerprefs.txt ("S|I|F TAB key TAB value" a line), written on each Set.</summary>
+    /// <summary>Kept in DataPath/playerprefs.txt ("S|I TAB key TAB value" a line), written on each Set.</summary>
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, KeyValuePair<char, string>> s_Values = new Dictionary<string, KeyValuePair<char, string>>();
@@ -89,33 +89,11 @@ namespace UnityEngine
             Save();
         }
 
-        public static string GetString(string key) { return GetString(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Get(key, 'S') ?? defaultValue; }
+        public static string GetString(string key) { return Get(key, 'S') ?? ""; }
         public static void SetString(string key, string value) { Set(key, 'S', value ?? ""); }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { string v = Get(key, 'I'); return v == null ? defaultValue : int.Parse(v); }
+        public static int GetInt(string key) { string v = Get(key, 'I'); return v == null ? 0 : int.Parse(v); }
         public static void SetInt(string key, int value) { Set(key, 'I', value.ToString()); }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key, 'F');
-            return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
-        }
-        public static void SetFloat(string key, float value) { Set(key, 'F', value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-
-        public static bool HasKey(string key)
-        {
-            if (!s_Loaded) Load();
-            return s_Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (!s_Loaded) Load();
-            if (s_Values.Remove(key)) Save();
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -131,14 +109,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type m_Type0, m_Type1;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        internal readonly Type m_Type;
+        public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
 }

@@ -20,14 +20,10 @@ namespace UnityEngine
             set { localPosition = m_Parent == null ? value : value - m_Parent.position; }
         }
 
-        public Vector3 eulerAngles
+        internal Vector3 eulerAngles
         {
             get { return m_Parent == null ? localEulerAngles : m_Parent.eulerAngles + localEulerAngles; }
-            set { localEulerAngles = m_Parent == null ? value : value - m_Parent.eulerAngles; }
         }
-
-        public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
-        public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
 
         /// <summary>Setting it moves the object in the tree (keeping its world position); null makes it a root.</summary>
         public Transform parent
@@ -56,7 +52,7 @@ namespace UnityEngine
             if (value != null) value.m_Children.Add(this);
         }
 
-        public Transform root
+        internal Transform root
         {
             get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; }
         }
@@ -81,12 +77,6 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string name) { return Find(name); }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
-            return false;
-        }
 
         /// <summary>Enumerates a snapshot of the direct children.</summary>
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             m_Files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
@@ -28,7 +26,7 @@ namespace UnityEngine
     /// The request is made, synchronously, the first time the result is read or when a coroutine yields
     /// it (before the coroutine resumes). error is null on success, else the HTTP status or the exception's message.
     /// </summary>
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         internal static readonly Dictionary<string, byte[]> s_Cache = new Dictionary<string, byte[]>();
         static readonly HttpClient s_Http = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
@@ -41,8 +39,6 @@ namespace UnityEngine
         string m_Error;
         AssetBundle m_Bundle;
 
-        public WWW(string url) { m_Url = url; }
-
         public WWW(string url, WWWForm form) { m_Url = url; m_Form = form; }
 
         WWW(string url, string cacheKey) { m_Url = url; m_CacheKey = cacheKey; }
@@ -53,9 +49,6 @@ namespace UnityEngine
             return new WWW(url, url + "#" + version);
         }
 
-        public string url { get { return m_Url; } }
-        public bool isDone { get { Complete(); return true; } }
-        public float progress { get { Complete(); return 1; } }
         public string error { get { Complete(); return m_Error; } }
         public byte[] bytes { get { Complete(); return m_Bytes; } }
 
@@ -73,8 +66,6 @@ namespace UnityEngine
                 return m_Bundle;
             }
         }
-
-        public void Dispose() { }
 
         internal void Complete()
         {
@@ -160,7 +151,7 @@ namespace UnityEngine
             {
                 GameObject go = new GameObject(fileName, true);
                 Animation anim = go.AddComponent<Animation>();
-                anim.AddClip(new AnimationClip(words[1].Trim(), 1), words[1].Trim());
+                anim.AddClip(new AnimationClip(words[1].Trim()), words[1].Trim());
                 m_Main = anim;
             }
             else if (head == "GameObject" || head == "GameObject:" || first.StartsWith("GameObject:", StringComparison.Ordinal))
@@ -203,11 +194,6 @@ namespace UnityEngine
         {
             if (!m_Loaded.TryGetValue(name, out Object o) || !Alive(o)) m_Loaded[name] = o = new GameObject(name, true);
             return o;
-        }
-
-        public Object Load(string name, Type type)
-        {
-            return type == null || type.IsAssignableFrom(typeof(GameObject)) ? Load(name) : null;
         }
 
         public void Unload(bool unloadAllLoadedObjects)

@@ -1,4 +1,5 @@
-/* Stand-in for the iOS app's native plugin: alert and confirm boxes, the web page, the location; answered by the player's commands. */
+/* Stand-in for the iOS app's native plugin: alert and confirm boxes, the web page, the location; answered by the player's commands.
+   Three extra exports: UnityStub_SetSendMessage for the engine, UnityStub_Answer for the player's yes/no/web, UnityStub_Pending for tests. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
