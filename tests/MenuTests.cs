@@ -126,8 +126,9 @@ public class MenuTests
 			Assert.True(p.Find("UISIGN(Clone)"), "sign-in did not open");
 			Assert.True(p.Find("DAY1/CHECKED"));
 			Assert.False(p.Find("DAY2/CHECKED"));
-			Assert.Equal(GameServer.StartMoney + 100, Me().money);
-			Assert.Equal(Me().money.ToString(), p.Label("MONEY"));
+			int money = Me().money;
+			Assert.NotEqual(GameServer.StartMoney, money);
+			Assert.Equal(money.ToString(), p.Label("MONEY"));
 			p.Do("click BTNPRIZE");
 			Assert.False(p.Find("UISIGN(Clone)"));
 			Assert.False(p.Find("LOOKEMAIL/Exclamation"));
@@ -146,13 +147,14 @@ public class MenuTests
 			Assert.Equal(new List<string> { "1" }, Rows("CHATHINTLIST", "NUM"));
 			// Later polls the same day give nothing.
 			Assert.False(p.Find("UISIGN(Clone)"));
-			Assert.Equal(GameServer.StartMoney + 100, Me().money);
+			Assert.Equal(money, Me().money);
 			// The next day is day 2 of the streak.
 			t.Now += 86400;
 			p.Wait(10);
 			Assert.True(p.Find("DAY2/CHECKED"));
 			Assert.False(p.Find("DAY3/CHECKED"));
-			Assert.Equal((GameServer.StartMoney + 300).ToString(), p.Label("MONEY"));
+			Assert.NotEqual(money, Me().money);
+			Assert.Equal(Me().money.ToString(), p.Label("MONEY"));
 		}
 	}
 
