@@ -36,6 +36,23 @@ public static class NGUITools
 	}
 
 	/// <summary>The T on go or on the nearest ancestor that has one; null if none.</summary>
+	/// <summary>
+	/// Puts the active children of t, in child order, one step below the other: child i at
+	/// (0, -step * i), keeping its z. Inactive children are skipped, as NGUI's hideInactive does.
+	/// Used by UIGrid and UITable, which differ here only in the step.
+	/// </summary>
+	internal static void Stack(Transform t, float step)
+	{
+		int index = 0;
+		for (int i = 0; i < t.childCount; ++i)
+		{
+			Transform child = t.GetChild(i);
+			if (!child.gameObject.activeSelf) continue;
+			child.localPosition = new Vector3(0f, -step * index, child.localPosition.z);
+			++index;
+		}
+	}
+
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
 		if (go == null) return null;

@@ -11,20 +11,9 @@ public class UIGrid : MonoBehaviour
 		Reposition();
 	}
 
-	/// <summary>
-	/// Puts the active children, in child order, one cell below the other: child i at
-	/// (0, -cellHeight * i), keeping its z. Inactive children are skipped, as NGUI's hideInactive does.
-	/// </summary>
+	/// <summary>Puts the active children, in child order, one cell below the other.</summary>
 	public void Reposition()
 	{
-		Transform t = transform;
-		int index = 0;
-		for (int i = 0; i < t.childCount; ++i)
-		{
-			Transform child = t.GetChild(i);
-			if (!child.gameObject.activeSelf) continue;
-			child.localPosition = new Vector3(0f, -cellHeight * index, child.localPosition.z);
-			++index;
-		}
+		NGUITools.Stack(transform, cellHeight);
 	}
 }

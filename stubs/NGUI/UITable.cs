@@ -11,17 +11,9 @@ public class UITable : MonoBehaviour
 		Reposition();
 	}
 
-	/// <summary>Puts the active children, in child order, at (0, -rowHeight * i), keeping their z.</summary>
+	/// <summary>Puts the active children, in child order, one row below the other.</summary>
 	public void Reposition()
 	{
-		Transform t = transform;
-		int index = 0;
-		for (int i = 0; i < t.childCount; ++i)
-		{
-			Transform child = t.GetChild(i);
-			if (!child.gameObject.activeSelf) continue;
-			child.localPosition = new Vector3(0f, -rowHeight * index, child.localPosition.z);
-			++index;
-		}
+		NGUITools.Stack(transform, rowHeight);
 	}
 }
