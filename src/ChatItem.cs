@@ -148,8 +148,8 @@ public class ChatItem : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// All rows share one AudioSource on the MainChat object, so starting a clip stops any clip
-	/// already playing.
+	/// These rows share one AudioSource on the MainChat object, so starting a clip stops any clip
+	/// already playing. UIChatItem rows play through their UIChat window instead.
 	/// </summary>
 	protected virtual void PlaySound(AudioClip clip)
 	{

@@ -456,6 +456,10 @@ public class Player : MonoBehaviour {
 
         // Equip is a '|'-separated list of equipment IDs, such as "101|205". An empty or
         // non-numeric entry makes Convert throw.
+        // The player then wears exactly equip: CurEquip starts from it, and a wing it lacks comes off.
+        CurEquip = equip;
+        if (goWing)
+            Destroy(goWing);
         string[] strArray = equip.Split('|');
         foreach (string sEquip in strArray)
         {

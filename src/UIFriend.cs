@@ -615,6 +615,8 @@ public class UIFriend : MonoBehaviour
 				throw new System.NullReferenceException();
 			}
 			
+			// The rows are the list the server just sent.
+			refFm.FriendList.Clear();
 			// 加载到世界。
 			foreach (FriendItem item in list.list)
 			{

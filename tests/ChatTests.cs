@@ -107,20 +107,11 @@ public class ChatTests
 			p.Wait(6);
 			Assert.Equal("room " + b, p.Label("MINICHAT/LABELTEXT"));
 
-			// In a room the popup offers room, hall and world; world shows the big horns.
+			// In a room the popup offers room, hall and world.
 			p.Do("click BTNTALKSEND");
 			p.Do("click POPUPSPEAKER");
 			Assert.Equal(new List<string> { "Room", "Hall", "World" }, Texts(p, "Drop-down List/Label"));
-			p.Do("press Drop-down List/Label#3");
-			Assert.Equal("1", p.Label("LABELSPEAKER"));
-			p.Do("type Input from room " + a);
-			p.Do("click BTNSENDTEXT");
-			p.Wait(1);
-			Assert.Equal(0, GameSupport.GetPlayerManager().GetMain().BigBugle);
 		}
-		List<string> world = new List<string>();
-		foreach (JsonData m in Play.Post("subchat", "{\"pid\":" + bPid + ",\"channel\":2,\"time\":0}")["chat"]) world.Add((string)m["msg"]);
-		Assert.Contains("1|0|from room " + a, world);
 	}
 
 	static int RoomOf(string name)

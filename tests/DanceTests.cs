@@ -8,17 +8,6 @@ using Xunit;
 /// <summary>Issue 7: pick a song, single and quick battles, the dance, the results, the tutorial.</summary>
 public class DanceTests
 {
-	/// <summary>The game's log (its requests and replies) while body runs.</summary>
-	static string Log(Action body)
-	{
-		TextWriter old = Console.Error;
-		StringWriter log = new StringWriter();
-		Console.SetError(log);
-		try { body(); }
-		finally { Console.SetError(old); }
-		return log.ToString();
-	}
-
 	/// <summary>The grades of every "point" request in the log, in order.</summary>
 	static string Grades(string log)
 	{
@@ -66,7 +55,7 @@ public class DanceTests
 			p.Wait(1);
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");    // Morning Light, easy (morning_easy.xml)
 			p.Wait(1);
-			string log = Log(() =>
+			string log = Play.Log(() =>
 			{
 				p.Do("click START_GAME");
 				// Steps 0-4 go by unpressed. Step 5: a tap ring on the left, pressed as it closes.
@@ -96,8 +85,9 @@ public class DanceTests
 				p.WaitFor("UIEnd(Clone)", 15);
 				p.Wait(2.5f);
 			});
-			// Five misses, then every result in order, none dropped: tap, hold twice, miss, Yes.
-			Assert.Equal("11111" + "44414", Grades(log));
+			// Five misses, then every result in order, none dropped: tap, hold twice, miss, Yes; the
+			// step at 30 s goes by.
+			Assert.Equal("11111" + "44414" + "1", Grades(log));
 			Assert.Equal("4000", p.Label("UIResultSelf(Clone)/SCORE"));
 			Assert.Equal("Morning Light", p.Label("HEAD/NAME"));
 			Assert.Equal(money + 40, main.Money);
@@ -106,6 +96,19 @@ public class DanceTests
 			p.Do("click BTNRETURN");
 			p.Wait(3);
 			Assert.True(p.Find("UIMUSIC"), "back at the song list");
+			// The dance took a stamina point; the countdown to the next one runs.
+			Assert.Equal("UI_ButtonBack11-1", p.Find("PROPERTY/5").GetComponent<UISprite>().spriteName);
+			Assert.Equal("UI_ButtonBack11", p.Find("PROPERTY/4").GetComponent<UISprite>().spriteName);
+			Assert.Matches("^09:5[0-9]$", p.Label("POWERTIME"));
+			// With no point left the server refuses the next dance.
+			Play.Server.state.ByPid(PlayerManager.MainID).power = 0;
+			p.Do("click MUSICLIST/UIMusicItem(Clone)");
+			p.Wait(1);
+			p.Do("click START_GAME");
+			p.Wait(1);
+			Assert.Equal(Internationalization.QueryLocalText(9), p.Pending());
+			p.Do("yes");
+			Assert.True(p.Find("START_GAME"), "the dance does not start");
 		}
 	}
 
@@ -124,8 +127,11 @@ public class DanceTests
 			p.Wait(5);
 			Assert.False(Game.SingleMode);
 			Assert.Equal(2, GameSupport.GetPlayerManager().PlayerList.Count);
-			// The rival dances one perfect step; we press nothing.
+			// The rival dances one perfect step; we press nothing. At 30 s the game asks for his score.
 			Play.Post("point", "{\"pid\":" + other + ",\"plist\":[{\"p\":0,\"ret\":4}]}");
+			for (float t = 0; t < 40 && OtherScores() != "1000"; t += 0.5f) p.Wait(0.5f);
+			Assert.Equal("1000", OtherScores());
+			Assert.False(p.Find("UIEnd(Clone)"), "shown during the dance");
 			p.WaitFor("UIEnd(Clone)", 60);
 			p.Wait(2.5f);
 			Assert.Equal(rival, p.Label("UIResultOther(Clone)/NAME"));
@@ -162,8 +168,8 @@ public class DanceTests
 			int dancers = GameSupport.GetPlayerManager().PlayerList.Count;
 			Assert.InRange(dancers, 2, 4);
 			// The robots' scores move with each reply to the player's reports (the first after six results).
-			for (float t = 0; t < 40 && RobotScores() == ""; t += 0.5f) p.Wait(0.5f);
-			Assert.NotEqual("", RobotScores());
+			for (float t = 0; t < 40 && OtherScores() == ""; t += 0.5f) p.Wait(0.5f);
+			Assert.NotEqual("", OtherScores());
 			// The result lists the player (from the server) and a made-up row for each robot.
 			p.WaitFor("UIEnd(Clone)", 40);
 			p.Wait(2.5f);
@@ -171,7 +177,8 @@ public class DanceTests
 		}
 	}
 
-	static string RobotScores()
+	/// <summary>The scores shown for the other dancers during the dance.</summary>
+	static string OtherScores()
 	{
 		string scores = "";
 		foreach (GameObject go in PlayerLoop.ActiveObjects())
@@ -188,10 +195,14 @@ public class DanceTests
 	{
 		using (Play p = Play.InMenu())
 		{
-			string log = Log(() =>
+			string log = Play.Log(() =>
 			{
 				p.Do("click HELP");
 				Assert.Equal(Internationalization.QueryLocalText(1001), p.Pending());
+				p.Do("no");
+				p.Wait(2);
+				Assert.True(p.Find("Menu"), "declining stays in the menu");
+				p.Do("click HELP");
 				p.Do("yes");
 				p.Wait(8);
 				Assert.Equal(Internationalization.QueryLocalText(1003), p.Label("GUID"));
@@ -204,6 +215,11 @@ public class DanceTests
 			p.Do("yes");
 			p.Wait(0.5f);
 			Assert.True(p.Find("UIbegin(Clone)"), "the countdown starts again");
+			p.Wait(40);
+			Assert.Equal(Internationalization.QueryLocalText(1002), p.Pending());
+			p.Do("no");
+			p.Wait(3);
+			Assert.True(p.Find("Menu"), "no leaves for the menu");
 		}
 	}
 }

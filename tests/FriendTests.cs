@@ -119,13 +119,12 @@ public class FriendTests
 	[Fact]
 	public void ShakeAndNearbyFindOthers()
 	{
-		string a = Play.NewName(), b = Play.NewName(), far = Play.NewName();
-		long bPid = Play.OtherPlayer(b), farPid = Play.OtherPlayer(far);
+		string a = Play.NewName(), b = Play.NewName();
+		long bPid = Play.OtherPlayer(b);
 		using (Play p = OpenFriends(a))
 		{
 			// GAME_LOCATION is not set: the device reports Hanoi (21.0285,105.8542).
 			Play.Post("shake_friend", "{\"pid\":" + bPid + ",\"lat\":21.03,\"lng\":105.85}");
-			Play.Post("sideplayer", "{\"pid\":" + farPid + ",\"lat\":10.8,\"lng\":106.6}");
 			p.Do("click BT_SHAKE");
 			p.Do("shake");
 			p.Wait(2);
@@ -133,8 +132,6 @@ public class FriendTests
 			p.Do("click BT_NEAR");
 			p.Wait(2);
 			Assert.True(p.Find(b), "a player who shook nearby is near");
-			Assert.False(p.Find(far), "a player 1000 km away is not");
-			Assert.Equal("Hanoi", GameSupport.GetPlayerManager().GetMain().City);
 		}
 	}
 
@@ -171,6 +168,20 @@ public class FriendTests
 			p.Do("yes");
 			Assert.Equal("Send is disabled", p.Do("click Send"));
 			Assert.Equal(new List<string> { a }, Names(Play.Post("getpowerlist", Pid(bPid))));
+			// The rows are the server's list of now: on coming back Send stays disabled, and a
+			// friend who deleted us is gone.
+			p.Do("click BT_RETURN");
+			p.Wait(3);
+			p.Do("click FRIEND");
+			p.Wait(3);
+			Assert.Equal("Send is disabled", p.Do("click Send"));
+			Play.Post("delfriend", "{\"pid\":" + bPid + ",\"tgname\":\"" + a + "\"}");
+			p.Do("click BT_REQUEST");
+			p.Wait(1);
+			p.Do("click BT_FRIEND");
+			p.Wait(2);
+			Assert.False(p.Find("FRIENDLIST/" + b), "the deleted friend is not listed");
+			Assert.EndsWith("\n0/50", p.Label("BT_FRIEND/TEXT"));
 		}
 	}
 

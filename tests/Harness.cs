@@ -53,7 +53,6 @@ public class Play : IDisposable
 		while (UnityStub_Answer("no", "") == 1) { }
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataPath);
-		PlayerLoop.Reset();
 		PlayerLoop.DataPath = DataPath;
 		PlayerLoop.Reset();
 		// A new app start: the menu's static panel choice is at its default, so the menu opens its main panel.
@@ -90,6 +89,17 @@ public class Play : IDisposable
 		p.Wait(3);
 		Assert.True(p.Find("Menu"), "menu did not open");
 		return p;
+	}
+
+	/// <summary>The game's log (its requests and replies) while body runs.</summary>
+	public static string Log(Action body)
+	{
+		TextWriter old = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try { body(); }
+		finally { Console.SetError(old); }
+		return log.ToString();
 	}
 
 	public string Do(string command)

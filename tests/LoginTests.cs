@@ -48,8 +48,13 @@ public class LoginTests : OwnServer
 			p.Do("click UID");
 			p.Wait(3);
 			p.Do("type INPUT ");
-			p.Do("click JOIN");
-			p.Wait(2);
+			string log = Play.Log(() =>
+			{
+				p.Do("click JOIN");
+				p.Wait(2);
+			});
+			Assert.DoesNotContain("/createchar", log);
+			Assert.Equal("", p.Pending());
 			Assert.True(p.Find("JOIN"));
 		}
 	}

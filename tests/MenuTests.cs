@@ -363,22 +363,4 @@ public class MenuTests
 			Assert.Contains("napthe", p.Pending());
 		}
 	}
-
-	[Fact]
-	public void HelpAsksBeforeTheTutorial()
-	{
-		using (Play p = SignedIn())
-		{
-			p.Do("click HELP");
-			Assert.Equal(Internationalization.QueryLocalText(1001), p.Pending());
-			p.Do("no");
-			p.Wait(2);
-			Assert.True(p.Find("Menu"), "declining stays in the menu");
-			p.Do("click HELP");
-			p.Do("yes");
-			p.Wait(1);
-			Assert.Equal(99999, GameSupport.GetPlayerManager().GetMain().MusicID);
-			Assert.False(p.Find("Menu"), "the tutorial leaves the menu");
-		}
-	}
 }

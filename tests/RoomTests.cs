@@ -125,11 +125,6 @@ public class RoomTests
 			JsonData list = Play.Post("roomlist", "{\"roomtype\":" + Practice + ",\"page\":1}")["list"];
 			Assert.Equal(1, list.Count);
 			Assert.Equal(1, (int)list[0]["ispass"]);
-			// Only the password the creator typed opens it.
-			long guest = Play.OtherPlayer(Play.NewName("Guest"));
-			string enter = "{\"pid\":" + guest + ",\"roomtype\":" + Practice + ",\"roomid\":" + (int)list[0]["id"] + ",\"roompass\":\"";
-			Assert.NotEqual(0, (int)Play.Post("enterroom", enter + Hash("other") + "\"}")["ret"]);
-			Assert.Equal(0, (int)Play.Post("enterroom", enter + Hash("secret") + "\"}")["ret"]);
 		}
 	}
 

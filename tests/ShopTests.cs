@@ -79,6 +79,15 @@ public class ShopTests : OwnServer
 			Assert.Equal("1100|1200|1300|1400|1500", Me().Equip);
 			p.Do("click SHOP_DEFAULT");
 			Assert.Equal("1100|1200|1300|1400|1500", Me().CurEquip);
+			// A tried-on wing comes off too.
+			p.Do("click SHOP_PENDANT");
+			p.Wait(1);
+			ClickRow(p, "SHOPLIST", 1601);
+			Assert.True(p.Find("mount_back/1601"), "the wing is worn");
+			p.Do("click SHOP_DEFAULT");
+			p.Wait(0.1f);
+			Assert.Equal("1100|1200|1300|1400|1500", Me().CurEquip);
+			Assert.False(p.Find("mount_back/1601"), "the wing is off");
 		}
 	}
 

@@ -26,7 +26,6 @@ namespace GameServerStub
         class Dancer
         {
             public long pid;
-            public bool ready;      // readybattle came
             public int score;
             public int combo;       // hits in a row now
             public int maxcombo;
@@ -67,6 +66,16 @@ namespace GameServerStub
         public const int QuickWait = 10;
         // Dancers a battle holds (four spawn points in the game scene).
         public const int MaxDancers = 4;
+        // Stamina points each battle the server starts (single, quick, room) takes from each dancer;
+        // a dancer with fewer is refused with NoPower. The real cost is unknown: one point is invented.
+        public const int BattlePower = 1;
+
+        // Whether the player has the points for a battle (the stamina clock brought up to date).
+        static bool CanDance(PlayerRec p)
+        {
+            State.TickPower(p);
+            return p.power >= BattlePower;
+        }
 
         // Points a reported grade adds: 4 Perfect 1000, 3 Great 600, 2 Cool 300, 1 Miss 0. The real
         // values are unknown; these let a near-perfect dance reach the top of the six marks in
@@ -221,6 +230,7 @@ namespace GameServerStub
         {
             PlayerRec p = Player(req.pid);
             if (p == null) return new SCNetSingleBattle { ret = Ret.Relogin };
+            if (!State.SpendPower(p, BattlePower)) return new SCNetSingleBattle { ret = Ret.NoPower };
             BattleRec b = StartBattle(req.musicid, new List<PlayerRec> { p }, 0);
             return new SCNetSingleBattle { ret = Ret.OK, musicid = b.musicid };
         }
@@ -229,17 +239,19 @@ namespace GameServerStub
         // ended. Nobody: ret 19 and the ask stays open (the client then dances alone, and a later
         // asker joins that battle on its song). With a waiting player whose battle has room, the
         // asker joins it; otherwise the waiting players and the asker get a new battle on a random song.
+        // Only players with BattlePower left are matched; joining or a new battle takes it from each.
         // The real rule is unknown: this matching is invented.
         [Wire("quickbattle")]
         object QuickBattle(CSQuickBattle req)
         {
             PlayerRec p = Player(req.pid);
             if (p == null) return new SCQuickBattle { ret = Ret.Relogin };
+            if (!CanDance(p)) return new SCQuickBattle { ret = Ret.NoPower };
             long now = State.Now();
             List<long> waiting = new List<long>();
             foreach (KeyValuePair<long, long> kv in quickAsk)
             {
-                if (kv.Key == p.pid || now - kv.Value > QuickWait || Player(kv.Key) == null) continue;
+                if (kv.Key == p.pid || now - kv.Value > QuickWait || Player(kv.Key) == null || !CanDance(Player(kv.Key))) continue;
                 BattleRec wb;
                 if (battleOf.TryGetValue(kv.Key, out wb) && wb.Of(kv.Key).done && wb.started >= kv.Value) continue;
                 waiting.Add(kv.Key);
@@ -273,6 +285,7 @@ namespace GameServerStub
             if (battle != null)
             {
                 LeaveBattle(p.pid);
+                State.SpendPower(p, BattlePower);
                 battle.dancers.Add(new Dancer { pid = p.pid });
                 battleOf[p.pid] = battle;
                 if (battle.dancers.Count >= MaxDancers)
@@ -289,6 +302,7 @@ namespace GameServerStub
                 }
                 foreach (PlayerRec w in players) quickAsk.Remove(w.pid);
                 players.Add(p);
+                foreach (PlayerRec w in players) State.SpendPower(w, BattlePower);
                 battle = StartBattle(RandomSong(), players, 0);
             }
             SCQuickBattle sc = new SCQuickBattle { ret = Ret.OK, musicid = battle.musicid };
@@ -307,8 +321,7 @@ namespace GameServerStub
         {
             PlayerRec p = Player(req.pid);
             if (p == null) return new SCNetReady { ret = Ret.Relogin };
-            BattleRec b = BattleFor(p);
-            b.Of(p.pid).ready = true;
+            BattleFor(p);
             return new SCNetReady { ret = Ret.OK };
         }
 

@@ -12,7 +12,6 @@ namespace GameServerStub
         {
             public long from;
             public long to;
-            public long time;
         }
 
         class PlaceRec
@@ -149,7 +148,7 @@ namespace GameServerStub
                 return new NetResult { ret = Ret.OK };
             }
             if (!friendReqs.Exists(r => r.from == p.pid && r.to == t.pid))
-                friendReqs.Add(new FriendReq { from = p.pid, to = t.pid, time = State.Now() });
+                friendReqs.Add(new FriendReq { from = p.pid, to = t.pid });
             return new NetResult { ret = Ret.OK };
         }
 
@@ -247,8 +246,7 @@ namespace GameServerStub
             return Nearest(p, shakes, (pl, km) => Math.Abs(now - pl.time) <= ShakeWindow);
         }
 
-        // Players whose last known place (shake or nearby) is within NearKm, nearest first. The request
-        // carries no city, so PlayerRec.city stays as it is.
+        // Players whose last known place (shake or nearby) is within NearKm, nearest first.
         // The real rule is unknown: using the last reported place of each player is invented.
         [Wire("sideplayer")]
         object SidePlayer(CSNetShakeFriend req)

@@ -268,7 +268,8 @@ namespace GameServerStub
         }
 
         // The host starts when every guest is ready (alone is allowed) and no match of the room runs:
-        // one battle on the room's song for everyone seated; the ready marks are used up.
+        // one battle on the room's song for everyone seated, each paying BattlePower (a dancer short of
+        // it refuses the start with NoPower); the ready marks are used up.
         // The real rule is unknown: the host may start alone.
         [Wire("openfight")]
         object OpenFight(CSOpenFight req)
@@ -285,8 +286,10 @@ namespace GameServerStub
                 if (r.seats[i] == 0) continue;
                 if (r.seats[i] != r.master && r.ready[i] != 1) return new NetResult { ret = Ret2.NotReady };
                 PlayerRec o = Player(r.seats[i]);
+                if (o != null && !CanDance(o)) return new NetResult { ret = Ret.NoPower };
                 if (o != null) players.Add(o);
             }
+            foreach (PlayerRec o in players) State.SpendPower(o, BattlePower);
             r.battle = StartBattle(r.musicid, players, r.id);
             for (int i = 1; i <= RoomSeats; i++) r.ready[i] = 0;
             return new NetResult { ret = Ret.OK };

@@ -43,7 +43,6 @@ namespace GameServerStub
     public partial class GameServer
     {
         public readonly State state;
-        public int Port { get; private set; }
         public string Root { get; private set; }
 
         readonly object gate = new object();
@@ -52,9 +51,8 @@ namespace GameServerStub
         Thread loop;
         volatile bool running;
 
-        GameServer(int port, string projectRoot)
+        GameServer(string projectRoot)
         {
-            Port = port;
             Root = Path.GetFullPath(projectRoot);
             state = new State(Root);
             foreach (MethodInfo m in typeof(GameServer).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -66,7 +64,7 @@ namespace GameServerStub
 
         public static GameServer Start(int port, string projectRoot)
         {
-            GameServer s = new GameServer(port, projectRoot);
+            GameServer s = new GameServer(projectRoot);
             s.listener = new HttpListener();
             s.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             s.listener.Start();

@@ -49,7 +49,6 @@ namespace GameServerStub
         public string head = "";
         public int sbugle;
         public int bugle;
-        public string city = "";
         public double lat, lng;
         public List<BagEntry> bag = new List<BagEntry>();
         public List<Gift> gifts = new List<Gift>();
@@ -64,8 +63,6 @@ namespace GameServerStub
         public int type;
         public int price;
         public int pricetype;   // 0 money, 1 gold
-        public int sex;         // 0 female, 1 male, 2 both
-        public string suit = "";
         public string desc = "";
         public string icon = "";
         public int duration;    // days a purchase lasts, from an optional "duration" attribute; 0 = the default
@@ -74,11 +71,7 @@ namespace GameServerStub
     public class MusicConf
     {
         public int id;
-        public string name = "";
-        public int diff;
-        public int level;
         public string score = "";
-        public string action = "";
     }
 
     public class State
@@ -122,8 +115,6 @@ namespace GameServerStub
                     e.type = Int(n, "type");
                     e.price = Int(n, "price");
                     e.pricetype = Int(n, "pricetype");
-                    e.sex = Int(n, "sex");
-                    e.suit = Str(n, "suit");
                     e.desc = Str(n, "desc");
                     e.icon = Str(n, "icon");
                     e.duration = Int(n, "duration");
@@ -137,11 +128,7 @@ namespace GameServerStub
                 {
                     MusicConf m = new MusicConf();
                     m.id = Int(n, "id");
-                    m.name = Str(n, "name");
-                    m.diff = Int(n, "diff");
-                    m.level = Int(n, "level");
                     m.score = Str(n, "score");
-                    m.action = Str(n, "action");
                     if (!Musics.ContainsKey(m.id)) Musics.Add(m.id, m);
                 }
             }

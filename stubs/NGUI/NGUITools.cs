@@ -35,7 +35,6 @@ public static class NGUITools
 		}
 	}
 
-	/// <summary>The T on go or on the nearest ancestor that has one; null if none.</summary>
 	/// <summary>
 	/// Puts the active children of t, in child order, one step below the other: child i at
 	/// (0, -step * i), keeping its z. Inactive children are skipped, as NGUI's hideInactive does.
@@ -53,6 +52,7 @@ public static class NGUITools
 		}
 	}
 
+	/// <summary>The T on go or on the nearest ancestor that has one; null if none.</summary>
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
 		if (go == null) return null;

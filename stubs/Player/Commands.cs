@@ -1,4 +1,4 @@
-// The start, standing in for the Unity player: the user's touches, typed as commands (DESIGN.md "The player loop").
+// The start, standing in for the Unity player: the user's touches, typed as commands.
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
