@@ -454,12 +454,13 @@ public class Player : MonoBehaviour {
         if (!em)
             throw new System.NullReferenceException();
 
-        // Equip is a '|'-separated list of equipment IDs, such as "101|205". An empty or
-        // non-numeric entry makes Convert throw.
         // The player then wears exactly equip: CurEquip starts from it, and a wing it lacks comes off.
         CurEquip = equip;
         if (goWing)
             Destroy(goWing);
+
+        // Equip is a '|'-separated list of equipment IDs, such as "101|205". An empty or
+        // non-numeric entry makes Convert throw.
         string[] strArray = equip.Split('|');
         foreach (string sEquip in strArray)
         {
