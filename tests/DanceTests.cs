@@ -97,8 +97,7 @@ public class DanceTests
 			p.Wait(3);
 			Assert.True(p.Find("UIMUSIC"), "back at the song list");
 			// The dance took a stamina point; the countdown to the next one runs.
-			Assert.Equal("UI_ButtonBack11-1", p.Find("PROPERTY/5").GetComponent<UISprite>().spriteName);
-			Assert.Equal("UI_ButtonBack11", p.Find("PROPERTY/4").GetComponent<UISprite>().spriteName);
+			Assert.Equal("xxxxx-", p.Slots());
 			Assert.Matches("^09:5[0-9]$", p.Label("POWERTIME"));
 			// With no point left the server refuses the next dance.
 			Play.Server.state.ByPid(PlayerManager.MainID).power = 0;

@@ -139,6 +139,15 @@ public class Play : IDisposable
 		return go.GetComponent<UILabel>().text;
 	}
 
+	/// <summary>The menu's six stamina slots, x filled, - empty.</summary>
+	public string Slots()
+	{
+		string s = "";
+		for (int i = 0; i < 6; i++)
+			s += Find("PROPERTY/" + i).GetComponent<UISprite>().spriteName == "UI_ButtonBack11" ? "x" : "-";
+		return s;
+	}
+
 	/// <summary>How many active objects are named name.</summary>
 	public int Count(string name)
 	{

@@ -50,15 +50,6 @@ public class MenuTests
 		return rows;
 	}
 
-	/// <summary>The six stamina slots, x filled, - empty.</summary>
-	static string Slots()
-	{
-		string s = "";
-		for (int i = 0; i < 6; i++)
-			s += Commands.Active("PROPERTY/" + i).GetComponent<UISprite>().spriteName == "UI_ButtonBack11" ? "x" : "-";
-		return s;
-	}
-
 	/// <summary>Stops the server's clock for a test; Now moves it on.</summary>
 	sealed class FrozenClock : IDisposable
 	{
@@ -91,7 +82,7 @@ public class MenuTests
 				Assert.Equal(Me().money.ToString(), p.Label("MONEY"));
 				Assert.Equal(Me().gold.ToString(), p.Label("GOLD"));
 				Assert.False(p.Find("PLAYERVIP").GetComponent<UISprite>().enabled);
-				Assert.Equal("xxxxxx", Slots());
+				Assert.Equal("xxxxxx", p.Slots());
 				Assert.Equal("MAX", p.Label("POWERTIME"));
 				data = p.DataPath;
 				// Four points left, the next one due in 10 s; an item in the bag.
@@ -102,13 +93,13 @@ public class MenuTests
 			using (Play p = SignedIn(data))
 			{
 				Assert.Contains(GameSupport.GetPlayerManager().GetMain().EquipList, b => b.itemid == 2101);
-				Assert.Equal("xxxx--", Slots());
+				Assert.Equal("xxxx--", p.Slots());
 				Assert.Matches("^00:0[0-9]$", p.Label("POWERTIME"));
 				// At the end of the countdown the character is synced again.
 				Me().money = 1234;
 				t.Now += 10;
 				p.Wait(10);
-				Assert.Equal("xxxxx-", Slots());
+				Assert.Equal("xxxxx-", p.Slots());
 				Assert.Matches("^09:5[0-9]$", p.Label("POWERTIME"));
 				Assert.Equal(5, GameSupport.GetPlayerManager().GetMain().Power);
 				Assert.Equal("1234", p.Label("MONEY"));

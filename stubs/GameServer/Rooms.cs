@@ -286,8 +286,9 @@ namespace GameServerStub
                 if (r.seats[i] == 0) continue;
                 if (r.seats[i] != r.master && r.ready[i] != 1) return new NetResult { ret = Ret2.NotReady };
                 PlayerRec o = Player(r.seats[i]);
-                if (o != null && !CanDance(o)) return new NetResult { ret = Ret.NoPower };
-                if (o != null) players.Add(o);
+                if (o == null) continue;
+                if (!CanDance(o)) return new NetResult { ret = Ret.NoPower };
+                players.Add(o);
             }
             foreach (PlayerRec o in players) State.SpendPower(o, BattlePower);
             r.battle = StartBattle(r.musicid, players, r.id);
