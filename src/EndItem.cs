@@ -212,7 +212,7 @@ public class UIEquipItem : UIChildItem
         {
             if (dValue.ContainsKey(COLOR))
             {
-                UISprite go = dValue[TYPE].GetComponent<UISprite>();
+                UISprite go = dValue[COLOR].GetComponent<UISprite>();
                 if (go)
                 {
                     go.color = value;

@@ -168,8 +168,9 @@ public class UIBuy : MonoBehaviour {
 	            } 
 	            else
 	            {
-	                // With nothing of this price type in the cart, all three labels show 0,
-	                // including the balance.
+	                // With nothing of this price type in the cart nothing is spent: the cost
+	                // shows 0, the balance and the remaining show what the player has.
+	                nAry[0] = nAry[2] = player.Gold;
 	                UpdateGold(nAry);
 	            }
 	            
@@ -182,6 +183,7 @@ public class UIBuy : MonoBehaviour {
 	            } 
 	            else
 	            {
+	                nAry[0] = nAry[2] = player.Money;
 	                UpdateMoney(nAry);
 	            }
 	            
@@ -328,6 +330,7 @@ public class UIBuy : MonoBehaviour {
                 {
                     player.EquipList.Add(o);
                 }
+                dEquip.Clear();
                 Clearup();
                 Menu.GetMenuSystem().Hide("UIBUY");
             }

@@ -193,6 +193,11 @@ public class UITry : MonoBehaviour
     
     void AddEquipItem(EquipItem eq, GameObject goParent, GameObject item, int nTime)
     {
+        // Rows are keyed by equip ID: a second bag entry with the same itemid keeps the first row.
+        if (dChildReg.ContainsKey(eq.ID))
+        {
+            return;
+        }
         GameObject goChIld = NGUITools.AddChild(goParent, item);
         if (goChIld)
         {
@@ -204,8 +209,6 @@ public class UITry : MonoBehaviour
                 equipItem.Remain = nTime;
             }
 
-            // Rows are keyed by equip ID. A second bag entry with the same itemid throws
-            // ArgumentException, which ends the rebuild at that item.
             dChildReg.Add(eq.ID, goChIld);            
         }
     }

@@ -214,7 +214,9 @@ public class ShopTests : OwnServer
 		string data;
 		using (Play p = Play.InMenu("FEMALE", "Dresser"))
 		{
-			Rec().bag.Add(new BagEntry { itemid = 2301, until = State.Now() + 3 * 86400 + 600 });
+			// Listed twice in the bag: still one row, and the tabs keep working.
+			for (int i = 0; i < 2; i++)
+				Rec().bag.Add(new BagEntry { itemid = 2301, until = State.Now() + 3 * 86400 + 600 });
 			p.Do("click TRY");
 			p.Wait(2);
 			p.Do("click TRY_HEAD");
