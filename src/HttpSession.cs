@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 public class HttpResult
 {
@@ -185,7 +186,10 @@ public class HttpErrorCode
 public class HttpSession : MonoBehaviour
 {
 
-    private string ipURL = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "http://203.0.113.10:8080";
+    private string ipURL = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://203.0.113.10:8080";
+
+    // A password or login key in a request: the log shows it as ***.
+    private const string SECRET = "\"(pwd|key)\":\"(\\\\.|[^\"\\\\])+\"";
 	
 	public static HttpSession mSession;
 
@@ -223,7 +227,7 @@ public class HttpSession : MonoBehaviour
 
         string curSendURL = ipURL + "/" + szMothedName;
 
-        Debug.Log(">> Http Request : " + curSendURL + " json:" + text);
+        Debug.Log(">> Http Request : " + curSendURL + " json:" + Regex.Replace(text, SECRET, "\"$1\":\"***\""));
 
 
         WWWForm wf = new WWWForm(); 
@@ -273,7 +277,7 @@ public class HttpSession : MonoBehaviour
 
         string curSendURL = ipURL + "/" + szMothedName;
 
-        Debug.Log(">> Http Request : " + curSendURL + " json:" + text);
+        Debug.Log(">> Http Request : " + curSendURL + " json:" + Regex.Replace(text, SECRET, "\"$1\":\"***\""));
 
 
         WWWForm wf = new WWWForm();

@@ -123,7 +123,7 @@ public class Loading : MonoBehaviour
 				GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetActionURL(player.Sex == (int)GENDER.FEMALE ? "NvStand" : "NanStand"), 0);
 
 				// User equipment
-				string[] equlist = player.Equip.Split(new char[]{'|'});
+				string[] equlist = player.Equip.Split(new char[]{'|'}, StringSplitOptions.RemoveEmptyEntries);
 				foreach(string equid in equlist) {
 					var equipItem = GameSupport.GetEquipManager().Query(Convert.ToInt32(equid));
 					GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetEquipURL(equipItem.Name), equipItem.Version);
@@ -186,7 +186,7 @@ public class Loading : MonoBehaviour
 			foreach(KeyValuePair<Int64, GameObject> kv in pm.PlayerList) {
 				Player equipPlayer = pm.GetPlayer(kv.Key);
 				if(equipPlayer) {
-					string[] arrId = equipPlayer.Equip.Split(new char[]{'|'});
+					string[] arrId = equipPlayer.Equip.Split(new char[]{'|'}, StringSplitOptions.RemoveEmptyEntries);
 					foreach(string equid in arrId) {
 						var equipItem = GameSupport.GetEquipManager().Query(Convert.ToInt32(equid));
 						GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetEquipURL(equipItem.Name), equipItem.Version);

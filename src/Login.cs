@@ -9,7 +9,7 @@ public class Login : MonoBehaviour
 {
     // Member Data
     private string account;
-    public static string loginUrl = "http://game.example/mobile/login";
+    public static string loginUrl = "https://game.example/mobile/login";
 
     private void Awake()
     {

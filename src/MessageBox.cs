@@ -45,7 +45,7 @@ public class MessageBox : MonoBehaviour
     /// </summary>
     public static void ShowAlertBox(string contents, OnDelegate yd = null, object arg = null)
     {
-        GameObject go = new GameObject();
+        GameObject go = new GameObject("MessageBox" + Guid.NewGuid());
         MessageBox mb = go.AddComponent<MessageBox>();
         // Unity objects convert to false when missing, so a failed AddComponent leaves nothing
         // behind.
@@ -72,7 +72,7 @@ public class MessageBox : MonoBehaviour
 
     public static void ShowConfirmBox(string contents, OnDelegate yd, object arg1 = null, object arg2 = null)
     {
-        GameObject go = new GameObject();
+        GameObject go = new GameObject("MessageBox" + Guid.NewGuid());
         MessageBox mb = go.AddComponent<MessageBox>();
         if (mb)
         {

@@ -459,9 +459,9 @@ public class Player : MonoBehaviour {
         if (goWing)
             Destroy(goWing);
 
-        // Equip is a '|'-separated list of equipment IDs, such as "101|205". An empty or
-        // non-numeric entry makes Convert throw.
-        string[] strArray = equip.Split('|');
+        // Equip is a '|'-separated list of equipment IDs, such as "101|205". Empty entries are
+        // skipped; a non-numeric entry makes Convert throw.
+        string[] strArray = equip.Split(new char[]{'|'}, StringSplitOptions.RemoveEmptyEntries);
         foreach (string sEquip in strArray)
         {
             EquipItem equipItem = em.Query(Convert.ToInt32(sEquip));

@@ -13,7 +13,7 @@ public static class WUrl
     /// <summary>
     /// Server used when GAME_SERVER is not set.
     /// </summary>
-    private const string DEFAULT_SERVER     = "http://203.0.113.10:8080";
+    private const string DEFAULT_SERVER     = "https://203.0.113.10:8080";
     private const string BUNDLES            = "/Bundles";
 
     /// <summary>

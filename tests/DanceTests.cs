@@ -119,6 +119,8 @@ public class DanceTests
 		{
 			long other = Play.OtherPlayer(rival);
 			int account = Play.Server.state.ByPid(other).accountid;
+			// He wears no outfit.
+			Play.Server.state.ByPid(other).equip = "";
 			Assert.Equal(19, (int)Play.Post("quickbattle", "{\"pid\":" + other + "}")["ret"]);
 			string me = GameSupport.GetPlayerManager().GetMain().Nick;
 			p.Do("click BATTLE");
@@ -126,6 +128,7 @@ public class DanceTests
 			p.Wait(5);
 			Assert.False(Game.SingleMode);
 			Assert.Equal(2, GameSupport.GetPlayerManager().PlayerList.Count);
+			Assert.True(p.Find("Player" + other + "/1(Clone)"), "the rival is not shown");
 			// The rival dances one perfect step; we press nothing. At 30 s the game asks for his score.
 			Play.Post("point", "{\"pid\":" + other + ",\"plist\":[{\"p\":0,\"ret\":4}]}");
 			for (float t = 0; t < 40 && OtherScores() != "1000"; t += 0.5f) p.Wait(0.5f);

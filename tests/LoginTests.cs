@@ -79,8 +79,14 @@ public class LoginTests : OwnServer
 			Assert.Equal(Internationalization.QueryLocalText(10005), p.Pending());
 			p.Do("yes");
 			p.Do("type Regist_pwd2 secret");
-			p.Do("click Regist_submit");
-			p.Wait(1);
+			string log = Play.Log(() =>
+			{
+				p.Do("click Regist_submit");
+				p.Wait(1);
+			});
+			// The request is logged, its password hidden.
+			Assert.Contains("/registeraccount json:", log);
+			Assert.DoesNotContain("secret", log);
 			Assert.Equal(Internationalization.QueryLocalText(10006), p.Pending());
 			p.Do("yes");
 			Assert.False(p.Find("Regist_submit"), "the panel closes after registering");
@@ -109,8 +115,13 @@ public class LoginTests : OwnServer
 			p.Wait(1);
 			Assert.True(p.Find("Login_submit"), "a wrong password stays on the login screen");
 			p.Do("type Login_pwd secret");
-			p.Do("click Login_submit");
-			p.Wait(3);
+			string log = Play.Log(() =>
+			{
+				p.Do("click Login_submit");
+				p.Wait(3);
+			});
+			Assert.Contains("/logon json:", log);
+			Assert.DoesNotContain("secret", log);
 			Assert.True(p.Find("JOIN"), "a new account goes on to character creation");
 		}
 	}
@@ -138,8 +149,15 @@ public class LoginTests : OwnServer
 		{
 			p.Do("click ACCOUNT");
 			Assert.Contains("login", p.Pending());
-			p.Do("web webuser" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "|k1");
-			p.Wait(3);
+			Assert.StartsWith("https://", p.Pending());
+			string log = Play.Log(() =>
+			{
+				p.Do("web webuser" + System.Guid.NewGuid().ToString("N").Substring(0, 6) + "|webkey1");
+				p.Wait(3);
+			});
+			// The request is logged, its key hidden.
+			Assert.Contains("/vietnamlogin json:", log);
+			Assert.DoesNotContain("webkey1", log);
 			Assert.True(p.Find("JOIN"), "web sign-in goes on to character creation");
 			Assert.NotEqual(0, GameSupport.GetHttpSession().AccountID);
 		}

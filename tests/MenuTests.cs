@@ -85,13 +85,17 @@ public class MenuTests
 				Assert.Equal("xxxxxx", p.Slots());
 				Assert.Equal("MAX", p.Label("POWERTIME"));
 				data = p.DataPath;
-				// Four points left, the next one due in 10 s; an item in the bag.
+				// Four points left, the next one due in 10 s; an item in the bag; no outfit worn.
 				Me().power = 4;
 				Me().powerTime = t.Now - State.PowerMinutes * 60 + 10;
 				Me().bag.Add(new BagEntry { itemid = 2101 });
+				Me().equip = "";
 			}
 			using (Play p = SignedIn(data))
 			{
+				Player main = GameSupport.GetPlayerManager().GetMain();
+				Assert.Equal("Lv1 " + main.Nick, p.Label("PLAYERNAME"));
+				Assert.True(p.Find("Player" + main.ID + "/0(Clone)"), "the character is not shown");
 				Assert.Contains(GameSupport.GetPlayerManager().GetMain().EquipList, b => b.itemid == 2101);
 				Assert.Equal("xxxx--", p.Slots());
 				Assert.Matches("^00:0[0-9]$", p.Label("POWERTIME"));
