@@ -69,6 +69,8 @@ public class Generate : MonoBehaviour
 	private void OnRandomName(GameObject goSend)
 	{
 		// Name
+		if(dName.Count == 0)
+			return;
 		string name = dName[UnityEngine.Random.Range(0, dName.Count)];
 
 		try {

@@ -144,9 +144,9 @@ public class Loading : MonoBehaviour
 					var equipItem = GameSupport.GetEquipManager().Query(Convert.ToInt32(equid));
 					GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetEquipURL(equipItem.Name), equipItem.Version);
 				}
-			}
 
-			GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetSkeletonURL(player.Sex.ToString()), 0);
+				GameSupport.GetResourceManager().AddToLoadQueue(WUrl.GetSkeletonURL(player.Sex.ToString()), 0);
+			}
 		}
 		catch(System.Exception ex) {
 			Debug.LogException(ex);

@@ -11,6 +11,9 @@ public class RegistAccount : MonoBehaviour
 		get; set;
 	}
 
+	// The username sent with the registration request.
+	private string registName;
+
 	void Start()
 	{
 		GameSupport.RegisterClickedEvent("Regist_submit", OnRegist);
@@ -48,6 +51,7 @@ public class RegistAccount : MonoBehaviour
 			sUid = PlayerPrefsManager.Account;
 		}
 
+		registName = userName;
 		localSession.RegistUsername(
 			userName, 
 			userPwd, 
@@ -68,9 +72,9 @@ public class RegistAccount : MonoBehaviour
 			MessageBox.ShowAlertBox(Internationalization.QueryLocalText(10006), null, null);
 
 			if(isBind) {
-				// Reads the input again when the result arrives; the panel stays open on failure,
-				// with no message.
-				GameSupport.GetHttpSession().Username = GameObject.Find("Regist_username").GetComponent<UIInput>().text;
+				// The name that was sent, not the input as edited since; the panel stays open on
+				// failure, with no message of its own.
+				GameSupport.GetHttpSession().Username = registName;
 			}
 
 			Destroy(this.gameObject);

@@ -32,7 +32,7 @@ public class UIPowerLabel : MonoBehaviour
         powerLabel = this;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         powerLabel = null;
     }

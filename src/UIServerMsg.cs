@@ -64,7 +64,7 @@ public class UIServerMsg : MonoBehaviour
         InvokeRepeating("OnGetChat", 1, 10);
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         serverMsg = null;
     }
