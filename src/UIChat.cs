@@ -238,9 +238,10 @@ public class UIChat : MonoBehaviour
                 sendMsg.Type = 0;
                 sendMsg.Channel = -1;
                 HttpSession session = GameSupport.GetHttpSession();
-                // OnSendChat reads the sendMsg field, so the reply applies to whichever message
-                // was started last.
-                session.sendChat(main.ID, sendMsg, OnSendChat);
+                // The reply is handed the message it answers, so a second send before it
+                // arrives keeps both.
+                ChatMsg sent = sendMsg;
+                session.sendChat(main.ID, sent, delegate(string reply) { OnSendChat(reply, sent, recordData); });
                 input.GetComponent<UIInput>().text = string.Empty;
             }
         }
@@ -258,14 +259,14 @@ public class UIChat : MonoBehaviour
        }
     }
 
-    void OnSendChat(string msg)
+    void OnSendChat(string msg, ChatMsg sendMsg, byte[] recordData)
     {
         SCNetSendChat retSendChat = HttpProtocl.ConvertObject<SCNetSendChat>(msg);
         Player main = GameSupport.GetPlayerManager().GetMain();
         if( retSendChat.ret == 0)
         {
-            // A non-empty chatid is used as the sound id. The last recorded bytes are uploaded and
-            // also stored locally under it.
+            // A non-empty chatid is used as the sound id. The bytes recorded for this message are
+            // uploaded and also stored locally under it.
             if( retSendChat.chatid != string.Empty)
             {
                 sendMsg.SoundId = retSendChat.chatid;
@@ -340,7 +341,9 @@ public class UIChat : MonoBehaviour
             sendMsg.Type = 1;
             sendMsg.Channel = -1;
             HttpSession session = GameSupport.GetHttpSession();
-            session.sendChat(main.ID, sendMsg, OnSendChat);
+            ChatMsg sent = sendMsg;
+            byte[] data = recordData;
+            session.sendChat(main.ID, sent, delegate(string reply) { OnSendChat(reply, sent, data); });
         }
     }
 

@@ -123,7 +123,10 @@ public class UIChatInput : MonoBehaviour
 					sendMsg.ChatContent = Convert.ToString(player.Sex) + "|" + Convert.ToString(player.Vip) + "|" + text;
 					sendMsg.Type = 0;
 					sendMsg.Channel = Convert.ToInt16(channel);
-					session.PubChat(player.ID, sendMsg, OnSendChat);
+					// The reply is handed the message it answers, so a second send before it
+					// arrives keeps both.
+					ChatMsg sent = sendMsg;
+					session.PubChat(player.ID, sent, delegate(string reply) { OnSendChat(reply, sent, recordData); });
 				}
 			}
 		}
@@ -252,7 +255,9 @@ public class UIChatInput : MonoBehaviour
 			sendMsg.Type = 1;
 			sendMsg.Channel = Convert.ToInt16(channel);
 			HttpSession session = GameSupport.GetHttpSession();
-			session.PubChat(player.ID, sendMsg, OnSendChat);
+			ChatMsg sent = sendMsg;
+			byte[] data = recordData;
+			session.PubChat(player.ID, sent, delegate(string reply) { OnSendChat(reply, sent, data); });
 		}
 	}
 	
@@ -260,7 +265,7 @@ public class UIChatInput : MonoBehaviour
 	/// ret 0 means success. Type 1 and type 2 return the new small or big horn balance. The popup
 	/// closes whether or not sending succeeded.
 	/// </summary>
-	void OnSendChat(string msg)
+	void OnSendChat(string msg, ChatMsg sendMsg, byte[] recordData)
 	{
 		SCNetSendChat rec = HttpProtocl.ConvertObject<SCNetSendChat>(msg);
 		Player player = GameSupport.GetPlayerManager().GetMain();

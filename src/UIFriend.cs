@@ -184,7 +184,7 @@ public class UIFriend : MonoBehaviour
 				{
 					// The flag is set before the location request so that Update does not fire it
 					// again every frame while the reply is pending. OnShakeFriendResult clears it,
-					// and so does a failed call.
+					// and so do a failed call and a location reply with a nonzero state.
 					bAccelerationFnish = true;
 					try
 					{
@@ -773,6 +773,11 @@ public class UIFriend : MonoBehaviour
 				ClearFriend();
 				
 				SetSerachState(true, true, Text[5]);
+			}
+			else
+			{
+				// No location: no request follows, so the shake ends here.
+				bAccelerationFnish = false;
 			}
 			
 			PlayerManager ply = GameSupport.GetPlayerManager();

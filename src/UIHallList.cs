@@ -55,7 +55,7 @@ public class UIHallList : MonoBehaviour
 		// Chat is polled every 5 seconds, starting after 1 second.
 		this.InvokeRepeating("OnGetChat", 1.0f, 5.0f);
 	}
-    void OnDestory()
+    void OnDestroy()
     {
         uiHallList = null;
     }
@@ -94,9 +94,11 @@ public class UIHallList : MonoBehaviour
             UIInput input = inputObj.GetComponent<UIInput>();
             if (input.text.Length > 0)
             {
-                // Convert.ToInt32 throws on non-digit text or on values beyond the int range. The
+                // Text that is no room ID (non-digits, beyond the int range) finds no room. The
                 // search covers only rooms on the current page, that is, the ones in dRoom.
-                int nRoomID = Convert.ToInt32(input.text);
+                int nRoomID;
+                if (!int.TryParse(input.text, out nRoomID))
+                    return;
                 foreach (var tmp in dRoom)
                 {
                     UIRoomItem kItem = tmp.Value.GetComponent<UIRoomItem>();

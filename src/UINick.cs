@@ -100,9 +100,8 @@ public class UINick : UIChildItem {
 	{
 		set
 		{
-			// The title comes from shLev, which Awake reads from the main player; the assigned
-			// value is not used.
-			SetTitle(PLAYERTITLE,shLev);
+			// The value is the seat player's level as text.
+			SetTitle(PLAYERTITLE,System.Convert.ToInt16(value));
 		}
 	}
 	
@@ -126,12 +125,12 @@ public class UINick : UIChildItem {
 	
 	/// <summary>
 	/// Levels map in bands of three: 1-3 gives msg[0], 4-6 gives msg[1], up to 28-30 giving msg[9];
-	/// level 14 gives msg[4]. Above 30 the label is left unchanged. strTitle is searched
-	/// scene-wide, and the method throws if nothing is found.
+	/// level 14 gives msg[4]. Above 30 the label is left unchanged. strTitle is a child of this
+	/// plate, and the method throws if it is missing.
 	/// </summary>
 	public void SetTitle(string strTitle,short shLev)
 	{
-		GameObject goTitle = GameObject.Find(strTitle);	
+		GameObject goTitle = dValue.ContainsKey(strTitle) ? dValue[strTitle] : null;	
 		if(!goTitle)
 		{
 			throw new System.NullReferenceException();

@@ -71,6 +71,11 @@ public class RoomTests
 		return plate ? plate.transform.Find("PLAYERNAME").GetComponent<UILabel>().text : "";
 	}
 
+	static string Title(int seat)
+	{
+		return Plate(seat).transform.Find("PLAYERTITLE").GetComponent<UILabel>().text;
+	}
+
 	static bool Shown(GameObject plate, string mark) { return plate.transform.Find(mark).gameObject.activeSelf; }
 
 	[Fact]
@@ -215,6 +220,11 @@ public class RoomTests
 			long me = PlayerManager.MainID;
 			long guest = HostWithGuest(p, Advanced, Play.NewName("Guest"));
 			string model = "Player" + guest + "/1(Clone)";
+			// A level 10 player on seat 3: each plate, seat 2's remade one too, shows its own seat's title.
+			long star = Play.OtherPlayer(Play.NewName("Star"));
+			Play.Server.state.ByPid(star).lv = 10;
+			Enter(star, Advanced, me);
+			p.Wait(2);
 
 			p.Do("click " + model);
 			Assert.True(p.Find("UIROOMINFOR"), "the player's menu opens");
@@ -225,6 +235,8 @@ public class RoomTests
 
 			Enter(guest, Advanced, me);
 			p.Wait(2);
+			Assert.Equal(Internationalization.QueryLocalText(10050), Title(2));
+			Assert.Equal(Internationalization.QueryLocalText(10053), Title(3));
 			p.Do("click " + model);
 			p.Do("click BTNRISE");
 			p.Wait(2);
