@@ -310,10 +310,11 @@ public class UIRoom : MonoBehaviour
 		        foreach (SeatInfo item in info.seatlist)
 		        {
 					// For every seat whose isopen is not 2, the player on it and its plate are
-					// removed first. An occupant is then added back below.
+					// removed first, unless the same player still sits there. An occupant is then
+					// added back below.
 					if(2 != item.isopen)
 					{
-						ResetSeat(playerMgr, item.seat);
+						ResetSeat(playerMgr, item.seat, item.player.pid);
 					}					
 
 		            if (0 != item.player.pid)
@@ -378,13 +379,13 @@ public class UIRoom : MonoBehaviour
 	
 	// 重置当前座位角色
 
-	private void ResetSeat(PlayerManager mgr, int nSeat)
+	private void ResetSeat(PlayerManager mgr, int nSeat, long nStay)
 	{
 		// 移除Item
 		foreach (KeyValuePair<long, GameObject> pair in mgr.PlayerList)
 		{
 			Player player = pair.Value.GetComponent<Player>();
-			if(player.Seat == nSeat)
+			if(player.Seat == nSeat && player.ID != nStay)
 			{
 				if(dStand.ContainsKey(player.Seat))
 				{
