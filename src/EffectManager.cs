@@ -34,7 +34,7 @@ public class EffectManager : MonoBehaviour
 					// non-numeric value throws FormatException.
 					item.ID = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_ID].Value);
 					item.Type = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_TYPE].Value);
-					item.Duration = System.Convert.ToSingle (nMusic.Attributes [XmlWord.XML_DURATION].Value);
+					item.Duration = System.Convert.ToSingle (nMusic.Attributes [XmlWord.XML_DURATION].Value, System.Globalization.CultureInfo.InvariantCulture);
 					item.Version = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_VERSION].Value);
 					item.Mount = nMusic.Attributes [XmlWord.XML_MOUNT].Value;
 					item.Name = nMusic.Attributes [XmlWord.XML_NAME].Value;

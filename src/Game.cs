@@ -178,11 +178,11 @@ public class Game : MonoBehaviour
                     DanceStep step      = new DanceStep();
                     step.ID             = Convert.ToInt32(Dancenode.Attributes[XmlWord.XML_ID].Value);
                     step.Type           = Convert.ToInt32(Dancenode.Attributes[XmlWord.XML_TYPE].Value);
-                    // Times and durations are parsed with the current thread culture.
-                    step.TriggerTime    = Convert.ToSingle(Dancenode.Attributes[XmlWord.XML_TIME].Value);
+                    // Times and durations are written with a decimal point, whatever the device's locale.
+                    step.TriggerTime    = Convert.ToSingle(Dancenode.Attributes[XmlWord.XML_TIME].Value, System.Globalization.CultureInfo.InvariantCulture);
                     step.Hold           = Dancenode.Attributes[XmlWord.XML_HOLD].Value;
                     step.Step           = Dancenode.Attributes[XmlWord.XML_STEP].Value;
-                    step.Duration       = Convert.ToSingle(Dancenode.Attributes[XmlWord.XML_DURATION].Value);
+                    step.Duration       = Convert.ToSingle(Dancenode.Attributes[XmlWord.XML_DURATION].Value, System.Globalization.CultureInfo.InvariantCulture);
                     // A duplicated step ID keeps the first occurrence. A missing attribute throws
                     // from the indexer.
                     if(!dStep.ContainsKey(step.ID))
@@ -486,9 +486,9 @@ public class Game : MonoBehaviour
                 item.ret        = nResult;
                 dReport.Add(item);
             }
-            // The value passed is the count before the increment. The first hit passes 0, so the
-            // label first appears on the third consecutive hit.
-            SetComboCount(nCombo++);
+            // The value passed is the count with this hit, so the label first appears on the second
+            // consecutive hit.
+            SetComboCount(++nCombo);
         }
     }
 

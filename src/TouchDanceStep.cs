@@ -48,8 +48,8 @@ public class TouchDanceStep : MonoBehaviour
     /// </summary>
     static string[] TouchResource = new string[]{
         TouchResourceDef.TOUCH_DEFAULT,
-        TouchResourceDef.TOUCH_INTERVAL,
         TouchResourceDef.TOUCH_DURATION,
+        TouchResourceDef.TOUCH_INTERVAL,
     };
 
     /// <summary>
@@ -257,7 +257,7 @@ public class TouchDanceStep : MonoBehaviour
                 if (td)
                 {
                     // ds.Hold is the time in seconds to fill the hold ring after the press.
-                    td.SetDuration(ds.Duration, Convert.ToSingle(ds.Hold));
+                    td.SetDuration(ds.Duration, Convert.ToSingle(ds.Hold, System.Globalization.CultureInfo.InvariantCulture));
                     td.ID = ds.ID;
                 }
 

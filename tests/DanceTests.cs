@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -55,19 +56,24 @@ public class DanceTests
 			p.Wait(1);
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");    // Morning Light, easy (morning_easy.xml)
 			p.Wait(1);
+			// A phone set to German, where a decimal comma is the rule: the chart's 5.5 s still reads so.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			string log = Play.Log(() =>
 			{
 				p.Do("click START_GAME");
 				// Steps 0-4 go by unpressed. Step 5: a tap ring on the left, pressed as it closes.
-				p.WaitFor("17/TouchDuration(Clone)", 40);
+				p.WaitFor("17/TouchInterval(Clone)", 40);
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepLeft/17/TouchDuration(Clone)");
-				Assert.False(p.Find("17/TouchDuration(Clone)"), "a tapped ring goes");
+				p.Do("press TouchDanceStepLeft/17/TouchInterval(Clone)");
+				Assert.False(p.Find("17/TouchInterval(Clone)"), "a tapped ring goes");
 				// Step 6: a hold, held until it fills (1 s).
-				p.WaitFor("2/TouchInterval(Clone)");
+				p.WaitFor("2/TouchDuration(Clone)");
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepRigth/2/TouchInterval(Clone)");
+				p.Do("press TouchDanceStepRigth/2/TouchDuration(Clone)");
 				p.Wait(1.2f);
+				// The tap and the hold's two reports: three hits in a row.
+				Assert.Equal("3", p.Label("COMBOCOUNT"));
 				// Step 7 goes by. Step 8: numbers 1, 2 in order, then Yes; a wrong first number starts over.
 				p.WaitFor("5/1");
 				p.Do("press TouchDanceStepRigth/7/2");
@@ -77,14 +83,15 @@ public class DanceTests
 				p.Wait(1.38f);
 				p.Do("press TouchDanceStepRigth/20/TouchYes(Clone)");
 				// Step 9: a hold let go early is dropped: no grade, no miss.
-				p.WaitFor("14/TouchInterval(Clone)");
+				p.WaitFor("14/TouchDuration(Clone)");
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepLeft/14/TouchInterval(Clone)");
+				p.Do("press TouchDanceStepLeft/14/TouchDuration(Clone)");
 				p.Wait(0.2f);
-				p.Do("release TouchDanceStepLeft/14/TouchInterval(Clone)");
+				p.Do("release TouchDanceStepLeft/14/TouchDuration(Clone)");
 				p.WaitFor("UIEnd(Clone)", 15);
 				p.Wait(2.5f);
 			});
+			CultureInfo.CurrentCulture = culture;
 			// Five misses, then every result in order, none dropped: tap, hold twice, miss, Yes; the
 			// step at 30 s goes by.
 			Assert.Equal("11111" + "44414" + "1", Grades(log));
