@@ -227,7 +227,7 @@ public class Game : MonoBehaviour
                 audio.Stop(); 
                 if (!InitPlayer(item.Action)) throw new ArgumentNullException() ;
             }
-            // Kept for SetTitle, which every player's title uses.
+            // The main player's level; OnGUI gives each player's title that player's own level.
             shLev = player.Lev;
         }
 
@@ -669,9 +669,8 @@ public class Game : MonoBehaviour
                         UILabel ulTitle   = dTitle[nIndex].GetComponent<UILabel>();
                         if (ulTitle)
                         {
-                            // Every player's title uses shLev, the main player's level read in
-                            // CreateOneTimeResource.
-                            SetTitle(dTitle[nIndex], shLev);
+                            // Each player's title follows that player's level.
+                            SetTitle(dTitle[nIndex], player2.Lev);
                         }
                         
 						UISprite sprVIP			= dVIPImages[nIndex].GetComponent<UISprite>();

@@ -126,6 +126,7 @@ public class DanceTests
 		{
 			long other = Play.OtherPlayer(rival);
 			int account = Play.Server.state.ByPid(other).accountid;
+			Play.Server.state.ByPid(other).lv = 10;
 			Assert.Equal(19, (int)Play.Post("quickbattle", "{\"pid\":" + other + "}")["ret"]);
 			string me = GameSupport.GetPlayerManager().GetMain().Nick;
 			p.Do("click BATTLE");
@@ -137,6 +138,9 @@ public class DanceTests
 			Play.Post("point", "{\"pid\":" + other + ",\"plist\":[{\"p\":0,\"ret\":4}]}");
 			for (float t = 0; t < 40 && OtherScores() != "1000"; t += 0.5f) p.Wait(0.5f);
 			Assert.Equal("1000", OtherScores());
+			// Each title follows its dancer's level: the rival's 10, ours 1.
+			Assert.Equal(Internationalization.QueryLocalText(10053), p.Label("tb"));
+			Assert.Equal(Internationalization.QueryLocalText(10050), p.Label("ta"));
 			Assert.False(p.Find("UIEnd(Clone)"), "shown during the dance");
 			p.WaitFor("UIEnd(Clone)", 60);
 			p.Wait(2.5f);
