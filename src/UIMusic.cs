@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 
 /// <summary>
-/// Song list screen showing one difficulty at a time. InitMusic builds the rows once for the stored
-/// difficulty, and UpdateMusic later rewrites them in place.
+/// Song list screen showing one difficulty at a time. InitMusic builds the rows for the stored
+/// difficulty, and UpdateMusic builds them again for the chosen one and fills in the results.
 /// </summary>
 public class UIMusic : MonoBehaviour
 {
@@ -100,7 +100,7 @@ public class UIMusic : MonoBehaviour
                         UIMusicItem sm = objMus.AddComponent<UIMusicItem>();
                         if (!sm) throw new NullReferenceException();
 
-                        sm.Colour = em.Key == curMus ?  new Color(93, 0, 255, 255) * 0.8f : Color.white;
+                        sm.Colour = em.Key == curMus ?  Color.yellow * 0.8f : Color.white;
                         sm.ID = em.Key;
                         sm.Name = em.Value.Text;
                         sm.Icon = em.Value.Icon;
@@ -140,14 +140,16 @@ public class UIMusic : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewrites existing rows by position: the n-th song matching nDiff goes into child n of
-    /// goParent. goParent therefore needs at least that many children, or GetChild throws.
+    /// Builds the rows again for nDiff, which may have more or fewer songs than the old rows, then
+    /// fills them by position: the n-th song matching nDiff goes into child n of goParent.
     /// </summary>
     void UpdateMusic(int nDiff)
     {
         MusicManager mm = GameSupport.GetMusicManager();
         if (mm)
         {
+            Clear();
+            InitMusic(nDiff);
             int childNum = 0;
             int curMus = PlayerPrefsManager.MusicID;
 

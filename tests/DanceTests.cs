@@ -29,10 +29,17 @@ public class DanceTests
 			Play.Post("singlebattle", "{\"pid\":" + pid + ",\"musicid\":102}");
 			Play.Post("point", "{\"pid\":" + pid + ",\"plist\":[{\"p\":0,\"ret\":4},{\"p\":1,\"ret\":4},{\"p\":2,\"ret\":3}]}");
 			Play.Post("battlereport", "{\"pid\":" + pid + "}");
+			// A song table whose hard list is shorter: Summer Rain has no hard chart.
+			GameSupport.GetMusicManager().MusicList.Remove(303);
 
 			p.Do("click SELECT");
 			p.Wait(1);
+			p.Do("click MUSIC_HARD");
+			p.Wait(0.1f);
+			Assert.Equal(2, p.Count("UIMusicItem(Clone)"));
 			p.Do("click MUSIC_NORMAL");
+			p.Wait(0.1f);
+			Assert.Equal(3, p.Count("UIMusicItem(Clone)"));
 			Assert.Equal("MUSIC_NORMAL is disabled", p.Do("click MUSIC_NORMAL"));
 			Assert.Equal("Morning Light", p.Label("MUSICLIST/NAME"));
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");
