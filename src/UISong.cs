@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Song picker for a room. It lists the songs of one difficulty, and the difficulty buttons rewrite
-/// those rows in place.
+/// Song picker for a room. It lists the songs of one difficulty, and the difficulty buttons build
+/// the rows again for their own songs.
 /// </summary>
 public class UISong : MonoBehaviour
 {
@@ -83,8 +83,8 @@ public class UISong : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Rows are reused by position: the i-th matching song is written into child i. No row is added
-	/// or removed here.
+	/// The old rows go and the rows are built again for nDiff, which may have more or fewer songs;
+	/// then the i-th matching song is written into child i.
 	/// </summary>
 	private void Invalidate (int nDiff)
 	{
@@ -94,6 +94,11 @@ public class UISong : MonoBehaviour
 			if (!goSongList) {
 				throw new System.NullReferenceException ();
 			}
+			foreach (GameObject go in dItem.Values) {
+				NGUITools.Destroy (go);
+			}
+			dItem.Clear ();
+			InitMusicList (nDiff);
 			
 			int i = 0;
 			foreach (KeyValuePair<int,MusicItem> item in mm.MusicList) {

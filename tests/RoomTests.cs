@@ -186,8 +186,16 @@ public class RoomTests
 			Assert.Equal(guestName, PlateName(2));
 			Assert.False(Shown(Plate(2), "READYSPRITE"));
 
+			// A song table whose hard list is shorter: Summer Rain has no hard chart.
+			GameSupport.GetMusicManager().MusicList.Remove(303);
 			p.Do("click BTNMODIFY");
 			Assert.True(p.Find("UISONG"), "the song list opens");
+			p.Do("click BTNHARD");
+			p.Wait(0.1f);
+			Assert.Equal(2, p.Count("UISONGITEM(Clone)"));
+			p.Do("click BTNEASY");
+			p.Wait(0.1f);
+			Assert.Equal(3, p.Count("UISONGITEM(Clone)"));
 			p.Do("click UISONGITEM(Clone)/CLICKEDITEM#2");
 			p.Wait(1);
 			Assert.False(p.Find("UISONG"), "the song list closes");
