@@ -21,6 +21,7 @@ public class Player : MonoBehaviour {
     private GameObject goFootEffect;
     private Transform goFootTrans;
     private GameObject goWing;
+    private GameObject goCopy;
 
     public List<BagItem> EquipList = new List<BagItem>();
     private List<Transform> dMount = new List<Transform>();
@@ -86,8 +87,11 @@ public class Player : MonoBehaviour {
     /// </summary>
     void OnDestroy()
     {
-        // Stops a running miss flash and timed effects together with this object.
+        // Stops a running miss flash and timed effects together with this object, and takes the
+        // flash's model copy with it.
         StopAllCoroutines();
+        if (goCopy)
+            Destroy(goCopy);
     }
 
     /// <summary>
@@ -101,6 +105,10 @@ public class Player : MonoBehaviour {
 		//重置模型
         if (goModle)
         {
+            // As in ResetPlayerModle: its mounts leave the cache, and it is detached so that the
+            // new parts' bone lookup cannot find it before it goes at the end of the frame.
+            ClearMount();
+            goModle.transform.parent = null;
             Destroy(goModle);
             goModle = null;
         }
@@ -139,10 +147,10 @@ public class Player : MonoBehaviour {
 		catch (Exception e)
 		{
 			Debug.LogException(e);
+			// The model may then be null or only partly dressed.
+			return false;
 		}
 		
-		// Returns true even when loading failed, so the model may then be null or only partly
-		// dressed.
 		return true;
     }
 
@@ -158,6 +166,8 @@ public class Player : MonoBehaviour {
 		//重置模型
         if (goModle)
         {
+            ClearMount();
+            goModle.transform.parent = null;
             Destroy(goModle);
             goModle = null;
         }
@@ -198,6 +208,7 @@ public class Player : MonoBehaviour {
         catch (Exception e)
         {
             Debug.LogException(e);
+            return false;
         }
 
         return true;
@@ -408,7 +419,7 @@ public class Player : MonoBehaviour {
     {
         // For one second a copy plays the lose clip while the original's skinned meshes and mounts
         // are hidden. Instantiate keeps the original's world position and rotation.
-        GameObject goCopy = Instantiate(goModle) as GameObject;
+        goCopy = Instantiate(goModle) as GameObject;
         if(goCopy)
         {
             // During the flash the foot effect follows the copy.
@@ -427,6 +438,10 @@ public class Player : MonoBehaviour {
 
         yield return new WaitForSeconds(1);
 
+        // The copy goes first, so a model reset or rebuilt meanwhile cannot leave it behind. It
+        // goes at the end of the frame, after the foot effect is pointed back at the original.
+        Destroy(goCopy);
+
         SetWing(true);
         
         MissAction = false;
@@ -434,13 +449,11 @@ public class Player : MonoBehaviour {
         foreach (SkinnedMeshRenderer smr in smrList)
             smr.enabled = true;
 
-        // Point the foot effect back at the original before destroying the copy, or the effect
-        // stops moving once the copy is gone.
+        // Point the foot effect back at the original before the copy is gone, or the effect
+        // stops moving.
         goFootTrans = GetMount(PlayeDef.BIPMOUNT);
         if (!goFootTrans)
             throw new System.NullReferenceException();
-
-        Destroy(goCopy);
     }
 
     /// <summary>
@@ -885,6 +898,10 @@ public class Player : MonoBehaviour {
     {
         try
         {
+            // The old wing goes, as in AppMount(EquipItem).
+            if (goWing)
+                Destroy(goWing);
+
             EquipItem item = GameSupport.GetEquipManager().Query(nResourceID);
             StartCoroutine(SetWing(item));
         }
