@@ -81,10 +81,6 @@ public class EffectPlayer : MonoBehaviour {
 
 	private	IEnumerator  SetPlayEffect (EffectItem item,Transform parent, bool bFirst)
 	{
-		if (bFirst)
-		{
-			dFirst.Add (item.ID,item.ID);
-		}
 		string szEffectPath	= WUrl.GetEffectURL (item.Name);
 		UnityEngine.Object uoEffect	= GameSupport.GetResourceManager ().QueryAsset (szEffectPath);
 		if (!uoEffect) {
@@ -94,6 +90,11 @@ public class EffectPlayer : MonoBehaviour {
 		GameObject goEffect	= UnityEngine.Object.Instantiate (uoEffect) as GameObject;
 		if (!goEffect) {
 			throw new System.NullReferenceException ();
+		}
+		// Marked only once the effect exists, so a failed load does not block the ID for good.
+		if (bFirst)
+		{
+			dFirst.Add (item.ID,item.ID);
 		}
 		goEffect.transform.name = item.ID.ToString ();
 		goEffect.transform.parent = parent;

@@ -784,7 +784,7 @@ public class UIMusicItem : MonoBehaviour
                 // keeps its ID with the old icon and name.
                 MusicItem item = GameSupport.GetMusicManager().Query(value);
                 SetImage(ICON, item.Icon);
-                SetImage(NAME, item.Name);
+                SetText(NAME, item.Text);
             }
             catch (Exception ex)
             {

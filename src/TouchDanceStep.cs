@@ -150,16 +150,16 @@ public class TouchDanceStep : MonoBehaviour
     }
     
     /// <summary>
-    /// Numbered prompts plus Yes. Any exception is only logged, and the method still returns true.
+    /// Numbered prompts plus Yes. Any exception is logged and takes away the prompts made so far,
+    /// and the method still returns true.
     /// </summary>
     bool OnCreateDefaultTouch(DanceStep ds)
     {
+        List<GameObject> ltStep = new List<GameObject>();
         try
         {
             string[] aryStep = ds.Step.Split(',');
             if (aryStep.Length <= 0) throw new ArgumentException(ds.ID.ToString());
-
-            List<GameObject> ltStep = new List<GameObject>();
 
             // Only one default step's order is tracked at a time, so creating one drops the tap
             // progress of any earlier one.
@@ -231,6 +231,9 @@ public class TouchDanceStep : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogException(e);
+            // Unregistered prompts would never be destroyed.
+            foreach (GameObject go in ltStep)
+                NGUITools.Destroy(go);
         }
         return true;
     }

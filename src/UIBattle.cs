@@ -16,7 +16,8 @@ public class UIBattle : MonoBehaviour {
 	
 	void Awake()
 	{
-		// Start shows msg[0], a running search shows msg[1], and a found match shows msg[2].
+		// Start shows msg[0], a running search shows msg[1], a found match shows msg[2], and a failed
+		// search msg[3].
 		msg = new string[] { Internationalization.QueryLocalText(10043),  Internationalization.QueryLocalText(10044), Internationalization.QueryLocalText(10045),  Internationalization.QueryLocalText(10046)};
 	}
 	
@@ -117,6 +118,8 @@ public class UIBattle : MonoBehaviour {
 				GameSupport.GetHttpSession().SingleBattle(main.ID, manger.GetRandMusicID (), OnSingleBattle);
 			}
 		}
+		else
+			SetSerachState(msg[3], false);
         // After any result the shake stays disarmed, so a new search needs the wave button.
         bAccelerationFnish = true;
 	}
