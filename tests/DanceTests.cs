@@ -63,7 +63,7 @@ public class DanceTests
 			p.Wait(1);
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");    // Morning Light, easy (morning_easy.xml)
 			p.Wait(1);
-			// A phone set to German, where a decimal comma is the rule: the chart's 5.5 s still reads so.
+			// A phone set to German (decimal comma): the chart's step at 5.5 s still comes at 5.5 s.
 			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			string log = Play.Log(() =>
