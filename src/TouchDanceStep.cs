@@ -48,8 +48,8 @@ public class TouchDanceStep : MonoBehaviour
     /// </summary>
     static string[] TouchResource = new string[]{
         TouchResourceDef.TOUCH_DEFAULT,
-        TouchResourceDef.TOUCH_INTERVAL,
         TouchResourceDef.TOUCH_DURATION,
+        TouchResourceDef.TOUCH_INTERVAL,
     };
 
     /// <summary>
@@ -150,16 +150,16 @@ public class TouchDanceStep : MonoBehaviour
     }
     
     /// <summary>
-    /// Numbered prompts plus Yes. Any exception is only logged, and the method still returns true.
+    /// Numbered prompts plus Yes. Any exception is logged and takes away the prompts made so far,
+    /// and the method still returns true.
     /// </summary>
     bool OnCreateDefaultTouch(DanceStep ds)
     {
+        List<GameObject> ltStep = new List<GameObject>();
         try
         {
             string[] aryStep = ds.Step.Split(',');
             if (aryStep.Length <= 0) throw new ArgumentException(ds.ID.ToString());
-
-            List<GameObject> ltStep = new List<GameObject>();
 
             // Only one default step's order is tracked at a time, so creating one drops the tap
             // progress of any earlier one.
@@ -231,6 +231,9 @@ public class TouchDanceStep : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogException(e);
+            // Unregistered prompts would never be destroyed.
+            foreach (GameObject go in ltStep)
+                NGUITools.Destroy(go);
         }
         return true;
     }
@@ -257,7 +260,7 @@ public class TouchDanceStep : MonoBehaviour
                 if (td)
                 {
                     // ds.Hold is the time in seconds to fill the hold ring after the press.
-                    td.SetDuration(ds.Duration, Convert.ToSingle(ds.Hold));
+                    td.SetDuration(ds.Duration, Convert.ToSingle(ds.Hold, System.Globalization.CultureInfo.InvariantCulture));
                     td.ID = ds.ID;
                 }
 

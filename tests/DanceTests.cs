@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using LitJson;
@@ -28,10 +29,17 @@ public class DanceTests
 			Play.Post("singlebattle", "{\"pid\":" + pid + ",\"musicid\":102}");
 			Play.Post("point", "{\"pid\":" + pid + ",\"plist\":[{\"p\":0,\"ret\":4},{\"p\":1,\"ret\":4},{\"p\":2,\"ret\":3}]}");
 			Play.Post("battlereport", "{\"pid\":" + pid + "}");
+			// A song table whose hard list is shorter: Summer Rain has no hard chart.
+			GameSupport.GetMusicManager().MusicList.Remove(303);
 
 			p.Do("click SELECT");
 			p.Wait(1);
+			p.Do("click MUSIC_HARD");
+			p.Wait(0.1f);
+			Assert.Equal(2, p.Count("UIMusicItem(Clone)"));
 			p.Do("click MUSIC_NORMAL");
+			p.Wait(0.1f);
+			Assert.Equal(3, p.Count("UIMusicItem(Clone)"));
 			Assert.Equal("MUSIC_NORMAL is disabled", p.Do("click MUSIC_NORMAL"));
 			Assert.Equal("Morning Light", p.Label("MUSICLIST/NAME"));
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");
@@ -55,19 +63,24 @@ public class DanceTests
 			p.Wait(1);
 			p.Do("click MUSICLIST/UIMusicItem(Clone)");    // Morning Light, easy (morning_easy.xml)
 			p.Wait(1);
+			// A phone set to German (decimal comma): the chart's step at 5.5 s still comes at 5.5 s.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			string log = Play.Log(() =>
 			{
 				p.Do("click START_GAME");
 				// Steps 0-4 go by unpressed. Step 5: a tap ring on the left, pressed as it closes.
-				p.WaitFor("17/TouchDuration(Clone)", 40);
+				p.WaitFor("17/TouchInterval(Clone)", 40);
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepLeft/17/TouchDuration(Clone)");
-				Assert.False(p.Find("17/TouchDuration(Clone)"), "a tapped ring goes");
+				p.Do("press TouchDanceStepLeft/17/TouchInterval(Clone)");
+				Assert.False(p.Find("17/TouchInterval(Clone)"), "a tapped ring goes");
 				// Step 6: a hold, held until it fills (1 s).
-				p.WaitFor("2/TouchInterval(Clone)");
+				p.WaitFor("2/TouchDuration(Clone)");
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepRigth/2/TouchInterval(Clone)");
+				p.Do("press TouchDanceStepRigth/2/TouchDuration(Clone)");
 				p.Wait(1.2f);
+				// The tap and the hold's two reports: three hits in a row.
+				Assert.Equal("3", p.Label("COMBOCOUNT"));
 				// Step 7 goes by. Step 8: numbers 1, 2 in order, then Yes; a wrong first number starts over.
 				p.WaitFor("5/1");
 				p.Do("press TouchDanceStepRigth/7/2");
@@ -77,14 +90,15 @@ public class DanceTests
 				p.Wait(1.38f);
 				p.Do("press TouchDanceStepRigth/20/TouchYes(Clone)");
 				// Step 9: a hold let go early is dropped: no grade, no miss.
-				p.WaitFor("14/TouchInterval(Clone)");
+				p.WaitFor("14/TouchDuration(Clone)");
 				p.Wait(1.45f);
-				p.Do("press TouchDanceStepLeft/14/TouchInterval(Clone)");
+				p.Do("press TouchDanceStepLeft/14/TouchDuration(Clone)");
 				p.Wait(0.2f);
-				p.Do("release TouchDanceStepLeft/14/TouchInterval(Clone)");
+				p.Do("release TouchDanceStepLeft/14/TouchDuration(Clone)");
 				p.WaitFor("UIEnd(Clone)", 15);
 				p.Wait(2.5f);
 			});
+			CultureInfo.CurrentCulture = culture;
 			// Five misses, then every result in order, none dropped: tap, hold twice, miss, Yes; the
 			// step at 30 s goes by.
 			Assert.Equal("11111" + "44414" + "1", Grades(log));
@@ -119,8 +133,9 @@ public class DanceTests
 		{
 			long other = Play.OtherPlayer(rival);
 			int account = Play.Server.state.ByPid(other).accountid;
-			// He wears no outfit.
+			// He wears no outfit, and is level 10.
 			Play.Server.state.ByPid(other).equip = "";
+			Play.Server.state.ByPid(other).lv = 10;
 			Assert.Equal(19, (int)Play.Post("quickbattle", "{\"pid\":" + other + "}")["ret"]);
 			string me = GameSupport.GetPlayerManager().GetMain().Nick;
 			p.Do("click BATTLE");
@@ -133,6 +148,9 @@ public class DanceTests
 			Play.Post("point", "{\"pid\":" + other + ",\"plist\":[{\"p\":0,\"ret\":4}]}");
 			for (float t = 0; t < 40 && OtherScores() != "1000"; t += 0.5f) p.Wait(0.5f);
 			Assert.Equal("1000", OtherScores());
+			// Each title follows its dancer's level: the rival's 10, ours 1.
+			Assert.Equal(Internationalization.QueryLocalText(10053), p.Label("tb"));
+			Assert.Equal(Internationalization.QueryLocalText(10050), p.Label("ta"));
 			Assert.False(p.Find("UIEnd(Clone)"), "shown during the dance");
 			p.WaitFor("UIEnd(Clone)", 60);
 			p.Wait(2.5f);
