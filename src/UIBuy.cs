@@ -47,10 +47,10 @@ public class UIBuy : MonoBehaviour {
                 throw new NullReferenceException();
 
 
-            // CurEquip is a '|'-separated list of ids, and each must parse as an int or
-            // Convert.ToInt32 throws. Items already owned or that are suits are skipped; the rest
+            // CurEquip is a '|'-separated list of ids; empty entries are skipped, and each other
+            // must parse as an int or Convert.ToInt32 throws. Items already owned or that are suits are skipped; the rest
             // go into the cart.
-            string[] ary = player.CurEquip.Split(new char[]{'|'});
+            string[] ary = player.CurEquip.Split(new char[]{'|'}, StringSplitOptions.RemoveEmptyEntries);
             foreach( string val in ary)
             {
                 int id = Convert.ToInt32(val);

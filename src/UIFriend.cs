@@ -766,8 +766,8 @@ public class UIFriend : MonoBehaviour
 			{
 				GameSupport.GetHttpSession().ShakeFriend(
 					PlayerManager.MainID,
-					System.Convert.ToDouble(result[1]),
-					System.Convert.ToDouble(result[2]),
+					System.Convert.ToDouble(result[1], System.Globalization.CultureInfo.InvariantCulture),
+					System.Convert.ToDouble(result[2], System.Globalization.CultureInfo.InvariantCulture),
 					OnShakeFriendResult);
 				
 				ClearFriend();
@@ -826,8 +826,8 @@ public class UIFriend : MonoBehaviour
 			{
 				GameSupport.GetHttpSession().SideFriend(
 					PlayerManager.MainID,
-					System.Convert.ToDouble(result[1]),
-					System.Convert.ToDouble(result[2]),
+					System.Convert.ToDouble(result[1], System.Globalization.CultureInfo.InvariantCulture),
+					System.Convert.ToDouble(result[2], System.Globalization.CultureInfo.InvariantCulture),
 					OnSideFriendResult);
 				
 				ClearFriend();

@@ -210,7 +210,7 @@ public class UIRoom : MonoBehaviour
 			List<string> listDL = new List<string>();
 			listDL.Add(WUrl.GetSkeletonURL(nSex.ToString()));
 			
-			string[] aryEquip = szEquip.Split('|');
+			string[] aryEquip = szEquip.Split(new char[]{'|'}, System.StringSplitOptions.RemoveEmptyEntries);
 			foreach( string equip in aryEquip )
 			{
 				EquipItem equipItem = GameSupport.GetEquipManager().Query(System.Convert.ToInt32(equip));
@@ -266,7 +266,7 @@ public class UIRoom : MonoBehaviour
 			}
 			else
 			{							
-				string[] aryEquip = player.Equip.Split('|');
+				string[] aryEquip = player.Equip.Split(new char[]{'|'}, System.StringSplitOptions.RemoveEmptyEntries);
 				foreach( string s in aryEquip )
 				{
 					player.AppEquip(System.Convert.ToInt32(s));

@@ -228,11 +228,14 @@ public class RoomTests
 			long me = PlayerManager.MainID;
 			long guest = HostWithGuest(p, Advanced, Play.NewName("Guest"));
 			string model = "Player" + guest + "/1(Clone)";
-			// A level 10 player on seat 3: each plate, seat 2's remade one too, shows its own seat's title.
+			// A level 10 player on seat 3, in no outfit: each plate, seat 2's remade one too, shows its
+			// own seat's title, and his model shows.
 			long star = Play.OtherPlayer(Play.NewName("Star"));
 			Play.Server.state.ByPid(star).lv = 10;
+			Play.Server.state.ByPid(star).equip = "";
 			Enter(star, Advanced, me);
 			p.Wait(2);
+			Assert.True(p.Find("Player" + star + "/1(Clone)"), "the player in no outfit is not shown");
 
 			p.Do("click " + model);
 			Assert.True(p.Find("UIROOMINFOR"), "the player's menu opens");
