@@ -983,7 +983,7 @@ public class UIRoomItem : UIChildItem
         if(ret.ret == 0)
         {
             // Scene 9 is entered only after the server accepts the join.
-            GameSupport.GrabChangeScene(9);
+            GameSupport.GrabChangeScene((int)LEVELS.ROOM);
         }
     }
 

@@ -180,7 +180,7 @@ public class Generate : MonoBehaviour
 			player.CurEquip = message.list[0].equip;
 
 			// Change
-			GameSupport.GrabChangeScene(3);
+			GameSupport.GrabChangeScene((int)LEVELS.MENU);
 		}
 	}
 }

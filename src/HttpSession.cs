@@ -263,7 +263,7 @@ public class HttpSession : MonoBehaviour
                     if (nRetCode == 46)
                     {
                         PlayerManager.MainID = 0L;
-                        GameSupport.GrabChangeScene(1);
+                        GameSupport.GrabChangeScene((int)LEVELS.LOGIN);
                     }
                 }
 
@@ -309,7 +309,7 @@ public class HttpSession : MonoBehaviour
                     if (nRetCode == 46)
                     {
                         PlayerManager.MainID = 0L;
-                        GameSupport.GrabChangeScene(1);
+                        GameSupport.GrabChangeScene((int)LEVELS.LOGIN);
                     }
                 }
                 execute(ws.text);
@@ -320,7 +320,7 @@ public class HttpSession : MonoBehaviour
     private void OnErrorCode(bool flag,object arg)
     {
         GameSupport.GetHttpSession().StopAllCoroutines();
-        if (Loading.CurSceneID != 1)
+        if (Loading.CurSceneID != (int)LEVELS.LOGIN)
         {
             GameSupport.GetResourceManager().UnloadAsset(true);
             PlayerManager pm = GameSupport.GetPlayerManager();
@@ -328,7 +328,7 @@ public class HttpSession : MonoBehaviour
             {
                 pm.DestroyAll();
             }
-            GameSupport.GrabChangeScene(1);
+            GameSupport.GrabChangeScene((int)LEVELS.LOGIN);
         }
     }
 

@@ -1000,7 +1000,7 @@ public class Menu:
 			plMain.ResetPlayerModle();
 		}
 		
-		GameSupport.GrabChangeScene (5);
+		GameSupport.GrabChangeScene ((int)LEVELS.FRIEND);
 	}
 	
 	//-----------------------------------------------
@@ -1129,7 +1129,7 @@ public class Menu:
 				plMain.MusicID = 99999;
 	
 				Game.SingleMode = true;
-				GameSupport.GrabChangeScene (4);
+				GameSupport.GrabChangeScene ((int)LEVELS.GAME);
 			}
 		}
 	}

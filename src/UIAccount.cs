@@ -51,6 +51,6 @@ public class UIAccount : MonoBehaviour {
             // The main player's model is reset before the scene change to scene 1.
             player.ResetPlayerModle();
         }
-        GameSupport.GrabChangeScene(1);
+        GameSupport.GrabChangeScene((int)LEVELS.LOGIN);
     }
 }

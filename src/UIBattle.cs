@@ -105,7 +105,7 @@ public class UIBattle : MonoBehaviour {
 			
             Game.SingleMode = false;				
 			Menu.OptType = Menu.OptUI.OptBattle;
-			GameSupport.GrabChangeScene(4);
+			GameSupport.GrabChangeScene((int)LEVELS.GAME);
 		}
 		else if(19 == sc.ret)
 		{
@@ -151,7 +151,7 @@ public class UIBattle : MonoBehaviour {
 						player.Robot = true;
 					}
 				}
-				GameSupport.GrabChangeScene(4);
+				GameSupport.GrabChangeScene((int)LEVELS.GAME);
 			}
 		}
 	}

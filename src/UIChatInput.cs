@@ -65,7 +65,7 @@ public class UIChatInput : MonoBehaviour
 		
 		// Scene 9 offers room, hall and world. Scenes with a hall object offer hall and world. Any
 		// other scene offers world only.
-		if(Loading.CurSceneID == 9)
+		if(Loading.CurSceneID == (int)LEVELS.ROOM)
 		{
 			popList.items = new System.Collections.Generic.List<string>()
 				{ Internationalization.QueryLocalText(10040), Internationalization.QueryLocalText(10041), Internationalization.QueryLocalText(10042) };

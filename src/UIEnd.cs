@@ -195,9 +195,9 @@ public class UIEnd : MonoBehaviour
         plMgr.Destroy(false);
 
         // Scene 9 is used instead of 3 when the menu was opened from the hall list.
-        int nNext = 3;
+        int nNext = (int)LEVELS.MENU;
         if( Menu.OptType == Menu.OptUI.OptHallList )
-            nNext = 9;
+            nNext = (int)LEVELS.ROOM;
 
         // 跳转
         GameSupport.GrabChangeScene(nNext);

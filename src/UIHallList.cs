@@ -193,7 +193,7 @@ public class UIHallList : MonoBehaviour
             }
 
             // The scene changes only on success. On failure the popup stays open.
-            GameSupport.GrabChangeScene(9);
+            GameSupport.GrabChangeScene((int)LEVELS.ROOM);
         }
     }
 

@@ -508,7 +508,7 @@ public class UIRoom : MonoBehaviour
 			}
 			Game.SingleMode = false;
 			Menu.OptType = Menu.OptUI.OptHallList;
-			GameSupport.GrabChangeScene(4);
+			GameSupport.GrabChangeScene((int)LEVELS.GAME);
 		}
 	}
 	
@@ -552,7 +552,7 @@ public class UIRoom : MonoBehaviour
 		
 		playerMgr.Destroy(false);
 		
-		GameSupport.GrabChangeScene(3);
+		GameSupport.GrabChangeScene((int)LEVELS.MENU);
 	}
 	
 	// 编辑按钮被触发
