@@ -327,7 +327,7 @@ public class Game : MonoBehaviour
                     {
                         // Foot effect is chosen by Vip: 0 gives 3000, 1 gives 3001, 2 gives 3012.
                         // Any other Vip throws and stops placement of the remaining players.
-                        int[] nEffectLoc = new int[] { 3000, 3001, 3012 };
+                        int[] nEffectLoc = new int[] { EffectDef.DefaultAperture, EffectDef.DefaultVIP1, EffectDef.DefaultVIP2 };
                         player.SetFootEffect(nEffectLoc[player.Vip]);
                         player.SetScale(Vector3.one * 0.8f);
                         player.Stand(); 
@@ -425,7 +425,7 @@ public class Game : MonoBehaviour
         {
             // MusicID 99999 takes the tutorial path: no server Ready, no reports, and a confirm
             // box at the end instead of results.
-            if (player.MusicID != 99999)
+            if (player.MusicID != MusicManager.TUTORIAL)
                 GameSupport.GetHttpSession().Ready(player.ID, OnReadyResult);
             else
                 GameStart();
@@ -447,7 +447,7 @@ public class Game : MonoBehaviour
         Player player = plMgr.GetMain();
         if (player)
         {
-            if (player.MusicID != 99999)
+            if (player.MusicID != MusicManager.TUTORIAL)
             {
                 // Results are queued until MAXREPORT (5) are held. The next result sends and
                 // empties the queue, then is queued itself. Anything still queued at the end is
@@ -459,7 +459,7 @@ public class Game : MonoBehaviour
                 }
                 ReportItem item = new ReportItem();
                 item.p          = nStepID;
-                item.ret        = 1;
+                item.ret        = TouchType.Miss;
                 dReport.Add(item);
             }
             // A miss always resets the combo, including in the tutorial.
@@ -753,7 +753,7 @@ public class Game : MonoBehaviour
     {
         Player player = plMgr.GetMain();
         if (null == player) throw new NullReferenceException();
-        if (player.MusicID != 99999)
+        if (player.MusicID != MusicManager.TUTORIAL)
         {
 
             // Leftover queued results go out first. The battle report is requested only from that

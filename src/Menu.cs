@@ -1126,7 +1126,7 @@ public class Menu:
 			{			
 				// The music id and single mode are set before the scene change, and only when the
 				// player confirmed and a main player exists.
-				plMain.MusicID = 99999;
+				plMain.MusicID = MusicManager.TUTORIAL;
 	
 				Game.SingleMode = true;
 				GameSupport.GrabChangeScene ((int)LEVELS.GAME);

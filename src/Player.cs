@@ -135,7 +135,7 @@ public class Player : MonoBehaviour {
             goModle.transform.parent = gameObject.transform;
 
             //添加动作
-            string[] dictAction = {(Sex == 0) ? "NvStand" : "NanStand", PlayeDef.LOSACTION, szMusicAction};
+            string[] dictAction = {(Sex == (int)GENDER.FEMALE) ? "NvStand" : "NanStand", PlayeDef.LOSACTION, szMusicAction};
             foreach(string sz in dictAction)
                 AddAction(sz);
 			
@@ -194,7 +194,7 @@ public class Player : MonoBehaviour {
 			goModle.transform.localScale = vScale;
 			goModle.transform.localEulerAngles = vEulerAngles;
 			
-            string[] dictAction = { (Sex == 0) ? "NvStand" : "NanStand" };
+            string[] dictAction = { (Sex == (int)GENDER.FEMALE) ? "NvStand" : "NanStand" };
             foreach (string sz in dictAction)
                 AddAction(sz);
 
@@ -385,7 +385,7 @@ public class Player : MonoBehaviour {
         if (!goModle)
             throw new System.NullReferenceException();
 
-        goModle.animation.CrossFade((Sex == 0) ? "NvStand" : "NanStand");
+        goModle.animation.CrossFade((Sex == (int)GENDER.FEMALE) ? "NvStand" : "NanStand");
     }
 
     /// <summary>
@@ -612,7 +612,7 @@ public class Player : MonoBehaviour {
 
         // Default IDs follow Sex in the same way as the stand clip: 0 picks FEMAIL, and other
         // values pick MAILE.
-        string sz = (Sex == 0) ? EquipManager.DefaultEquip.FEMAIL : EquipManager.DefaultEquip.MAILE;
+        string sz = (Sex == (int)GENDER.FEMALE) ? EquipManager.DefaultEquip.FEMAIL : EquipManager.DefaultEquip.MAILE;
         string[] strArray = sz.Split('|');
         foreach (string sEquip in strArray)
         {

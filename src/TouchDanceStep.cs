@@ -423,8 +423,8 @@ public class TouchDanceStep : MonoBehaviour
             if (cr == CheckResult.OK)
             {
                 // 播放图标点击特效
-                eftPlayer.PlayEffect(1007, goSend.transform, false);
-                eftPlayer.PlayEffect(1009, goSend.transform.position);
+                eftPlayer.PlayEffect(EffectDef.DefaultTouch, goSend.transform, false);
+                eftPlayer.PlayEffect(EffectDef.DefaultButton, goSend.transform.position);
 
                 // 设置点击过标记
                 SetEnabled(goSend, false);
@@ -456,12 +456,12 @@ public class TouchDanceStep : MonoBehaviour
 
                     // 对自己的角色应用状态3009
                     Player m = plMgr.GetMain();
-                    if (m) m.AppEffect(3009);
+                    if (m) m.AppEffect(EffectDef.Prefect);
 
                     // Effect
                     PlayResultEffect(ty.Result);
 
-                    eftPlayer.PlayEffect(1010, goSend.transform.position);
+                    eftPlayer.PlayEffect(EffectDef.DefaultYes, goSend.transform.position);
 
                     // 删除自己创建出来的图标
                     this.Destroy(ty.ID);
@@ -518,7 +518,7 @@ public class TouchDanceStep : MonoBehaviour
 
                 PlayResultEffect(ti.Result);
 
-                eftPlayer.PlayEffect(1010, goSend.transform.position);
+                eftPlayer.PlayEffect(EffectDef.DefaultYes, goSend.transform.position);
 
                 // 删除自己创建出来的图标
                 this.Destroy(ti.ID);
@@ -534,10 +534,10 @@ public class TouchDanceStep : MonoBehaviour
         // 播放星星特效
         int[] anF = new int[] { 
             0, 
-            1006, // 1
-            1004, // 2
-            1002, 
-            1001, // 4
+            EffectDef.ResultMiss, // 1
+            EffectDef.ResultCool, // 2
+            EffectDef.ResultGreat, 
+            EffectDef.ResultPrefect, // 4
         };
 
         if (nResult > 0)

@@ -17,7 +17,7 @@ public class TouchDuration : MonoBehaviour
     /// <summary>
     /// Reported as-is if no SetResult call comes before the first report.
     /// </summary>
-    int curResult = 4;
+    int curResult = TouchType.Prefect;
     
     float fCurScale = 0.0f; // 当前框的大小
     float fStep = 0;
@@ -114,7 +114,7 @@ public class TouchDuration : MonoBehaviour
             if (spCDRot.fillAmount >= 1.0f)
             {
                 // 结束之大小美化
-                eftPlayer.PlayEffect(1011, this.transform.position);
+                eftPlayer.PlayEffect(EffectDef.DefaultDuration, this.transform.position);
 
                 this.gameObject.SetActive(false);
             }
@@ -166,10 +166,10 @@ public class TouchDuration : MonoBehaviour
     {
         get
         {
-            if (this.fCurScale >= this.PerfectTime - this.Perfect && this.fCurScale <= this.PerfectTime + this.Perfect) return 4;
-            if (this.fCurScale >= this.PerfectTime - this.Great && this.fCurScale <= this.PerfectTime + this.Great) return 3;
-            if (this.fCurScale >= this.PerfectTime - this.Cool && this.fCurScale <= this.PerfectTime + this.Cool) return 2;
-            return 1;
+            if (this.fCurScale >= this.PerfectTime - this.Perfect && this.fCurScale <= this.PerfectTime + this.Perfect) return TouchType.Prefect;
+            if (this.fCurScale >= this.PerfectTime - this.Great && this.fCurScale <= this.PerfectTime + this.Great) return TouchType.Great;
+            if (this.fCurScale >= this.PerfectTime - this.Cool && this.fCurScale <= this.PerfectTime + this.Cool) return TouchType.Cool;
+            return TouchType.Miss;
         }
     }
 }

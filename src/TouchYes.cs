@@ -87,10 +87,10 @@ public class TouchYes : MonoBehaviour
     {
         get
         {
-            if (this.fCurScale >= this.PerfectTime - this.Perfect && this.fCurScale <= this.PerfectTime + this.Perfect) return 4;
-            if (this.fCurScale >= this.PerfectTime - this.Great && this.fCurScale <= this.PerfectTime + this.Great) return 3;
-            if (this.fCurScale >= this.PerfectTime - this.Cool && this.fCurScale <= this.PerfectTime + this.Cool) return 2;
-            return 1;
+            if (this.fCurScale >= this.PerfectTime - this.Perfect && this.fCurScale <= this.PerfectTime + this.Perfect) return TouchType.Prefect;
+            if (this.fCurScale >= this.PerfectTime - this.Great && this.fCurScale <= this.PerfectTime + this.Great) return TouchType.Great;
+            if (this.fCurScale >= this.PerfectTime - this.Cool && this.fCurScale <= this.PerfectTime + this.Cool) return TouchType.Cool;
+            return TouchType.Miss;
         }
     }
 }

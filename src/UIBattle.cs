@@ -107,7 +107,7 @@ public class UIBattle : MonoBehaviour {
 			Menu.OptType = Menu.OptUI.OptBattle;
 			GameSupport.GrabChangeScene((int)LEVELS.GAME);
 		}
-		else if(19 == sc.ret)
+		else if(HttpErrorCode.NOTFOUND_PLAYER == sc.ret)
 		{
 			Player main = GameSupport.GetPlayerManager().GetMain();
 			if(main)
@@ -145,7 +145,7 @@ public class UIBattle : MonoBehaviour {
 					if(player)
 					{
 						// Sex 0 picks DefaultEquip.FEMAIL and any other value picks MAILE.
-						string equip = (0 == main.Sex)?  EquipManager.DefaultEquip.FEMAIL : EquipManager.DefaultEquip.MAILE;
+						string equip = ((int)GENDER.FEMALE == main.Sex)?  EquipManager.DefaultEquip.FEMAIL : EquipManager.DefaultEquip.MAILE;
 						player.Equip = equip;
 						player.CurEquip = equip;
 						player.Robot = true;

@@ -214,7 +214,7 @@ public class UIChatInput : MonoBehaviour
 			Debug.Log("device  " + device);
         }
 		
-		clip = Microphone.Start(null, false, 10, 8000);
+		clip = Microphone.Start(null, false, 10, UIChat.SamplingRate);
 	}
 	
 	void StopRecording()
@@ -227,12 +227,12 @@ public class UIChatInput : MonoBehaviour
 		int count = Microphone.GetPosition(null);
 		if(Microphone.IsRecording(null))
 		{
-			if(count < 8000)
+			if(count < UIChat.SamplingRate)
 			{
 				return;
 			}
 			
-			time = count/8000;
+			time = count/UIChat.SamplingRate;
 		}
 		else
 		{

@@ -51,7 +51,7 @@ public class UIHallList : MonoBehaviour
 		// Room list polling starts only after the server answers this exit request.
 		GameSupport.GetHttpSession().ExitRoom(PlayerManager.MainID, OnExitRoomResult);
 		
-		ChatContents.cChat.ResetTime(1);
+		ChatContents.cChat.ResetTime((int)UIChatInput.Channel.Hall);
 		// Chat is polled every 5 seconds, starting after 1 second.
 		this.InvokeRepeating("OnGetChat", 1.0f, 5.0f);
 	}
@@ -321,6 +321,6 @@ public class UIHallList : MonoBehaviour
 
     void OnGetChat()
     {
-        ChatContents.cChat.SubChat(1);
+        ChatContents.cChat.SubChat((int)UIChatInput.Channel.Hall);
     }
 }

@@ -92,7 +92,7 @@ public class UIMusic : MonoBehaviour
             foreach (KeyValuePair<int, MusicItem> em in mm.MusicList)
             {
                 // Entries with ID 99999 never get a row.
-                if (em.Value.Diff == nDiff && em.Value.ID != 99999)
+                if (em.Value.Diff == nDiff && em.Value.ID != MusicManager.TUTORIAL)
                 {
                     GameObject objMus = NGUITools.AddChild(goParent, prefMus);
                     if (objMus)
@@ -155,7 +155,7 @@ public class UIMusic : MonoBehaviour
 
             foreach (KeyValuePair<int, MusicItem> em in mm.MusicList)
             {
-                if (em.Value.Diff == nDiff && em.Value.ID != 99999)
+                if (em.Value.Diff == nDiff && em.Value.ID != MusicManager.TUTORIAL)
                 {
                     Transform child = goParent.transform.GetChild(childNum);
                     if (!child) throw new NullReferenceException();

@@ -130,7 +130,7 @@ public class UIRoom : MonoBehaviour
 		InvokeRepeating("OnUptateRoomInfo", 0.45f, 1f);
 		
 		// The chat time is reset before chat polling starts.
-		ChatContents.cChat.ResetTime(0);
+		ChatContents.cChat.ResetTime((int)UIChatInput.Channel.Room);
 		InvokeRepeating("OnGetChat", 1f, 5.0f);
 		
 		PlayerManager playerMgr = GameSupport.GetPlayerManager();
@@ -216,7 +216,7 @@ public class UIRoom : MonoBehaviour
 				EquipItem equipItem = GameSupport.GetEquipManager().Query(System.Convert.ToInt32(equip));
 				listDL.Add(WUrl.GetEquipURL(equipItem.Name));
 			}
-			listDL.Add(WUrl.GetActionURL(nSex==0?"NvStand":"NanStand"));
+			listDL.Add(WUrl.GetActionURL(nSex==(int)GENDER.FEMALE?"NvStand":"NanStand"));
 			
 			dTask.Add(nID, listDL);
 			StartCoroutine( DownloadEquip(nID));
@@ -742,8 +742,8 @@ public class UIRoom : MonoBehaviour
 	
 	private void OnGetChat()
 	{
-		ChatContents.cChat.SubChat(0);
-		ChatContents.cChat.SubChat(1);
-		ChatContents.cChat.SubChat(2);
+		ChatContents.cChat.SubChat((int)UIChatInput.Channel.Room);
+		ChatContents.cChat.SubChat((int)UIChatInput.Channel.Hall);
+		ChatContents.cChat.SubChat((int)UIChatInput.Channel.World);
 	}
 }

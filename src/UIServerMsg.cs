@@ -198,6 +198,6 @@ public class UIServerMsg : MonoBehaviour
 
     private void OnGetChat()
     {
-        ChatContents.cChat.SubChat(2);
+        ChatContents.cChat.SubChat((int)UIChatInput.Channel.World);
     }
 }

@@ -282,7 +282,7 @@ public class UIShop : MonoBehaviour
     /// </summary>
     bool IsDefault(int nID)
     {
-        string str = (curPlayer.Sex == 0) ? EquipManager.DefaultEquip.FEMAIL
+        string str = (curPlayer.Sex == (int)GENDER.FEMALE) ? EquipManager.DefaultEquip.FEMAIL
                                           : EquipManager.DefaultEquip.MAILE;
         string[] temp = str.Split('|');
         foreach (string s in temp)

@@ -60,7 +60,7 @@ public class UISong : MonoBehaviour
 			foreach (KeyValuePair<int,MusicItem> item in mm.MusicList) {
 				// Entries with ID 99999 are skipped here and in Invalidate, so both walk the same
 				// songs.
-				if (item.Value.Diff == nDiff && item.Value.ID != 99999) {
+				if (item.Value.Diff == nDiff && item.Value.ID != MusicManager.TUTORIAL) {
 					GameObject goChild = NGUITools.AddChild (goSongList, goItem);
 					if (goChild) {
 						UISongItem uis = goChild.AddComponent<UISongItem> ();
@@ -102,7 +102,7 @@ public class UISong : MonoBehaviour
 			
 			int i = 0;
 			foreach (KeyValuePair<int,MusicItem> item in mm.MusicList) {
-				if (item.Value.Diff == nDiff && item.Value.ID != 99999) {
+				if (item.Value.Diff == nDiff && item.Value.ID != MusicManager.TUTORIAL) {
 					Transform t = goSongList.transform.GetChild (i);
 					if (t) {
 						UISongItem uis = t.gameObject.GetComponent<UISongItem> ();
