@@ -197,7 +197,7 @@ public class GameSupport
 		{
 			throw new NullReferenceException(szName);
 		}
-		UICheckbox cb = go.GetComponent<UICheckbox>() as UICheckbox;
+		UICheckbox cb = go.GetComponent<UICheckbox>();
 		if(cb)
 		{
 			cb.onStateChange = execute;
@@ -229,7 +229,7 @@ public class GameSupport
 		GameObject go = GameObject.Find(szName);
 		if(go)
 		{
-			UILabel label = go.GetComponent<UILabel>() as UILabel;
+			UILabel label = go.GetComponent<UILabel>();
 			if(label)
 			{
 				label.text = text;
@@ -242,7 +242,7 @@ public class GameSupport
 		GameObject go = GameObject.Find(szName);
 		if(go)
 		{
-			UISprite sprite = go.GetComponent<UISprite>() as UISprite;
+			UISprite sprite = go.GetComponent<UISprite>();
 			if(sprite)
 			{
 				sprite.spriteName = text;

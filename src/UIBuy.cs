@@ -118,7 +118,7 @@ public class UIBuy : MonoBehaviour {
         
         foreach( var kvp in dEquip )
         {
-            GameObject go =(GameObject)NGUITools.AddChild(list.gameObject, goPrefab);
+            GameObject go = NGUITools.AddChild(list.gameObject, goPrefab);
             if( go )
             {
                 UIBuyItem item = go.AddComponent<UIBuyItem>();

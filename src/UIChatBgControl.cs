@@ -15,7 +15,7 @@ public class UIChatBgControl : MonoBehaviour
 
     private void Start()
     {
-        GameObject objtext = (GameObject)GameObject.Find("CHATTEXT");
+        GameObject objtext = GameObject.Find("CHATTEXT");
 
         // If several marker children exist, the last one in child order decides bInput.
         foreach (Transform childObjTrans in transform)

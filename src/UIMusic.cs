@@ -52,8 +52,7 @@ public class UIMusic : MonoBehaviour
         // zero instead of values kept from an earlier visit.
         ResetMusicInfo();
 
-        HttpSession sm = GameSupport.GetHttpSession();
-        sm.GetMusicInfo(PlayerManager.MainID, OnMusicInfoResult);
+        GameSupport.GetHttpSession().GetMusicInfo(PlayerManager.MainID, OnMusicInfoResult);
 
         string[] btn = { MUSIC_EASY, MUSIC_NORMAL, MUSIC_HARD };
         foreach(string sz in btn)

@@ -284,8 +284,7 @@ public class UIShop : MonoBehaviour
     {
         string str = (curPlayer.Sex == (int)GENDER.FEMALE) ? EquipManager.DefaultEquip.FEMAIL
                                           : EquipManager.DefaultEquip.MAILE;
-        string[] temp = str.Split('|');
-        foreach (string s in temp)
+        foreach (string s in str.Split('|'))
         {
             if (nID == Convert.ToInt32(s)) return true;
         }
