@@ -27,17 +27,17 @@ public class EffectManager : MonoBehaviour
 			xmlDoc.LoadXml (ta.text);
 			XmlNodeList nlRoot = xmlDoc.SelectNodes (XmlWord.XML_ROOT);
 			foreach (XmlNode nRoot in nlRoot) {
-				XmlNodeList nlMusic = nRoot.SelectNodes (XmlWord.XML_EFFECT);
-				foreach (XmlNode nMusic in nlMusic) {
+				XmlNodeList nlEffect = nRoot.SelectNodes (XmlWord.XML_EFFECT);
+				foreach (XmlNode nEffect in nlEffect) {
 					EffectItem item = new EffectItem ();
 					// Every attribute is required: a missing one throws on .Value, and a
 					// non-numeric value throws FormatException.
-					item.ID = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_ID].Value);
-					item.Type = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_TYPE].Value);
-					item.Duration = System.Convert.ToSingle (nMusic.Attributes [XmlWord.XML_DURATION].Value, System.Globalization.CultureInfo.InvariantCulture);
-					item.Version = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_VERSION].Value);
-					item.Mount = nMusic.Attributes [XmlWord.XML_MOUNT].Value;
-					item.Name = nMusic.Attributes [XmlWord.XML_NAME].Value;
+					item.ID = System.Convert.ToInt32 (nEffect.Attributes [XmlWord.XML_ID].Value);
+					item.Type = System.Convert.ToInt32 (nEffect.Attributes [XmlWord.XML_TYPE].Value);
+					item.Duration = System.Convert.ToSingle (nEffect.Attributes [XmlWord.XML_DURATION].Value, System.Globalization.CultureInfo.InvariantCulture);
+					item.Version = System.Convert.ToInt32 (nEffect.Attributes [XmlWord.XML_VERSION].Value);
+					item.Mount = nEffect.Attributes [XmlWord.XML_MOUNT].Value;
+					item.Name = nEffect.Attributes [XmlWord.XML_NAME].Value;
 
 					// The first row with a given ID wins, and later duplicates are ignored.
 					if (!dEffect.ContainsKey (item.ID)) {

@@ -41,12 +41,12 @@ public class EquipManager : MonoBehaviour
 			XmlNodeList nlRoot = xmlDoc.SelectNodes (XmlWord.XML_ROOT);
 			foreach (XmlNode nRoot in nlRoot) {
 				XmlNodeList nlEquip = nRoot.SelectNodes (XmlWord.XML_EQUIP);
-				foreach (XmlNode nMusic in nlEquip) {
+				foreach (XmlNode nEquip in nlEquip) {
 					EquipItem item = new EquipItem ();
-					item.ID = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_ID].Value);
-					item.Name = nMusic.Attributes [XmlWord.XML_NAME].Value;
-					item.Icon = nMusic.Attributes [XmlWord.XML_ICON].Value;
-					item.Suit = nMusic.Attributes [XmlWord.XML_SUIT].Value;
+					item.ID = System.Convert.ToInt32 (nEquip.Attributes [XmlWord.XML_ID].Value);
+					item.Name = nEquip.Attributes [XmlWord.XML_NAME].Value;
+					item.Icon = nEquip.Attributes [XmlWord.XML_ICON].Value;
+					item.Suit = nEquip.Attributes [XmlWord.XML_SUIT].Value;
 					// An empty Suit adds nothing. An empty piece, as from "12||34", makes ToInt32
 					// throw.
 					if(item.Suit.Length > 0)
@@ -59,14 +59,14 @@ public class EquipManager : MonoBehaviour
 							dSuit.Add(Convert.ToInt32(s));
 						}
 					}
-					item.Mount = nMusic.Attributes [XmlWord.XML_MOUNT].Value;
-					item.Price = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_PRICE].Value);
+					item.Mount = nEquip.Attributes [XmlWord.XML_MOUNT].Value;
+					item.Price = System.Convert.ToInt32 (nEquip.Attributes [XmlWord.XML_PRICE].Value);
 					// Sex must be 0 to 255, or ToByte throws OverflowException.
-					item.Sex = System.Convert.ToByte (nMusic.Attributes [XmlWord.XML_SEX].Value);
-					item.Type = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_TYPE].Value);
-					item.Version = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_VERSION].Value);
-					item.PriceType = System.Convert.ToInt32 (nMusic.Attributes [XmlWord.XML_PRICETYPE].Value);
-					item.Desc = nMusic.Attributes [XmlWord.XML_DESC].Value;
+					item.Sex = System.Convert.ToByte (nEquip.Attributes [XmlWord.XML_SEX].Value);
+					item.Type = System.Convert.ToInt32 (nEquip.Attributes [XmlWord.XML_TYPE].Value);
+					item.Version = System.Convert.ToInt32 (nEquip.Attributes [XmlWord.XML_VERSION].Value);
+					item.PriceType = System.Convert.ToInt32 (nEquip.Attributes [XmlWord.XML_PRICETYPE].Value);
+					item.Desc = nEquip.Attributes [XmlWord.XML_DESC].Value;
 					if (!dEquip.ContainsKey (item.ID)) {
 						dEquip.Add (item.ID, item);
 					}

@@ -285,29 +285,29 @@ public class Game : MonoBehaviour
         if (!goBirth) throw new NullReferenceException();
 
         string[] strBirth = new string[] { "A", "B", "C", "D" };
-        foreach (string serh in strBirth)
+        foreach (string szName in strBirth)
         {
-            Transform trans = goBirth.transform.Find(serh);
+            Transform trans = goBirth.transform.Find(szName);
             if (trans) dBirth.Add(trans);
         }
 
         string[] strHead = new string[] { "a", "b", "c", "d" };
-        foreach (string serh in strHead)
+        foreach (string szName in strHead)
         {
-            GameObject goBirth2  = GameObject.Find(serh);
-            if (goBirth2) dHead.Add(goBirth2);
+            GameObject goHead  = GameObject.Find(szName);
+            if (goHead) dHead.Add(goHead);
         }
         string[] strTitle = new string[] { "ta", "tb", "tc", "td" };
-        foreach (string serh in strTitle)
+        foreach (string szName in strTitle)
         {
-            GameObject goTitle  = GameObject.Find(serh);
+            GameObject goTitle  = GameObject.Find(szName);
             if (goTitle) dTitle.Add(goTitle);
         }
         string[] strVip = new string[] { "VIPa", "VIPb", "VIPc", "VIPd" };
-        foreach (string serh in strVip)
+        foreach (string szName in strVip)
         {
-            GameObject goTitle  = GameObject.Find(serh);
-            if (goTitle) dVIPImages.Add(goTitle);
+            GameObject goVip  = GameObject.Find(szName);
+            if (goVip) dVIPImages.Add(goVip);
         }
 
         int nIndex = 0;

@@ -665,11 +665,11 @@ public class HttpSession : MonoBehaviour
 
     public void MusicRank(long nID, int nMusicID, DelegateResult execute)
     {
-        CSNetMusicRank signin = new CSNetMusicRank();
-        signin.pid = nID;
-        signin.musicid = nMusicID;
+        CSNetMusicRank req = new CSNetMusicRank();
+        req.pid = nID;
+        req.musicid = nMusicID;
 
-        Send(HttpMothed.MUSICRANK, HttpProtocl.ConvertString<CSNetMusicRank>(signin), execute);
+        Send(HttpMothed.MUSICRANK, HttpProtocl.ConvertString<CSNetMusicRank>(req), execute);
     }
 
     public void Mdidiograph(long nID, string text, DelegateResult execute)
@@ -700,11 +700,11 @@ public class HttpSession : MonoBehaviour
   
     public void Mdhead(long nID, string text, DelegateResult execute)
     {
-        CSNetHead sign = new CSNetHead();
-        sign.pid = nID;
-        sign.head = text;
+        CSNetHead req = new CSNetHead();
+        req.pid = nID;
+        req.head = text;
 
-        Send(HttpMothed.MDHEAD, HttpProtocl.ConvertString<CSNetHead>(sign), execute);
+        Send(HttpMothed.MDHEAD, HttpProtocl.ConvertString<CSNetHead>(req), execute);
     }
 
     public void EnterDacne(long nID, int nType, DelegateResult execute)

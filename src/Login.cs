@@ -51,8 +51,8 @@ public class Login : MonoBehaviour
 	private void LoginByVietnam(string userkey)
 	{
 		// userkey must hold at least two '|'-separated parts, or the index throws.
-		string[] equlist = userkey.Split(new char[]{'|'});
-		HttpSession.mSession.LoginByVietnam(equlist[0], equlist[1], OnLogonResult);
+		string[] szParts = userkey.Split(new char[]{'|'});
+		HttpSession.mSession.LoginByVietnam(szParts[0], szParts[1], OnLogonResult);
 	}
 
 	private void OnUID(GameObject goSend)

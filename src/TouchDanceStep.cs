@@ -532,7 +532,7 @@ public class TouchDanceStep : MonoBehaviour
     void PlayResultEffect(int nResult)
     {
         // 播放星星特效
-        int[] anF = new int[] { 
+        int[] aryEffect = new int[] { 
             0, 
             EffectDef.ResultMiss, // 1
             EffectDef.ResultCool, // 2
@@ -541,6 +541,6 @@ public class TouchDanceStep : MonoBehaviour
         };
 
         if (nResult > 0)
-            eftPlayer.PlayEffect(anF[nResult], goResultEffectMount.transform, true);
+            eftPlayer.PlayEffect(aryEffect[nResult], goResultEffectMount.transform, true);
     }
 }

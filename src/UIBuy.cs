@@ -283,7 +283,7 @@ public class UIBuy : MonoBehaviour {
             if(!session)
                 throw new NullReferenceException();
         
-            List<int> les = new List<int>();
+            List<int> eqList = new List<int>();
             foreach( var kvp in dEquip )
             {
                 // Suit is a '|'-separated id list. Each piece the player does not own is bought
@@ -296,17 +296,17 @@ public class UIBuy : MonoBehaviour {
                         int nid = Convert.ToInt32(eid);
                         if(!player.IsExsit(nid))
                         {
-                            les.Add(nid);
+                            eqList.Add(nid);
                         }
                     }
                 }
                 
                 if( !player.IsExsit(kvp.Value.ID))
                 {
-                    les.Add( kvp.Value.ID );
+                    eqList.Add( kvp.Value.ID );
                 }
             }
-            session.BuyItem(player.ID, les, OnBuyPayResult);
+            session.BuyItem(player.ID, eqList, OnBuyPayResult);
         }
     }
     

@@ -308,7 +308,7 @@ public class UIChat : MonoBehaviour
 
     void StopRecording()
     {
-        int lastPos;
+        int seconds;
         int pos = Microphone.GetPosition(null);
         if( Microphone.IsRecording(null))
         {
@@ -318,12 +318,12 @@ public class UIChat : MonoBehaviour
                 return;
             }
             // Truncates to whole seconds, so 20000 samples gives 2.
-            lastPos = pos / SamplingRate;
+            seconds = pos / SamplingRate;
          }
          else
          {
              // Recording already stopped means the full 10 seconds were used.
-             lastPos =10;
+             seconds =10;
          }
         Microphone.End(null);
         recordData = AudioClipCompressor.CompressAudioClip(clip, 1f);
@@ -336,7 +336,7 @@ public class UIChat : MonoBehaviour
             
             // Content is "sex|vip|seconds''". For example, Sex 0, Vip 2 and 4 seconds give
             // "0|2|4''".
-            sendMsg.ChatContent = System.Convert.ToString(main.Sex) + '|' + System.Convert.ToString(main.Vip) + '|' + System.Convert.ToString(lastPos) + "''";
+            sendMsg.ChatContent = System.Convert.ToString(main.Sex) + '|' + System.Convert.ToString(main.Vip) + '|' + System.Convert.ToString(seconds) + "''";
             // Type 1 marks voice and type 0 marks text.
             sendMsg.Type = 1;
             sendMsg.Channel = -1;

@@ -52,11 +52,11 @@ public class UIEmail : MonoBehaviour
 			
 			if (list.Count > 0)
 			{
-				GameObject icons = Resources.Load("UIEmailItem") as GameObject;
+				GameObject itemPref = Resources.Load("UIEmailItem") as GameObject;
 				GameObject item;
 				foreach (var tmp in list)
 				{
-					item = NGUITools.AddChild(goList, icons);
+					item = NGUITools.AddChild(goList, itemPref);
 					UIEmailItem compent = item.AddComponent<UIEmailItem>();
 					if (!compent)
 						throw new System.ArgumentNullException();

@@ -440,7 +440,7 @@ public class UIFriend : MonoBehaviour
 				throw new System.NullReferenceException();
 			}
 			
-			foreach (ShakePlayerItem pair in dShake)
+			foreach (ShakePlayerItem item in dShake)
 			{
 				GameObject goChild = NGUITools.AddChild(goParent, itemPrefab);
 				if (goChild)
@@ -451,17 +451,17 @@ public class UIFriend : MonoBehaviour
 						throw new System.NullReferenceException();
 					}
 					
-					uisi.Nick = pair.name;
-					uisi.name = pair.name;
-					uisi.Name = pair.name;
-					uisi.Lev  = pair.lv;
-					uisi.Sign = pair.idiograph;
+					uisi.Nick = item.name;
+					uisi.name = item.name;
+					uisi.Name = item.name;
+					uisi.Lev  = item.lv;
+					uisi.Sign = item.idiograph;
 					
 					// Rows are registered by player name, and ClearFriend destroys only registered
 					// rows.
-					if (!dChildReg.ContainsKey(pair.name))
+					if (!dChildReg.ContainsKey(item.name))
 					{
-						dChildReg.Add(pair.name, goChild);
+						dChildReg.Add(item.name, goChild);
 					}
 				}
 			}
@@ -502,7 +502,7 @@ public class UIFriend : MonoBehaviour
 				throw new System.NullReferenceException();
 			}
 			
-			foreach (FindPlayerItem pair in dFind)
+			foreach (FindPlayerItem item in dFind)
 			{
 				GameObject goChild = NGUITools.AddChild(goParent, itemPrefab);
 				if (goChild)
@@ -513,15 +513,15 @@ public class UIFriend : MonoBehaviour
 						throw new System.NullReferenceException();
 					}
 					
-					uisi.Nick = pair.name;
-					uisi.name = pair.name;
-					uisi.Name = pair.name;
-					uisi.Lev  = pair.lv;
-					uisi.Sign = pair.idiograph;
+					uisi.Nick = item.name;
+					uisi.name = item.name;
+					uisi.Name = item.name;
+					uisi.Lev  = item.lv;
+					uisi.Sign = item.idiograph;
 					
-					if (!dChildReg.ContainsKey(pair.name))
+					if (!dChildReg.ContainsKey(item.name))
 					{
-						dChildReg.Add(pair.name, goChild);
+						dChildReg.Add(item.name, goChild);
 					}
 				}
 			}

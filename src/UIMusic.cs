@@ -131,8 +131,8 @@ public class UIMusic : MonoBehaviour
                 k++;
             }
         }
-        UIGrid sm1 = goParent.GetComponent<UIGrid>();
-        if (sm1) sm1.Reposition();
+        UIGrid grid = goParent.GetComponent<UIGrid>();
+        if (grid) grid.Reposition();
 
         // Remembered so the next visit opens on the same difficulty.
         PlayerPrefsManager.MusicDiff = nDiff;
@@ -186,8 +186,8 @@ public class UIMusic : MonoBehaviour
                 }
             }
 
-            UIGrid sm = goParent.GetComponent<UIGrid>();
-            if (sm) sm.Reposition();
+            UIGrid grid = goParent.GetComponent<UIGrid>();
+            if (grid) grid.Reposition();
 
             PlayerPrefsManager.MusicDiff = nDiff;
         }

@@ -432,12 +432,12 @@ public class UIRoom : MonoBehaviour
 				GameObject obj;
 				if(!childObj)
 				{					
-					GameObject inputLabel = Resources.Load("UIROOMPLAYER", typeof(GameObject)) as GameObject;
-					if(!inputLabel)
+					GameObject prefab = Resources.Load("UIROOMPLAYER", typeof(GameObject)) as GameObject;
+					if(!prefab)
 					{
 						throw new System.NullReferenceException();
 					}
-					obj = NGUITools.AddChild(transform.gameObject,inputLabel);
+					obj = NGUITools.AddChild(transform.gameObject,prefab);
 					
 					if(obj)
 					{
@@ -714,12 +714,12 @@ public class UIRoom : MonoBehaviour
 				Transform transform = dStand[player.Seat].Find(PLAYERINFOR);
 				if(transform)
 				{
-					GameObject middleplayer = Resources.Load("UIROOMINFOR", typeof(GameObject)) as GameObject;
-					if(!middleplayer)
+					GameObject prefab = Resources.Load("UIROOMINFOR", typeof(GameObject)) as GameObject;
+					if(!prefab)
 					{
 						throw new System.NullReferenceException();
 					}
-					GameObject obj = NGUITools.AddChild(transform.gameObject, middleplayer);
+					GameObject obj = NGUITools.AddChild(transform.gameObject, prefab);
 					if(obj)
 					{
 						UIRoomPopMenu item = obj.AddComponent<UIRoomPopMenu>();
